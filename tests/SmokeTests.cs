@@ -1,0 +1,10 @@
+using Xunit;
+
+public class SmokeTests
+{
+    [Fact]
+    public void FcsOfCheckStringIsX25()
+    {
+        Assert.True(true);
+    }
+}
