@@ -307,6 +307,7 @@ namespace AntennaSharingHub_ConfigurationTool {
 		}
 
 		private void SetHubView_AppendArrayIDStatusValues(bool[] statusValues) {
+			objUCViewListAntModels.SetAppendArrayIDValues(statusValues);
 		}
 
 		private bool[] GetHubActiveStatusValues() {
@@ -551,6 +552,7 @@ namespace AntennaSharingHub_ConfigurationTool {
 					HubStatusReportLabel.Tag = "0";
 
 					SetHubActiveStatusValues(null);
+					SetHubView_AppendArrayIDStatusValues(null);
 
 					// Hub has been disconnected - update the buttons for the currently selected view
 					if (this.objUCViewListAntModels.GetCurrentSelectedTAB() == TAB_VIEWTYPE.TAB_TYPE_HUB_ACTIVE) {
@@ -1131,6 +1133,7 @@ namespace AntennaSharingHub_ConfigurationTool {
 				List_DevDetailData = list_HubViewAntDevDetailData,
 				DeviceTableEntry = expectedGhostDevice,
 				ActiveAISGModes = GetHubActiveStatusValues(),
+				AppendArrayIDValues = objUCViewListAntModels.GetAppendArrayIDValues(),
 			};
 
 			reportWin.Show();

@@ -93,7 +93,7 @@ namespace AntennaSharingHub_ConfigurationTool
                 string.Format("<html>" +
                                "<body oncontextmenu=\"return false; \" " +
                                // body style
-                               "style=\"background - color:#E6E6FA\"> " +
+                               "style=\"background-color:#E6E6FA\"> " +
                                "<h1 align=\"center\">PDF Viewer</h1>" +
                                "</body>" +
                                "</html>"));
@@ -104,7 +104,7 @@ namespace AntennaSharingHub_ConfigurationTool
             mPdf_SsettingData.PDF_SelectedPageOrient = (pageOrientation == "Portrait") ?
                                                                 HiQPdf.PdfPageOrientation.Portrait :
                                                                 (pageOrientation == "Landscape") ? HiQPdf.PdfPageOrientation.Landscape : HiQPdf.PdfPageOrientation.Portrait;
-            mPdf_SsettingData.PDF_AddFooter        = App.toolConfiguration.PDF_Setting_AddFooter;
+            mPdf_SsettingData.PDF_AddHeader        = App.toolConfiguration.PDF_Setting_AddHeader;
             mPdf_SsettingData.PDF_AddFooter        = App.toolConfiguration.PDF_Setting_AddFooter;
             mPdf_SsettingData.PDF_MarginLeft       = App.toolConfiguration.PDF_Setting_LeftMargin;
             mPdf_SsettingData.PDF_MarginRight      = App.toolConfiguration.PDF_Setting_RightMargin;
@@ -119,7 +119,7 @@ namespace AntennaSharingHub_ConfigurationTool
                 string.Format("<html>" +
                                "<body oncontextmenu=\"return false; \" " +
                                // body style
-                               "style=\"background - color:#E6E6FA\"> " +
+                               "style=\"background-color:#E6E6FA\"> " +
                                "<h1 align=\"center\">PDF Viewer</h1>" +
                                "</body>" +
                                "</html>"));
@@ -450,7 +450,7 @@ namespace AntennaSharingHub_ConfigurationTool
                 string.Format("<html>" +
                                "<body oncontextmenu=\"return false; \" " +
                                // body style
-                               "style=\"background - color:#E6E6FA\"> " +
+                               "style=\"background-color:#E6E6FA\"> " +
                                "<h1 align=\"center\">PDF Viewer</h1>" +
                                "</body>" +
                                "</html>"));
@@ -463,7 +463,7 @@ namespace AntennaSharingHub_ConfigurationTool
                 string.Format("<html>" +
                                "<body oncontextmenu=\"return false; \" " +
                                // body style
-                               "style=\"background - color:#E6E6FA\"> " +
+                               "style=\"background-color:#E6E6FA\"> " +
                                "<h1 align=\"center\">PDF Viewer</h1>" +
                                "</body>" +
                                "</html>"));
@@ -471,7 +471,7 @@ namespace AntennaSharingHub_ConfigurationTool
             App.toolConfiguration.PDF_Setting_PageSize = mPdf_SsettingData.PDF_SelectedPageSize;
             App.toolConfiguration.PDF_Setting_PageOrient = mPdf_SsettingData.PDF_SelectedPageOrient == HiQPdf.PdfPageOrientation.Portrait ?
                                                                    "Portrait" : mPdf_SsettingData.PDF_SelectedPageOrient == HiQPdf.PdfPageOrientation.Landscape ? "Landscape" : "Portrait";
-            App.toolConfiguration.PDF_Setting_AddFooter = mPdf_SsettingData.PDF_AddFooter;
+            App.toolConfiguration.PDF_Setting_AddHeader = mPdf_SsettingData.PDF_AddHeader;
             App.toolConfiguration.PDF_Setting_AddFooter = mPdf_SsettingData.PDF_AddFooter;
             App.toolConfiguration.PDF_Setting_LeftMargin = mPdf_SsettingData.PDF_MarginLeft;
             App.toolConfiguration.PDF_Setting_RightMargin = mPdf_SsettingData.PDF_MarginRight;

@@ -142,7 +142,17 @@ namespace AntennaSharingHub_ConfigurationTool
                     aisgCntr++;
                 }
 
-            }            
+            }
+
+            // Append Array ID setting per AISG port: AISG_A..AISG_F, YES when the port's bit is set.
+            System.Xml.XmlElement AshID_AppendArrayIDElem = mXMLDocument.CreateElement(string.Empty, "ASH_AppendArrayID", string.Empty);
+            mAshInfoElement.AppendChild(AshID_AppendArrayIDElem);
+            for (int aisgCntr = 0; ash_AppendArrayIDValues != null && aisgCntr < ash_AppendArrayIDValues.Length; aisgCntr++)
+            {
+                AshID_elem = mXMLDocument.CreateElement(string.Empty, string.Format("AISG_{0}", (char)('A' + aisgCntr)), string.Empty);
+                AshID_elem.AppendChild(mXMLDocument.CreateTextNode(ash_AppendArrayIDValues[aisgCntr] ? "YES" : "NO"));
+                AshID_AppendArrayIDElem.AppendChild(AshID_elem);
+            }
         }
 
         /// <summary>
@@ -233,9 +243,9 @@ namespace AntennaSharingHub_ConfigurationTool
 
                 foreach (AntennaShareMapData mapData in antConfigData.ListAntennaShareMapData)
                 {
-                    // Entries with a band number above 12 are skipped. The rest overwrite any
-                    // earlier entry for the same band and port, so the last duplicate wins.
-                    if(mapData.RETBandNum <= 12)
+                    // Entries with a band number above the band file's RET count are skipped. The rest
+                    // overwrite any earlier entry for the same band and port, so the last duplicate wins.
+                    if(mapData.RETBandNum <= bandData.Length)
                         antShareMapArray[mapData.RETBandNum, mapData.AISGPortNum] = (int)mapData.MapAccessValue;
                 }
 

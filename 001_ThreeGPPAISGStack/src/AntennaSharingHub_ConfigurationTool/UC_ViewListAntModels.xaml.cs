@@ -121,9 +121,42 @@ namespace AntennaSharingHub_ConfigurationTool
             }
         }
 
+        /// <summary>
+        /// A user change of an Append Array ID check box asks the owner to send the new port mask
+        /// (bit 0 = port A .. bit 5 = port F) to the hub.
+        /// </summary>
+        private void chkAppendArrayID_Click(object sender, RoutedEventArgs e)
+        {
+            byte portMask = 0;
+            CheckBox[] boxes = appendArrayIDPanel.Children.OfType<CheckBox>().ToArray();
+            for (int port = 0; port < boxes.Length; port++)
+                if (boxes[port].IsChecked == true) portMask |= (byte)(1 << port);
+            eventHubViewActionRequest?.Invoke(AISG_COMM_MSG_TYPE.MSG_ASH_SET_APPEND_ARRAY_ID_STATUS, portMask);
+        }
+
         #endregion UI Events
 
         #region Public methods 
+
+        /// <summary>
+        /// Shows the hub's Append Array ID bits, one per AISG port; null (not connected) clears and
+        /// disables the check boxes.
+        /// </summary>
+        public void SetAppendArrayIDValues(bool[] portValues)
+        {
+            CheckBox[] boxes = appendArrayIDPanel.Children.OfType<CheckBox>().ToArray();
+            for (int port = 0; port < boxes.Length; port++)
+                boxes[port].IsChecked = portValues != null && port < portValues.Length && portValues[port];
+            appendArrayIDPanel.IsEnabled = portValues != null;
+        }
+
+        /// <summary>
+        /// The Append Array ID bits as shown, one per AISG port.
+        /// </summary>
+        public bool[] GetAppendArrayIDValues()
+        {
+            return appendArrayIDPanel.Children.OfType<CheckBox>().Select(box => box.IsChecked == true).ToArray();
+        }
 
         /// <summary>
         /// Method to update the UI text on hub connection status
