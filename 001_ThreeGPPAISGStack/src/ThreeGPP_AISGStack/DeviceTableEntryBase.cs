@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using ThreeGPP_AISGStack.Protocol;
+using ThreeGPPType = ThreeGPP_AISGStack.Protocol.ThreeGPPType;
 
 namespace ThreeGPP_AISGStack
 {

@@ -17,7 +17,7 @@ using System.Collections.Generic;
  */
 namespace ThreeGPPEngine.Tasks
 {
-    class EventLoop : Task
+    public class EventLoop : Task
     {
         static List<EventLoop> instances1 = new List<EventLoop>();
         protected int ID;

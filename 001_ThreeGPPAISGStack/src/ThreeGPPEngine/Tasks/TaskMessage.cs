@@ -38,6 +38,7 @@ namespace ThreeGPPEngine.Tasks
         [Flags]
         public enum RESPONSE_CODE {
             RCS_OK = 0,
+            RCS_DoneOK = RCS_OK,
             RCS_TimeOut = 2,
             RCS_FormatError = 4,
             RCS_Fail = 8
@@ -180,6 +181,7 @@ namespace ThreeGPPEngine.Tasks
             {
                 ID = MESSAGE_ID.AISG_DOWNLOAD;
             }
+            public AISGDownloadTask(TaskFactory.TASK_ID srcId, int mgrId, Task sender) : this((int)srcId, mgrId, sender) { }
         }
         public class Protocol: MessageBase
         {
@@ -196,6 +198,8 @@ namespace ThreeGPPEngine.Tasks
                 ID = MESSAGE_ID.PROTOCOL;
                 this.protocol = protocol;
             }
+            public Protocol(TaskFactory.TASK_ID srcId, int mgrId, Task sender, ThreeGPP_AISGStack.Protocol.ProtocolMessage.ProtocolBase protocol)
+                : this((int)srcId, mgrId, sender, protocol) { }
         }
 
         public class SysLog : MessageBase

@@ -2,7 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ThreeGPP_AISGStack.Protocol;
-using ThreeGPP_AISGStack.Protocol.ProtocolMessage;
+using static ThreeGPP_AISGStack.Protocol.ProtocolMessage;
+using ThreeGPPType = ThreeGPP_AISGStack.Protocol.ThreeGPPType;
 using ThreeGPP_AISGStack.Diagnostic;
 using ThreeGPPEngine.Managers;
 

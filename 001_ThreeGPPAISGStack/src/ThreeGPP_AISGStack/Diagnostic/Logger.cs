@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading.Tasks;
 using ThreeGPPEngine;
-using ThreeGPPEngine.Tasks.TaskMessage;
+using static ThreeGPPEngine.Tasks.TaskMessage;
 using ThreeGPPEngine.Tasks;
 
 namespace ThreeGPP_AISGStack.Diagnostic

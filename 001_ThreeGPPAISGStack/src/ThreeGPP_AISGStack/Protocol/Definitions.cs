@@ -19,6 +19,33 @@ namespace ThreeGPP_AISGStack.Protocol
     }
 
     /// <summary>
+    /// Procedure codes of the layer 7 messages, under the names the messages use; the values are
+    /// those of ThreeGPPDevice.EP.AISG20.
+    /// </summary>
+    public enum ThreeGPPMessageTypes : byte
+    {
+        GET_ALARM_STATUS = ThreeGPPDevice.EP.AISG20.GET_ALARM_STATUS,
+        GET_INFO = ThreeGPPDevice.EP.AISG20.GET_INFO,
+        CLEAR_ACTIVE_ALARMS = ThreeGPPDevice.EP.AISG20.CLEAR_ACTIVE_ALARMS,
+        SELF_TEST = ThreeGPPDevice.EP.AISG20.SELF_TEST,
+        SET_DEVICE_DATA = ThreeGPPDevice.EP.AISG20.SET_DEVICE_DATA,
+        GET_DEVICE_DATA = ThreeGPPDevice.EP.AISG20.GET_DEVICE_DATA,
+        ALARM_SUB = ThreeGPPDevice.EP.AISG20.ALARM_SUBSCRIBE,
+        CALIBRATE = ThreeGPPDevice.EP.AISG20.CALIBRATE,
+        SET_TILT = ThreeGPPDevice.EP.AISG20.SET_TILT,
+        GET_TILT = ThreeGPPDevice.EP.AISG20.GET_TILT,
+        AISG_DOWNLOAD_START = ThreeGPPDevice.EP.AISG20.DOWNLOAD_START,
+        AISG_DOWNLOAD_APP = ThreeGPPDevice.EP.AISG20.DOWNLOAD_APPLICATION,
+        AISG_DOWNLOAD_END = ThreeGPPDevice.EP.AISG20.DOWNLOAD_END,
+        ANTENNA_GET_TILT = ThreeGPPDevice.EP.AISG20.ANTENNA_GET_TILT,
+        ANTENNA_SET_DEVICE_DATA = ThreeGPPDevice.EP.AISG20.ANTENNA_SET_DEVICE_DATA,
+        ANTENNA_GET_DEVICE_DATA = ThreeGPPDevice.EP.AISG20.ANTENNA_GET_DEVICE_DATA,
+        ANTENNA_GET_ALARM_STATUS = ThreeGPPDevice.EP.AISG20.ANTENNA_GET_ALARM_STATUS,
+        ANTENNA_GET_NO_SUBUNITS = ThreeGPPDevice.EP.AISG20.ANTENNA_GET_NUMBER_OF_ANTENNAS,
+        VENDOR_SPECIFIC = ThreeGPPDevice.EP.AISG20.VENDOR_SPECIFIC
+    }
+
+    /// <summary>
     /// INVALID is 0, which is also the default value of any DEVICE_DATAID field that was never set.
     /// </summary>
     public enum DEVICE_DATAID : int

@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using HDLC;
 using ThreeGPP_AISGStack.Protocol.ASHMessage;
-using ThreeGPPData;
+using static ThreeGPP_AISGStack.Protocol.ThreeGPPData;
 using ThreeGPPEngine.Tasks;
-using ThreeGPPEngine.Tasks.TaskMessage;
+using static ThreeGPPEngine.Tasks.TaskMessage;
 
 namespace ThreeGPP_AISGStack.Protocol
 {
@@ -38,7 +37,7 @@ namespace ThreeGPP_AISGStack.Protocol
             bool bFWDownload = false;
             returnArgs = null;
 
-            if (frame.ctl.frameType == FRAME_TYPE.UNNUMBERED && frame.iframe.ep == 7)
+            if (frame.ctl.frameType == HDLCBuf.CtlOctet.FrameType_t.I_FRAME && frame.iframe.ep == 7)
             {
                 hdlcLink.AckNo = hdlcLink.nextAckNo();
                 ThreeGPPEngine.Tasks.NotificationMessage.DeviceOnAutomonousAlarmResponse notificationMessage =

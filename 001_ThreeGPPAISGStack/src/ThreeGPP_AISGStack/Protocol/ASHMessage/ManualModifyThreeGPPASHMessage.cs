@@ -1,7 +1,6 @@
-using HDLC;
 using System;
 
-using ThreeGPP_AISGStack.Protocol.ProtocolMessage;
+using static ThreeGPP_AISGStack.Protocol.ProtocolMessage;
 namespace ThreeGPP_AISGStack.Protocol.ASHMessage
 {
     public class UnlockFactoryMode : VendorSpecificMessage

@@ -36,6 +36,22 @@ namespace ThreeGPP_AISGStack.Protocol.ThreeGPPType
     }
 
     /// <summary>
+    /// The hub's vendor commands under the names the manual-modify messages use; the values are
+    /// those of ASHMessage.VENDOR_COMMAND.
+    /// </summary>
+    public enum VENDOR_SPECIFIC_MANUAL_MODIFY_COMMAND : byte
+    {
+        AISG_UNLOCK_FACTORY_MODE = ASHMessage.VENDOR_COMMAND.UNLOCK_MANUFACTURING_MODE,
+        AISG_LOCK_FACTORY_MODE = ASHMessage.VENDOR_COMMAND.LOCK_MANUFACTURING_MODE,
+        AISG_SET_ASH_DATA = ASHMessage.VENDOR_COMMAND.SET_ASH_DEVICE_DATA,
+        AISG_GET_ASH_DATA_COUNT = ASHMessage.VENDOR_COMMAND.GET_NUMBEROF_ASH_DATA,
+        AISG_GET_FIRST_ASH_DATA = ASHMessage.VENDOR_COMMAND.GET_FIRST_ASH_DATA,
+        AISG_GET_NEXT_ASH_DATA = ASHMessage.VENDOR_COMMAND.GET_NEXT_ASH_DATA,
+        AISG_GET_ASH_SYSTEM_CONFIG_DATA = ASHMessage.VENDOR_COMMAND.GET_ASHSYSTEMCONFIG_DATA,
+        AISG_SET_ASH_SYSTEM_CONFIG_DATA = ASHMessage.VENDOR_COMMAND.SET_ASHSYSTEMCONFIG_DATA
+    }
+
+    /// <summary>
     /// Each alarm has its own bit, so alarms combine, as in MOTOR_JAM | HARDWARE_ERROR = 0x09, and
     /// NONE is 0. These bits are not the THREEGPP_ALARM_CODES numbers: HARDWARE_ERROR is 0x11 there
     /// and 0x08 here.
