@@ -1,3 +1,5 @@
+using System;
+
 namespace NordeVan
 {
     public enum eNGCRDataID
@@ -75,4 +77,53 @@ namespace NordeVan
         PCS2 = 3,
         AWS2 = 4,
     };
+    /// <summary>
+    /// Values of the [control] section. SBTPortsPresent and BeamMasterAvail are their .bin forms
+    /// (control user data, PI 165), kept in step with SbtPort and BeamMaster so that both file
+    /// kinds carry the same values. BeamMasterAvail: bits 0-2 beam master of AISG connectors 1-3,
+    /// bits 4-6 the number of entries when more than one.
+    /// </summary>
+    public class NGCRControlDataModel
+    {
+        public int PosSensorAvail;
+        public int SbtPort;
+        public string ShipOffsetTilt = string.Empty;
+        public string RetMap = string.Empty;
+        public string SbtMap = string.Empty;
+        public string AilpMap = string.Empty;
+        public string CalPort = string.Empty;
+        public string BeamMaster = string.Empty;
+        public string PN_Str = string.Empty;
+        public string Type_Str = string.Empty;
+
+        public byte SBTPortsPresent
+        {
+            get { return (byte)SbtPort; }
+            set { SbtPort = value; }
+        }
+
+        public byte BeamMasterAvail
+        {
+            get
+            {
+                string[] entries = (BeamMaster ?? string.Empty).Split(';');
+                int value = entries.Length > 1 ? (entries.Length & 0x07) << 4 : 0;
+                for (int i = 0; i < entries.Length && i < 3; i++)
+                {
+                    value |= entries[i].Trim() == "1" ? (1 << i) : 0;
+                }
+                return (byte)value;
+            }
+            set
+            {
+                int count = Math.Max(1, (value >> 4) & 0x07);
+                string[] entries = new string[count];
+                for (int i = 0; i < count; i++)
+                {
+                    entries[i] = ((value >> i) & 1).ToString();
+                }
+                BeamMaster = string.Join(";", entries);
+            }
+        }
+    }
 }

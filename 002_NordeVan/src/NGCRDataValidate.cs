@@ -39,8 +39,8 @@ namespace NordeVan
 
         public abstract bool Validate(Object dataObj);
 
-        public abstract bool Validate(Object dataObj, Dictionary<eNGCRDataID, NGCRDataValidate> validateDataDict,
-                                        Label lbl_highF, Label lbl_lowF);
+        public virtual bool Validate(Object dataObj, Dictionary<eNGCRDataID, NGCRDataValidate> validateDataDict,
+                                        Label lbl_highF, Label lbl_lowF) { throw new NotSupportedException(); }
 
         public void UpdateLabelContent()
         {

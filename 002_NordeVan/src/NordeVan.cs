@@ -140,6 +140,7 @@ namespace NordeVan
         {
             ST_DB_RET_CONFIG = 10,
             ST_DB_ANNEX_B_ANT = 11,
+            ST_DB_FREQ = ST_DB_ANNEX_B_ANT,
             ST_DB_CONNECTOR = 12,
             ST_DB_MFG = 13,
             ST_DB_TILT_RANGE = 14,
@@ -149,7 +150,7 @@ namespace NordeVan
 
         public UInt16 sequenc_ID;
         public Byte block_type;
-        public Byte db_struct_id;
+        public UInt16 db_struct_id;
         public UInt32 block_size;
 
         public UInt16 crc16;
@@ -173,7 +174,7 @@ namespace NordeVan
             ret_valByte[index++] = (Byte)((sequenc_ID >> 8) & 0xFF);
 
             ret_valByte[index++] = block_type;
-            ret_valByte[index++] = db_struct_id;
+            ret_valByte[index++] = (Byte)db_struct_id;
 
             ret_valByte[index++] = (Byte)((block_size >> 0) & 0xFF);
             ret_valByte[index++] = (Byte)((block_size >> 8) & 0xFF);
