@@ -8,6 +8,8 @@ using ThreeGPP_AISGStack.Protocol;
 using ThreeGPP_AISGStack.Utility;
 using ThreeGPPEngine.Tasks;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ASH.Tests")]
+
 /*
  * CLASS : ThreeGPPBusManager
  *
