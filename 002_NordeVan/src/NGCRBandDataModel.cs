@@ -319,13 +319,14 @@ namespace NordeVan
             // after it keep fixed offsets; unused slots stay zero.
             index += (16 * 4);
 
-            // The model is written as one byte per char, cut at 16 chars and zero-padded; the
-            // reader trims those trailing zeros.
+            // The model given (the header's), else the band's own, is written as one byte per
+            // char, cut at 16 chars and zero-padded; the reader trims those trailing zeros.
+            string modelName = string.IsNullOrEmpty(antennaModelName) ? this.AntennaModel : antennaModelName;
             for (int jj = 0; jj < 16; jj++)
             {
-                if (jj < this.AntennaModel.Length)
+                if (jj < modelName.Length)
                 {
-                    data_bytes[index + jj] = (byte)this.AntennaModel[jj];
+                    data_bytes[index + jj] = (byte)modelName[jj];
                 }
             }
             index += 16;

@@ -89,7 +89,7 @@ namespace NordeVan
                 throw new Exception(string.Format("No File Name provided in NGCRDataFileName"));
             }
 
-            NGCRDataFileName = string.Format("{0}\\{1}", Directory.GetCurrentDirectory(), NGCRDataFileName);
+            NGCRDataFileName = Path.Combine(Directory.GetCurrentDirectory(), NGCRDataFileName);
             if (!File.Exists(NGCRDataFileName))
             {
                 throw new Exception(string.Format("File name:[{0}] does not exists", NGCRDataFileName));
@@ -196,6 +196,10 @@ namespace NordeVan
             this.ngcrHeaderData1.SBTPortNumSelect = lcf_binHeaderData.GetUserData_NumSBTPorts();
             // Control Data
             lcf_binHeaderData.UpdateControlData_FromUserData(ref this.ngcrControlData1);
+            if (this.ngcrControlData1.SbtPort == 0)
+            {
+                this.ngcrControlData1.SbtPort = this.ngcrHeaderData1.SBTPortNumSelect;
+            }
             
             // Process Data
             Block_Header[] dataBlocks = Block_Header.GetBlockHeaderDataArray(lcf_binHeaderData.DataProcess_Bytes);
@@ -262,6 +266,7 @@ namespace NordeVan
                         break;
                 }
             }
+            ngcrNumBands = ngcrBandData1.Count;
             // set is OEM enabled if all values are not empty...
             if (!String.IsNullOrEmpty(this.ngcrNokiaOemData1.OEM_ProductNum)
                 && !String.IsNullOrEmpty(this.ngcrNokiaOemData1.OEM_MfgYear)
@@ -299,6 +304,7 @@ namespace NordeVan
             // Load Control Data:
             this.ngcrControlData1.PosSensorAvail = (int)(NGCRFileHandle.LoadNGCRDataFromFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_POS_SENSOR_AVAIL].data_KeyString, 0, NGCRDataFileName));
             this.ngcrControlData1.SbtPort = (int)(NGCRFileHandle.LoadNGCRDataFromFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_SBT_PORT].data_KeyString, 0, NGCRDataFileName));
+            this.ngcrHeaderData1.SBTPortNumSelect = (byte)this.ngcrControlData1.SbtPort;
             this.ngcrControlData1.ShipOffsetTilt = (string)(NGCRFileHandle.LoadNGCRDataFromFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_SHP_OFST].data_KeyString, string.Empty, NGCRDataFileName));
             this.ngcrControlData1.RetMap = (string)(NGCRFileHandle.LoadNGCRDataFromFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_RET_MAP].data_KeyString, string.Empty, NGCRDataFileName));
             this.ngcrControlData1.SbtMap = (string)(NGCRFileHandle.LoadNGCRDataFromFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_SBT_MAP].data_KeyString, string.Empty, NGCRDataFileName));
@@ -383,7 +389,11 @@ namespace NordeVan
                         {
                             ngcrBand.IsOEMEnabled = true;
                         }
-                        ngcrBand.AntennaModel = (string)(NGCRFileHandle.LoadNGCRDataFromFile("OEM", String.Format("Band {0} model", i + 1), string.Empty, NGCRDataFileName));
+                        string oemBandModel = (string)(NGCRFileHandle.LoadNGCRDataFromFile("OEM", String.Format("Band {0} model", i + 1), string.Empty, NGCRDataFileName));
+                        if (!string.IsNullOrEmpty(oemBandModel))
+                        {
+                            ngcrBand.AntennaModel = oemBandModel;
+                        }
                         ngcrBand.FreqBandsList = (string)(NGCRFileHandle.LoadNGCRDataFromFile("OEM", String.Format("Band {0} freqs", i + 1), string.Empty, NGCRDataFileName));
                     }
                 }
@@ -397,7 +407,34 @@ namespace NordeVan
             SaveHeaderDataToFile(saveFileName);
             // Then all the bands...
             SaveBandDataToFile(saveFileName);
-           
+            SaveOEMDataToFile(saveFileName);
+        }
+
+        private void SaveOEMDataToFile(string saveFileName)
+        {
+            if (this.ngcrNokiaOemData1.Serialize_Oem_Data() == null)
+            {
+                return;
+            }
+            NGCRnokiaOEMdataModel oem = this.ngcrNokiaOemData1;
+            string[] values = { oem.OEM_VendorCode, oem.OEM_UIDPrefix, oem.OEM_FactoryCode, oem.OEM_UIDSuffix, oem.OEM_ProductNum, oem.OEM_MfgYear, oem.OEM_MfgWeek, oem.OEM_SequenceNo };
+            eNGCRDataID[] ids = { eNGCRDataID.ID_OEM_VENDOR_CODE, eNGCRDataID.ID_OEM_UID_PREFIX, eNGCRDataID.ID_OEM_FACT_CODE, eNGCRDataID.ID_OEM_UID_SUFFIX,
+                                  eNGCRDataID.ID_OEM_PROD_NUMBER, eNGCRDataID.ID_OEM_MFG_YEAR, eNGCRDataID.ID_OEM_MFG_WEEK, eNGCRDataID.ID_OEM_SEQ_NUM };
+            for (int i = 0; i < ids.Length; i++)
+            {
+                NGCRFileHandle.WriteNGCRDataToFile("OEM", this.ngcrOemDataDict[ids[i]].data_KeyString, values[i], saveFileName);
+            }
+            string[] maskKeys = { "ant serial num uses prefix", "ant serial num uses suffix", "ant serial num uses array id", "beamwidth is write enabled", "gain is write enabled" };
+            int[] maskBits = { 32768, 16384, 8192, 2048, 1024 };
+            for (int i = 0; i < maskKeys.Length; i++)
+            {
+                NGCRFileHandle.WriteNGCRDataToFile("OEM", maskKeys[i], (oem.OEM_CfgMask & maskBits[i]) != 0 ? 1 : 0, saveFileName);
+            }
+            for (int i = 0; i < ngcrBandData1.Count; i++)
+            {
+                NGCRFileHandle.WriteNGCRDataToFile("OEM", String.Format("Band {0} model", i + 1), ngcrBandData1[i].AntennaModel, saveFileName);
+                NGCRFileHandle.WriteNGCRDataToFile("OEM", String.Format("Band {0} freqs", i + 1), ngcrBandData1[i].FreqBandsList, saveFileName);
+            }
         }
         public void SaveToBinaryFile(string binFileName)
         {
@@ -668,6 +705,7 @@ namespace NordeVan
             NGCRFileHandle.WriteNGCRDataToFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_DR_BOOST_PWR_LEVEL].data_KeyString, (this.ngcrHeaderData1.DriveBoostPowerLevel), saveFileName);
             NGCRFileHandle.WriteNGCRDataToFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_NDX_BOOST_PWR_LEVEL].data_KeyString, (this.ngcrHeaderData1.IndexBoostPowerLevel), saveFileName);
             NGCRFileHandle.WriteNGCRDataToFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_PROT_MODE].data_KeyString, (this.ngcrHeaderData1.ProtoMode), saveFileName);
+            NGCRFileHandle.WriteNGCRDataToFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_SCREW_PITCH].data_KeyString, this.ngcrHeaderData1.ScrewPitch.ToString(), saveFileName);
             this.AddStringMessageToFile(saveFileName, "");
 
             NGCRFileHandle.WriteNGCRDataToFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_POS_SENSOR_AVAIL].data_KeyString, (this.ngcrControlData1.PosSensorAvail), saveFileName);
@@ -678,6 +716,8 @@ namespace NordeVan
             NGCRFileHandle.WriteNGCRDataToFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_AILP_MAP].data_KeyString, (this.ngcrControlData1.AilpMap), saveFileName);
             NGCRFileHandle.WriteNGCRDataToFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_CAL_PORT].data_KeyString, (this.ngcrControlData1.CalPort), saveFileName);
             NGCRFileHandle.WriteNGCRDataToFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_BM_AVAIL].data_KeyString, (this.ngcrControlData1.BeamMaster), saveFileName);
+            NGCRFileHandle.WriteNGCRDataToFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_CTRL_PN].data_KeyString, (this.ngcrControlData1.PN_Str), saveFileName);
+            NGCRFileHandle.WriteNGCRDataToFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_CTRL_TYPE].data_KeyString, (this.ngcrControlData1.Type_Str), saveFileName);
             this.AddStringMessageToFile(saveFileName, "");
         }
         
@@ -706,6 +746,7 @@ namespace NordeVan
                 NGCRFileHandle.WriteNGCRDataToFile(bandNameStr, bandGroup.dataDict[eNGCRDataID.ID_GAIN].data_KeyString, ngcrBndData.Gain, saveFileName);
                 NGCRFileHandle.WriteNGCRDataToFile(bandNameStr, bandGroup.dataDict[eNGCRDataID.ID_TILT].data_KeyString, ngcrBndData.TiltValues, saveFileName);
                 NGCRFileHandle.WriteNGCRDataToFile(bandNameStr, bandGroup.dataDict[eNGCRDataID.ID_SENSORS].data_KeyString, ngcrBndData.SensorValues, saveFileName);
+                NGCRFileHandle.WriteNGCRDataToFile(bandNameStr, bandGroup.dataDict[eNGCRDataID.ID_TRAVEL_RANGE].data_KeyString, ngcrBndData.TravelRange, saveFileName);
                 this.AddStringMessageToFile(saveFileName, "");
                 bandNo++;
             }

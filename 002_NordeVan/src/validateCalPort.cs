@@ -50,7 +50,7 @@ namespace NordeVan
                                 string calport_chn = val.Substring(0, 2);
                                 foreach (calPortSetting calPortVal in Enum.GetValues(typeof(calPortSetting)))
                                 {
-                                    if (val.Substring(0, 2).Equals(calPortVal.ToString()))
+                                    if (val.Equals(calPortVal.ToString()))
                                     {
                                         validationSuccess = true;
                                         break;
