@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
 # Starts the stand-in hub (stubs/AshHub) on one end of a pty pair made by socat, and prints
-# the other end (the port for the tool or the tests) and the two process ids (to stop them).
-#   stubs/start-hub.sh [hub.ini] [key=value ...]     log: <dir>/hub.log
+# the other end (the port for the tool or the tests), the two process ids (to stop them) and
+# the hub's log file.
+#   stubs/start-hub.sh [hub.ini] [key=value ...]
 set -euo pipefail
 here=$(cd "$(dirname "$0")" && pwd)
 [ -f "$here/ptyshim.so" ] || gcc -shared -fPIC -o "$here/ptyshim.so" "$here/ptyshim.c" -ldl
@@ -17,3 +18,4 @@ for _ in $(seq 100); do grep -q listening "$dir/hub.log" 2>/dev/null && break; k
 grep -q listening "$dir/hub.log" || { cat "$dir/hub.log" >&2; kill $socat_pid; exit 1; }
 readlink -f "$dir/app"
 echo "$socat_pid $hub_pid"
+echo "$dir/hub.log"

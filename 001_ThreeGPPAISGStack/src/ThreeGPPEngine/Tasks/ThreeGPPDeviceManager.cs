@@ -227,7 +227,7 @@ namespace ThreeGPPEngine.Tasks
             {
                 string dummyDeviceID = "DUMMY_DEVICE_IDXX";
                 ThreeGPPDevice obj = null;
-                if (device.hdlcLink.Status == HDLCLink.Status_t.CONNECTED)
+                if (device.hdlcLink.Status != HDLCLink.Status_t.NOT_RESPONDING)
                 {
                     if (deviceDict.TryGetValue(dummyDeviceID, out obj))
                     {

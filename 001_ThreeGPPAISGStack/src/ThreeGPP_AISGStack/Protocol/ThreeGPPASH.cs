@@ -78,8 +78,15 @@ namespace ThreeGPP_AISGStack.Protocol
             catch (Exception)
             {
             }
+            if (DownloadRunData.downloadFileData == null)
+            {
+                hdlcLink.Status = HDLCLink.Status_t.CONNECTED;
+                EventLoop.Notification.Fire(new NotificationMessage.AISGDownload_Complete { FailureData = new ThreeGPPData.FailureData(ThreeGPPData.FailureData.FAILURE_CODE.INVALID_FILE_CONTENT) });
+                return;
+            }
             DownloadRunData.totalBytes = DownloadRunData.downloadFileData.Length;
             DownloadRunData.bytesTransferred = 0;
+            DownloadRunData.idx = 0;
             DownloadRunData.SegmentLength = Math.Min((DownloadRunData.downloadFileData.Length - DownloadRunData.bytesTransferred), FW_UPDATE_20_MAX_SEGMENT_LEN);
 
             //Application

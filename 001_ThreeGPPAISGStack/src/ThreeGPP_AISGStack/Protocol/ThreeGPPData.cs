@@ -123,7 +123,7 @@ namespace ThreeGPP_AISGStack.Protocol
                             AlarmStatus |= ThreeGPPType.ALARM_STATUS_FLAGS.MINOR_TMA_FAULT;
                             break;
                         case ThreeGPPType.THREEGPP_ALARM_CODES.MAJOR_TMA_FAULT:
-                            AlarmStatus |= ThreeGPPType.ALARM_STATUS_FLAGS.MINOR_TMA_FAULT;
+                            AlarmStatus |= ThreeGPPType.ALARM_STATUS_FLAGS.MAJOR_TMA_FAULT;
                             break;
                         case ThreeGPPType.THREEGPP_ALARM_CODES.TMA_BYPASS_MODE:
                             AlarmStatus |= ThreeGPPType.ALARM_STATUS_FLAGS.TMA_BYPASS_MODE;
@@ -162,7 +162,7 @@ namespace ThreeGPP_AISGStack.Protocol
                                 AlarmStatus |= ThreeGPPType.ALARM_STATUS_FLAGS.MINOR_TMA_FAULT;
                                 break;
                             case ThreeGPPType.THREEGPP_ALARM_CODES.MAJOR_TMA_FAULT:
-                                AlarmStatus |= ThreeGPPType.ALARM_STATUS_FLAGS.MINOR_TMA_FAULT;
+                                AlarmStatus |= ThreeGPPType.ALARM_STATUS_FLAGS.MAJOR_TMA_FAULT;
                                 break;
                             case ThreeGPPType.THREEGPP_ALARM_CODES.TMA_BYPASS_MODE:
                                 AlarmStatus |= ThreeGPPType.ALARM_STATUS_FLAGS.TMA_BYPASS_MODE;
@@ -286,6 +286,7 @@ namespace ThreeGPP_AISGStack.Protocol
                                 n = (int)((double)FieldVar.Value * 10);
                                 data = new byte[2];
                                 data[0] = (byte)(n & 0xFF);
+                                data[1] = (byte)((n >> 8) & 0xFF);
                                 break;
                         };
                     }

@@ -89,7 +89,7 @@ namespace ThreeGPP_AISGStack.Protocol.ASHMessage
 
             ThreeGPP_AISGStack.Utility.Utils.appendToArray(new byte[] { 0x41 }, ref buff);
 
-            return (base.Serialize());
+            return buff;
         }
 
         /// <summary>

@@ -1,0 +1,277 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using ThreeGPP_AISGStack.Protocol;
+using ThreeGPP_AISGStack.Protocol.ASHMessage;
+using ThreeGPPEngine.Tasks;
+using Xunit;
+using FailureData = ThreeGPP_AISGStack.Protocol.ThreeGPPData.FailureData;
+using N = ThreeGPPEngine.Tasks.NotificationMessage;
+using ThreeGPPType = ThreeGPP_AISGStack.Protocol.ThreeGPPType;
+
+// The hub jobs of ASHConfigTool_AISGComm, with its calls, through the engine and the serial bus
+// against the stand-in hub (stubs/AshHub). One class: the engine's task table is process-wide.
+public class HubJobTests
+{
+    [Fact]
+    public void ConnectAssignsTheHubWithItsUniqueIdInfoAndProductionDate()
+    {
+        using (var rig = new HubRig("unique_id=ASH4711", "sw_version=6.31.2", "production_date=2021-11-05"))
+        {
+            var hub = rig.Connect();
+            Assert.Equal("ASH4711", hub.hdlcLink.DeviceID);
+            Assert.Equal(HDLCLink.Status_t.CONNECTED, hub.hdlcLink.Status);
+            Assert.Equal(1, hub.hdlcLink.Address);
+            Assert.Equal(new[] { "ASH-6P", "SN000123", "HW1.0", "6.31.2" },
+                new[] { hub.infoData.ProdNr, hub.infoData.SerialNr, hub.infoData.HwVer, hub.infoData.SwVer });
+            Assert.Equal("2021-11-05", hub.ASHProductionSWDate);
+        }
+    }
+
+    [Fact]
+    public void ReadOutGivesSystemConfigAndTheDataObjectsOfTheAttachedDevices()
+    {
+        using (var rig = new HubRig("protocol_modes=0x05", "append_array_id=0x12"))
+        {
+            string id = rig.Connect().hdlcLink.DeviceID;
+            Assert.Equal((byte)0x05, GetSystemConfig(rig, id, ASH_SYSTEM_CONFIG_DATA_PI.CURRENT_AISG_PROTOCOL_MODES));
+            Assert.Equal((byte)0x12, GetSystemConfig(rig, id, ASH_SYSTEM_CONFIG_DATA_PI.APPEND_ARRAY_ID_ANT_MODEL));
+
+            Assert.Empty(ReadObjects(rig, id, ASH_DATAOBJECT_TYPE.ASH_DATA_CONFIGURATION));
+            var info = ReadObjects(rig, id, ASH_DATAOBJECT_TYPE.ASH_DATA_DEVICE_INFO);
+            Assert.Equal(new[] { "MODEL-A65", "MODEL-M8" }, info.Select(o => Tag(o, 0x01)));
+            Assert.Equal(new[] { "AN00000011", "AN00000012" }, info.Select(o => Tag(o, 0x02)));
+            var details = ReadObjects(rig, id, ASH_DATAOBJECT_TYPE.ASH_DATA_DEVICE_DETAILS);
+            Assert.Equal(new[] { "2.4.1", "5.0.7" }, details.Select(o => Tag(o, 0x09)));
+        }
+    }
+
+    [Fact]
+    public void ConfigurationObjectsWrittenAreReadBackOnePerModel()
+    {
+        using (var rig = new HubRig())
+        {
+            string id = rig.Connect().hdlcLink.DeviceID;
+            byte[] a = ConfigObject("ANT-A", 0x02, 0x0005, 0x0140), b = ConfigObject("ANT-B", 0x00, 0x7E7D);
+            byte[] a2 = ConfigObject("ANT-A", 0x00, 0x0FFF);
+            foreach (var blob in new[] { a, b, a2 })
+                Assert.Null(SetConfig(rig, id, blob));
+
+            var back = ReadObjects(rig, id, ASH_DATAOBJECT_TYPE.ASH_DATA_CONFIGURATION);
+            Assert.Equal(2, back.Count);
+            Assert.Contains(back, o => o.SequenceEqual(b));
+            Assert.Contains(back, o => o.SequenceEqual(a2));
+        }
+    }
+
+    [Fact]
+    public void AppendArrayIdSetIsReadBack()
+    {
+        using (var rig = new HubRig())
+        {
+            string id = rig.Connect().hdlcLink.DeviceID;
+            SetASHSystemConfigMessage set;
+            rig.Send(cb => new SetASHSystemConfigMessage(id, cb)
+            {
+                ASH_SystemConfigData = new ThreeGPPData.ASHSystemConfigDataClass
+                {
+                    SystemDataType = (byte)ASH_SYSTEM_CONFIG_DATA_PI.APPEND_ARRAY_ID_ANT_MODEL,
+                    SystemDataBuffer = new byte[] { 0x21 }
+                }
+            }, out set);
+            Assert.Null(set.GetThreeGPPData());
+            Assert.Equal((byte)0x21, GetSystemConfig(rig, id, ASH_SYSTEM_CONFIG_DATA_PI.APPEND_ARRAY_ID_ANT_MODEL));
+        }
+    }
+
+    [Fact]
+    public void FirmwareDownloadsTwiceInOneRunWithProgressAndTheHubGetsEveryByte()
+    {
+        string file = Path.GetTempFileName();
+        File.WriteAllBytes(file, Enumerable.Range(0, 150).Select(i => (byte)(i * 7)).ToArray());
+        try
+        {
+            using (var rig = new HubRig())
+            {
+                string id = rig.Connect().hdlcLink.DeviceID;
+                for (int run = 1; run <= 2; run++)
+                {
+                    Download(rig, id, file);
+                    var done = rig.All<N.AISGDownload_Complete>();
+                    Assert.Equal(run, done.Count);
+                    Assert.Null(done.Last().FailureData);
+                    Assert.Equal(3 * run, rig.All<N.AISGDownload_Progress>().Count);   // 69 + 69 + 12 octets
+                }
+                Assert.Equal(2, File.ReadAllLines(rig.Log).Count(l => l == "download end: 150 bytes"));
+            }
+        }
+        finally { File.Delete(file); }
+    }
+
+    [Fact]
+    public void DownloadOfAnUnreadableFileFailsAndTheLinkStaysUp()
+    {
+        using (var rig = new HubRig())
+        {
+            var hub = rig.Connect();
+            Download(rig, hub.hdlcLink.DeviceID, "/nonexistent/firmware.bin");
+            Assert.NotNull(rig.All<N.AISGDownload_Complete>().Single().FailureData);
+            Assert.Equal(HDLCLink.Status_t.CONNECTED, hub.hdlcLink.Status);
+        }
+    }
+
+    [Fact]
+    public void DisconnectLocksFactoryModeAndEndsTheLink()
+    {
+        using (var rig = new HubRig())
+        {
+            var hub = rig.Connect();
+            string id = hub.hdlcLink.DeviceID;
+            LockFactoryMode lockMsg;
+            rig.Send(cb => new LockFactoryMode(id, cb), out lockMsg);
+            Assert.Null(lockMsg.GetThreeGPPData());
+
+            rig.Post(new ProtocolMessage.Disconnect(id));
+            Assert.NotNull(rig.Wait<N.DeviceDisConnect_Complete>(n => n.DeviceID == id));
+            Assert.Equal(HDLCLink.Status_t.IDLE, hub.hdlcLink.Status);
+            var rx = File.ReadAllLines(rig.Log).Where(l => l.StartsWith("RX 01-")).ToList();
+            Assert.Contains(rx, l => l.Contains("-90-04-00-41-4E-41-41-"));     // lock carries its parameter octet
+            Assert.StartsWith("RX 01-53", rx.Last());                            // then DISC
+        }
+    }
+
+    [Fact]
+    public void HubThatStopsAnsweringGoesNotResponding()
+    {
+        using (var rig = new HubRig())
+        {
+            string id = rig.Connect().hdlcLink.DeviceID;
+            rig.KillHub();
+            GetASHSystemConfigData get;
+            var args = rig.Send(cb => new GetASHSystemConfigData(id, cb) { GetDataPICode = ASH_SYSTEM_CONFIG_DATA_PI.CURRENT_AISG_PROTOCOL_MODES }, out get);
+            Assert.Null(args);
+            Assert.NotNull(rig.Wait<N.DeviceStatusChanged>(n => n.DeviceID == id && n.Status_t == HDLCLink.Status_t.NOT_RESPONDING));
+        }
+    }
+
+    [Fact]
+    public void VendorFailureReplyReachesTheCallerAsFailureData()
+    {
+        using (var rig = new HubRig())
+        {
+            string id = rig.Connect().hdlcLink.DeviceID;
+            LockFactoryMode lockMsg;
+            rig.Send(cb => new LockFactoryMode(id, cb), out lockMsg);
+            var failure = Assert.IsType<FailureData>(SetConfig(rig, id, ConfigObject("ANT-A", 0, 1)));   // factory mode is locked
+            Assert.Equal(FailureData.FAILURE_CODE.FAIL, failure.FailCodes[1]);
+        }
+    }
+
+    [Fact]
+    public void BusScanFindsAndCommissionsTheHub()
+    {
+        using (var rig = new HubRig("unique_id=ASH0815"))
+        {
+            var scanner = TaskFactory.CreateTask(TaskFactory.TASK_ID.THREEGPP_SCANNER, 0);
+            scanner.TaskQPost(new TaskMessage.ScanStart(0, 0, null));
+            var found = rig.Wait<N.ScanOnUpdate>(ms: 20000);
+            Assert.Equal("ASH0815", found.DeviceID);
+            Assert.Equal(ThreeGPPType.THREEGPPDEVICE_TYPE.ASH, found.DeviceType);
+            Assert.NotNull(rig.Wait<N.ScanEnd>(ms: 10000));
+            Assert.Equal("6.30.88", rig.Wait<N.DeviceGetInfo_Update>(n => n.DeviceID == "ASH0815").DeviceInfoData.SwVer);
+        }
+    }
+
+    [Fact]
+    public void AlarmRaisedByTheHubIsReportedWithItsCode()
+    {
+        using (var rig = new HubRig("alarms=1B"))
+        {
+            string id = rig.Connect().hdlcLink.DeviceID;
+            var alarm = rig.Wait<N.DeviceOnAutomonousAlarmResponse>();
+            Assert.NotNull(alarm);
+            Assert.Equal(id, alarm.DeviceID);
+            Assert.Equal(ThreeGPPType.ALARM_STATUS_FLAGS.MAJOR_TMA_FAULT, alarm.AlarmStateData.AlarmStatus);
+        }
+    }
+
+    [Fact]
+    public void TiltFieldKeepsItsHighOctet()
+    {
+        Assert.Equal(new byte[] { 0x06, 0x2C, 0x01 }, new ThreeGPPData.FieldData.FieldMaxTiltType(30.0).Serialize());
+    }
+
+    // ---- the app's calls ----
+
+    static object GetSystemConfig(HubRig rig, string id, ASH_SYSTEM_CONFIG_DATA_PI pi)
+    {
+        GetASHSystemConfigData get;
+        rig.Send(cb => new GetASHSystemConfigData(id, cb) { GetDataPICode = pi, ASHSystemData = new object() }, out get);
+        Assert.Null(get.GetThreeGPPData());
+        return get.ASHSystemData;
+    }
+
+    // GetAntennaDataObjectsFromHub: unlock, count, first, next ...
+    static List<byte[]> ReadObjects(HubRig rig, string id, ASH_DATAOBJECT_TYPE type)
+    {
+        UnlockFactoryMode unlock;
+        rig.Send(cb => new UnlockFactoryMode(id, cb), out unlock);
+        Assert.Null(unlock.GetThreeGPPData());
+        GetCountOfASHDataMessage count;
+        rig.Send(cb => new GetCountOfASHDataMessage(id, cb) { ASH_Data = new ThreeGPPData.ASHDataObjectCount { ASHDataObjectType = type } }, out count);
+        Assert.Same(count.ASH_Data, count.GetThreeGPPData());
+        var list = new List<byte[]>();
+        for (int i = 0; i < count.ASH_Data.ASHDataCount; i++)
+        {
+            GetASHDataMessage get;
+            rig.Send(cb => new GetASHDataMessage(i == 0, id, cb) { ASH_Data = new ThreeGPPData.ASHDataClass { ASHDataObjectType = type } }, out get);
+            Assert.Same(get.ASH_Data, get.GetThreeGPPData());
+            list.Add(get.ASH_Data.ASHDataBuffer);
+        }
+        return list;
+    }
+
+    // SendASHConfigData after the unlock: the result of the set, null when it succeeded
+    static object SetConfig(HubRig rig, string id, byte[] blob)
+    {
+        SetASHDataMessage set;
+        rig.Send(cb => new SetASHDataMessage(id, cb)
+        {
+            ASH_Data = new ThreeGPPData.ASHDataClass { ASHDataObjectType = ASH_DATAOBJECT_TYPE.ASH_DATA_CONFIGURATION, ASHDataBuffer = blob }
+        }, out set);
+        return set.GetThreeGPPData();
+    }
+
+    // DoFWFileBuffDownLoadToHub, waiting for AISGDownload_Complete
+    static void Download(HubRig rig, string id, string file)
+    {
+        int before = rig.All<N.AISGDownload_Complete>().Count;
+        rig.DevMgr.TaskQPost(new TaskMessage.AISGDownloadTask(TaskFactory.TASK_ID.THREEGPP_BUS_MANAGER, 0, null) { HubDeviceID = id, FWFileName = file });
+        var end = DateTime.UtcNow.AddSeconds(10);
+        while (rig.All<N.AISGDownload_Complete>().Count == before && DateTime.UtcNow < end)
+            System.Threading.Thread.Sleep(20);
+    }
+
+    // the configuration object as ASHConfigTool_Helper.GetBufferForAntShareDataObject lays it out
+    static byte[] ConfigObject(string model, byte aisgModes, params ushort[] rows)
+    {
+        var b = new List<byte> { 0xFB, 0x04, 0x01, aisgModes, 0x01, (byte)model.Length };
+        b.AddRange(Encoding.ASCII.GetBytes(model));
+        b.Add(0x05);
+        b.Add((byte)(rows.Length * 3));
+        for (int i = 0; i < rows.Length; i++)
+            b.AddRange(new[] { (byte)(i + 1), (byte)rows[i], (byte)(rows[i] >> 8) });
+        return b.ToArray();
+    }
+
+    // the value of a tag in a device info / details object (FB, then tag, length, value)
+    static string Tag(byte[] obj, byte tag)
+    {
+        for (int i = 1; i + 1 < obj.Length; i += 2 + obj[i + 1])
+            if (obj[i] == tag)
+                return Encoding.ASCII.GetString(obj, i + 2, obj[i + 1]);
+        return null;
+    }
+}
