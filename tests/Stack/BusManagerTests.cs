@@ -41,20 +41,20 @@ public class BusManagerTests
     public void OneShotTimerExpiresOnceAndStopCancels()
     {
         using (var timer = new OS_Timer(OS_Timer.Mode.ONE_SHOT))
+        using (var elapsed = new ManualResetEventSlim())
         {
             int fired = 0;
-            timer.Elapsed += (s, e) => Interlocked.Increment(ref fired);
+            timer.Elapsed += (s, e) => { Interlocked.Increment(ref fired); elapsed.Set(); };
 
             timer.SetExpiry(50);
             Assert.False(timer.HasExpired());
-            Thread.Sleep(300);
+            Assert.True(elapsed.Wait(5000));
             Assert.True(timer.HasExpired());
-            Assert.Equal(1, fired);
 
-            timer.SetExpiry(100);   // re-armed, as the keep-alive is after every reply
+            timer.SetExpiry(200);   // re-armed, as the keep-alive is after every reply
             Assert.False(timer.HasExpired());
             timer.Stop();
-            Thread.Sleep(250);
+            Thread.Sleep(400);
             Assert.False(timer.HasExpired());
             Assert.Equal(1, fired);
         }
