@@ -16,6 +16,7 @@ namespace AntennaSharingHub_ConfigurationTool
     public enum TAB_VIEWTYPE
     {
         TAB_TYPE_HUB,
+        TAB_TYPE_HUB_ACTIVE = TAB_TYPE_HUB,
         TAB_TYPE_FILES
     }
 

@@ -6,7 +6,8 @@ using System.Threading;
 using ThreeGPPEngine.Tasks;
 using ThreeGPP_AISGStack.Protocol;
 using ThreeGPP_AISGStack;
-using static ThreeGPP_AISGStack.Protocol.ASHMessage;
+using ThreeGPP_AISGStack.Protocol.ASHMessage;
+using ASHMessage = ThreeGPP_AISGStack.Protocol.ASHMessage;
 using System.Windows;
 using System.Runtime.CompilerServices;
 
@@ -674,6 +675,7 @@ namespace AntennaSharingHub_ConfigurationTool
             if (!deviceTableEntry.GetBoolValueForKey(DeviceTableEntryBase.RECORD_ID.MFG_MODE))
             {
                 //Set Manufacturing Mode
+                commMethodCallWaitEvent.Reset();
                 ASHMessage.UnlockFactoryMode unlockManufacturingMode = new ASHMessage.UnlockFactoryMode(hubDeviceID, OnComplete_ASHMessageCommands);
                 aisgTask_DeviceMgr.TaskQPost(new TaskMessage.Protocol(TaskFactory.TASK_ID.THREEGPP_BUS_MANAGER, aisgInstance, null, unlockManufacturingMode));
 
@@ -736,6 +738,7 @@ namespace AntennaSharingHub_ConfigurationTool
             if (!deviceTableEntry.GetBoolValueForKey(DeviceTableEntryBase.RECORD_ID.MFG_MODE))
             {
                 //Set Manufacturing Mode
+                commMethodCallWaitEvent.Reset();
                 ASHMessage.UnlockFactoryMode unlockManufacturingMode = new ASHMessage.UnlockFactoryMode(hubDeviceID, OnComplete_ASHMessageCommands);
                 aisgTask_DeviceMgr.TaskQPost(new TaskMessage.Protocol(TaskFactory.TASK_ID.THREEGPP_BUS_MANAGER, aisgInstance, null, unlockManufacturingMode));
 
@@ -954,7 +957,7 @@ namespace AntennaSharingHub_ConfigurationTool
                 result = true;
                 for (int idx = 0; (result && (idx < expectedThreeGPPDataList.Count)); idx++)
                 {
-                    ThreeGPPData.FailureData failureObj = null;
+                    ThreeGPPData.FailureData failureObj = argv[idx] as ThreeGPPData.FailureData;
                     result = ((argv[idx].GetType() == (Type)expectedThreeGPPDataList[idx]) || (argv[idx].GetType().BaseType == (Type)expectedThreeGPPDataList[idx]));
 
                     if (argv[idx].GetType() == typeof(ThreeGPPData.FailureData))

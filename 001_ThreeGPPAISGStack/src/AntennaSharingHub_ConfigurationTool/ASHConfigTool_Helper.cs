@@ -4,12 +4,13 @@ using System.Collections.Generic;
 using System.Linq;
 
 using System.Text;
-using ThreeGPP_AISGStack.Protocol.ThreeGPPData;
+using static ThreeGPP_AISGStack.Protocol.ThreeGPPData;
 
 namespace AntennaSharingHub_ConfigurationTool
 {
     class ASHConfigTool_Helper
     {
+        public enum EnumProtocolModes { SRETMode = (int)ThreeGPP_AISGStack.Protocol.ThreeGPPType.THREEGPPDEVICE_TYPE.SRET, MRETMode = (int)ThreeGPP_AISGStack.Protocol.ThreeGPPType.THREEGPPDEVICE_TYPE.MRET }
         public static readonly int UI_ROW_START = 5;
         public static readonly int UI_ROW_END   = 14;       // UI Block RET5 - RET14
         

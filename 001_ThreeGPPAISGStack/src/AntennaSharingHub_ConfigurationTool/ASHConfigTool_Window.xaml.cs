@@ -18,9 +18,11 @@ using NordeVan;
 
 using ThreeGPP_AISGStack;
 using ThreeGPP_AISGStack.Protocol;
-using ThreeGPP_AISGStack.Protocol.HDLCLink;
-using ThreeGPP_AISGStack.Protocol.ThreeGPPData;
-using ThreeGPPEngine.Tasks.NotificationMessage;
+using static ThreeGPP_AISGStack.Protocol.HDLCLink;
+using static ThreeGPP_AISGStack.Protocol.ThreeGPPData;
+using static ThreeGPPEngine.Tasks.NotificationMessage;
+using ASHMessage = ThreeGPP_AISGStack.Protocol.ASHMessage;
+using NORROTIAAntennSharingConfigurationFileHandler;
 using ThreeGPP_AISGStack.Diagnostic;
 
 using WPFCustomMessageBox;
@@ -902,11 +904,11 @@ namespace AntennaSharingHub_ConfigurationTool {
 				if (curSelectedTabType == TAB_VIEWTYPE.TAB_TYPE_HUB_ACTIVE) {
 					// Update HubView List Status
 					this.objUCViewListAntModels.UpdateStatus_InHubViewListForAntModel(antennaConfigData.AntennaModelName,
-						(antennaConfigData.IsDataChanged == true) ? UIBindData.STATE_ANTCONFIG.STATE_CHANGED : UIBindData.STATE_ANTCONFIG.STATE_NORMAL);
+						(antennaConfigData.IsDataChanged == true) ? UIBindData.STATE_ANTCONFIG.STATE_EDITED : UIBindData.STATE_ANTCONFIG.STATE_CONFIGURED);
 				} else if (curSelectedTabType == TAB_VIEWTYPE.TAB_TYPE_FILES) {
 					// Update FilesView List Status
 					this.objUCViewListAntModels.UpdateStatus_InFileViewListForAntModel(antennaConfigData.AntennaModelName,
-						(antennaConfigData.IsDataChanged == true) ? UIBindData.STATE_ANTCONFIG.STATE_CHANGED : UIBindData.STATE_ANTCONFIG.STATE_UNSAVED);
+						(antennaConfigData.IsDataChanged == true) ? UIBindData.STATE_ANTCONFIG.STATE_EDITED : UIBindData.STATE_ANTCONFIG.STATE_NONE);
 				}
 			}
 		}
@@ -929,11 +931,6 @@ namespace AntennaSharingHub_ConfigurationTool {
 
 					if (!obj_AISGComm.IsAISGStackTasksInitialized()) {
 						procceed = SwitchToNewCOMPort(comName);
-
-						if (procceed == true) {
-							// Re-attach to ASH Config Tool AISG communication object
-							obj_AISGComm.eventAISGCommActivity += new deleg_AISGCommActivity(Obj_aisgComm_eventAISGCommActivity);
-						}
 					}
 
 					// Now post the connect messages
@@ -1443,7 +1440,7 @@ namespace AntennaSharingHub_ConfigurationTool {
 
 					// Get the model name from one of the opened ANT
 					var obj_section = "header";
-					if ((filePath.EndsWith(".ini")) || (filePath.EndsWith(".def"))) {
+					if ((filePath.ToLower().EndsWith(".ini")) || (filePath.ToLower().EndsWith(".def"))) {
 						obj_section = "general";
 					}
 					var modelName = (String)AntennConfigDataFileHandler.LoadAntConfigDataFromFile(obj_section, "model", string.Empty, filePath);

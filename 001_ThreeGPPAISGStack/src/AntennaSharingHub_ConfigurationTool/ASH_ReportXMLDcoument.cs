@@ -10,6 +10,7 @@
  */
 using System.Collections.Generic;
 using System.Linq;
+using NORROTIAAntennSharingConfigurationFileHandler;
 
 namespace AntennaSharingHub_ConfigurationTool
 {    

@@ -109,8 +109,9 @@ namespace AntennaSharingHub_ConfigurationTool
                 if (logFolder.Exists)
                     validateFolderLists.Add(logFolder);
 
-                if(validateFolderLists.Count> 0)
-                    CheckPrivilegesAssignForFolders(validateFolderLists, argsStr);
+                // An elevated copy was started and this one is shutting down
+                if(validateFolderLists.Count> 0 && CheckPrivilegesAssignForFolders(validateFolderLists, argsStr) && !CurrentUserSecurity.IsRunasAdministrator())
+                    return;
             }
 
             // Created/Configured application starts 

@@ -8,7 +8,7 @@
  * point. TreeListView and TreeListViewConverter give the tree its column support and depth-based
  * indentation.
  */
-using AntennaSharingHub_ConfigurationTool.UIBindData;
+using static AntennaSharingHub_ConfigurationTool.UIBindData;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -312,7 +312,9 @@ namespace AntennaSharingHub_ConfigurationTool
             // Select the first item 
             if(HubViewTreeListViewCtrl.Items.Count > 0)
             {
-                (HubViewTreeListViewCtrl.ItemContainerGenerator.ContainerFromIndex(0) as TreeViewItem).IsSelected = true;
+                HubViewTreeListViewCtrl.UpdateLayout();
+                if (HubViewTreeListViewCtrl.ItemContainerGenerator.ContainerFromIndex(0) is TreeViewItem firstItem)
+                    firstItem.IsSelected = true;
             }
         }
 

@@ -16,6 +16,7 @@ namespace AntennaSharingHub_ConfigurationTool
             STATE_NONE       = 0,
             STATE_CONFIGURED = 1,
             STATE_EDITED     = 2,
+            STATE_NOCONFIG_PRESENT = 3,
 
         }
 
@@ -284,7 +285,7 @@ namespace AntennaSharingHub_ConfigurationTool
                     if (value != deviceInfoList)
                     {
                         deviceInfoList = value;
-                        NotifyPropertyChanged("DeviceInfoList");
+                        NotifyPropertyChanged("Children");
                     }
                 }
             }
