@@ -309,6 +309,7 @@ namespace AntennaSharingHub_ConfigurationTool {
 		}
 
 		private void SetHubView_AppendArrayIDStatusValues(bool[] statusValues) {
+			objUCViewListAntModels.SetAppendArrayIDValues(statusValues);
 		}
 
 		private bool[] GetHubActiveStatusValues() {
@@ -553,6 +554,7 @@ namespace AntennaSharingHub_ConfigurationTool {
 					HubStatusReportLabel.Tag = "0";
 
 					SetHubActiveStatusValues(null);
+					SetHubView_AppendArrayIDStatusValues(null);
 
 					// Hub has been disconnected - update the buttons for the currently selected view
 					if (this.objUCViewListAntModels.GetCurrentSelectedTAB() == TAB_VIEWTYPE.TAB_TYPE_HUB_ACTIVE) {
@@ -1128,6 +1130,7 @@ namespace AntennaSharingHub_ConfigurationTool {
 				List_DevDetailData = list_HubViewAntDevDetailData,
 				DeviceTableEntry = expectedGhostDevice,
 				ActiveAISGModes = GetHubActiveStatusValues(),
+				AppendArrayIDValues = objUCViewListAntModels.GetAppendArrayIDValues(),
 			};
 
 			reportWin.Show();
