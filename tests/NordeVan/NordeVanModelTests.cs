@@ -63,6 +63,19 @@ namespace NordeVanTests
         }
 
         [Fact]
+        public void AnnexBRecordInOemModeCarriesTheFrequencyBandList()
+        {
+            var band = NewBand();
+            band.IsOEMEnabled = true;
+            band.FreqBandsList = "1,3,7";
+            byte[] freq = null;
+            byte[] annexB = band.SerializeAsAnnexB(ref freq);
+            var back = new NGCRBandDataModel();
+            back.DeSerializeAsAnnexB(annexB, System.BitConverter.ToInt32(freq, 0));
+            Assert.Equal("1,3,7", back.FreqBandsList);
+        }
+
+        [Fact]
         public void ConnectorStructIsElevenBytesAndRoundTrips()
         {
             var header = new NGCRHeaderDataModel
