@@ -90,6 +90,8 @@ namespace AntennaSharingHub_ConfigurationTool
                         }
                     }
                 }
+                else
+                    nIndex += dataLen;      // Step over a block not read here, e.g. 0x0A Extended Antenna Module
             }
 
 
@@ -232,6 +234,26 @@ namespace AntennaSharingHub_ConfigurationTool
             Array.Copy(m_massBuffer, 0, contents, 0, nMemIndex);
 
             return contents;
+        }
+
+        // May the RET take this access value on this AISG port under the preferences (read-only RETs, one RET on several ports)
+        public static bool IsShareMapValueAllowed(AntennaSharingHub_ConfigData ashConfigData, int retBandNum, int aisgPortNum, ANT_SHARE_MAP_VALUE mapValue,
+                                                  bool isAllowReadOnlyRETs, bool isAllowConfigMultiAISG)
+        {
+            if (mapValue == ANT_SHARE_MAP_VALUE.READ_ONLY && !isAllowReadOnlyRETs)
+                return false;
+
+            if (mapValue == ANT_SHARE_MAP_VALUE.NO_ACCESS || isAllowConfigMultiAISG)
+                return true;
+
+            return !ashConfigData.ListAntennaShareMapData.Exists(x => (x.RETBandNum == retBandNum) && (x.AISGPortNum != aisgPortNum) &&
+                                                                      (x.MapAccessValue != ANT_SHARE_MAP_VALUE.NO_ACCESS));
+        }
+
+        // No RET has access on any AISG port
+        public static bool IsAntShareMapEmpty(AntennaSharingHub_ConfigData ashConfigData)
+        {
+            return !ashConfigData.ListAntennaShareMapData.Exists(x => x.MapAccessValue != ANT_SHARE_MAP_VALUE.NO_ACCESS);
         }
 
         public static string GetFailureStringFromObject(FailureData failureData)

@@ -1240,7 +1240,7 @@ namespace AntennaSharingHub_ConfigurationTool {
 
 				// Clear the data for this model...
 				if (antShareConfigFile != null) {
-					byte[] deleteASHCfgBuff_Hub = ASHConfigTool_Helper.GetBufferForAntShareDataObject(true, antShareConfigFile, null);
+					byte[] deleteASHCfgBuff_Hub = ASHConfigTool_Helper.GetBufferForAntShareDataObject(false, antShareConfigFile, null);
 
 					// Try sending to ASH
 					if (obj_AISGComm.SendASHConfigData(currentASHGhostDeviceID, deleteASHCfgBuff_Hub) == false) {
