@@ -8,7 +8,7 @@ using static ThreeGPP_AISGStack.Protocol.ThreeGPPData;
 
 namespace AntennaSharingHub_ConfigurationTool
 {
-    class ASHConfigTool_Helper
+    public class ASHConfigTool_Helper
     {
         public enum EnumProtocolModes { SRETMode = (int)ThreeGPP_AISGStack.Protocol.ThreeGPPType.THREEGPPDEVICE_TYPE.SRET, MRETMode = (int)ThreeGPP_AISGStack.Protocol.ThreeGPPType.THREEGPPDEVICE_TYPE.MRET }
         public static readonly int UI_ROW_START = 5;

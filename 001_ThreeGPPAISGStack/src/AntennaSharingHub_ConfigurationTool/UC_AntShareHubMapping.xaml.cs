@@ -83,8 +83,10 @@ namespace AntennaSharingHub_ConfigurationTool
             if (configData == null)
                 return false;
 
-            if (!string.IsNullOrEmpty(configData.AntennaModelFileName))
-                curBandData = AntennaModelBandData.LoadBandDataFromFile(Path.Combine(AntennConfigDataFileHandler.ACF_FOLDER_NAME, configData.AntennaModelFileName));
+            // The model's antenna configuration file, else the one named after the model (as the report finds it)
+            curBandData = AntennaModelBandData.LoadBandDataFromFile(string.IsNullOrEmpty(configData.AntennaModelFileName) ?
+                AntennConfigDataFileHandler.GetDataFileNameForAntennaModel(AntennConfigDataFileHandler.ACF_FOLDER_NAME, configData.AntennaModelName) :
+                Path.Combine(AntennConfigDataFileHandler.ACF_FOLDER_NAME, configData.AntennaModelFileName));
 
             if ((curBandData == null) || (curBandData.Length == 0))
             {
@@ -105,8 +107,9 @@ namespace AntennaSharingHub_ConfigurationTool
             AddToGrid(new TextBlock() { Text = "Protocol mode", VerticalAlignment = VerticalAlignment.Center }, 1, 0);
             for (int port = 1; port <= ASHConfigTool_Helper.AISG_PORTS_MAX; port++)
             {
-                AddToGrid(new TextBlock() { Text = string.Format("AISG {0}", (char)('A' + port - 1)), FontWeight = FontWeights.Bold,
-                                            HorizontalAlignment = HorizontalAlignment.Center }, 0, port);
+                // '*' marks the ports where the hub found devices of this model
+                AddToGrid(new TextBlock() { Text = string.Format("AISG {0}{1}", (char)('A' + port - 1), configData.AttachedHubPorts.Contains(port - 1) ? " *" : string.Empty),
+                                            FontWeight = FontWeights.Bold, HorizontalAlignment = HorizontalAlignment.Center }, 0, port);
 
                 ToggleButton modeBtn = new ToggleButton() { IsChecked = !configData.arrayAISGProtoModeData[port - 1] };     // checked === MRET
                 modeBtn.Content = (modeBtn.IsChecked == true) ? "MRET" : "SRET";
