@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
 using ThreeGPP_AISGStack.Protocol;
 using ThreeGPP_AISGStack.Protocol.ASHMessage;
 using ThreeGPPEngine.Tasks;
+using AntennaSharingHub_ConfigurationTool;
 using Xunit;
 using FailureData = ThreeGPP_AISGStack.Protocol.ThreeGPPData.FailureData;
 using N = ThreeGPPEngine.Tasks.NotificationMessage;
@@ -40,29 +40,30 @@ public class HubJobTests
             Assert.Equal((byte)0x12, GetSystemConfig(rig, id, ASH_SYSTEM_CONFIG_DATA_PI.APPEND_ARRAY_ID_ANT_MODEL));
 
             Assert.Empty(ReadObjects(rig, id, ASH_DATAOBJECT_TYPE.ASH_DATA_CONFIGURATION));
-            var info = ReadObjects(rig, id, ASH_DATAOBJECT_TYPE.ASH_DATA_DEVICE_INFO);
-            Assert.Equal(new[] { "MODEL-A65", "MODEL-M8" }, info.Select(o => Tag(o, 0x01)));
-            Assert.Equal(new[] { "AN00000011", "AN00000012" }, info.Select(o => Tag(o, 0x02)));
-            var details = ReadObjects(rig, id, ASH_DATAOBJECT_TYPE.ASH_DATA_DEVICE_DETAILS);
-            Assert.Equal(new[] { "2.4.1", "5.0.7" }, details.Select(o => Tag(o, 0x09)));
+            var info = ReadObjects(rig, id, ASH_DATAOBJECT_TYPE.ASH_DATA_DEVICE_INFO).Select(AntennaSharingHub_DeviceInfoData.GetDeviceInfoDataFromBuffer);
+            Assert.Equal(new[] { "MODEL-A65 AN00000011 A65-180 1 1 0 0", "MODEL-M8 AN00000012 M8-270 17 4 2 2" }, info.Select(d => string.Join(" ",
+                d.AntennaModelName, d.AntennaDeviceID, d.AntennaProductNumber, d.AntennaProtocolMode, d.AntennaSubUnitsCount, d.AntennaArrayIDWeight, d.AntennaHubPort)));
+            var details = ReadObjects(rig, id, ASH_DATAOBJECT_TYPE.ASH_DATA_DEVICE_DETAILS).Select(AntennaSharingHub_DeviceDetailsData.GetDeviceDetailDataFromBuffer);
+            Assert.Equal(new[] { "AN00000011 1.0 2.4.1", "AN00000012 3.1 5.0.7" }, details.Select(d => string.Join(" ", d.AntennaDeviceID, d.AntennaHWVersion, d.AntennaSWVersion)));
         }
     }
 
     [Fact]
-    public void ConfigurationObjectsWrittenAreReadBackOnePerModel()
+    public void ConfigurationsSentAreReadBackOnePerModelAndDeleted()
     {
         using (var rig = new HubRig())
         {
             string id = rig.Connect().hdlcLink.DeviceID;
-            byte[] a = ConfigObject("ANT-A", 0x02, 0x0005, 0x0140), b = ConfigObject("ANT-B", 0x00, 0x7E7D);
-            byte[] a2 = ConfigObject("ANT-A", 0x00, 0x0FFF);
-            foreach (var blob in new[] { a, b, a2 })
-                Assert.Null(SetConfig(rig, id, blob));
+            var bands = new[] { new AntennaModelBandData { array_id = "R1" }, new AntennaModelBandData { array_id = "Y2" } };
+            var a = Config("ANT-A", ANT_SHARE_MAP_VALUE.FULL_ACCESS);
+            var b = Config("ANT-B", ANT_SHARE_MAP_VALUE.READ_ONLY);
+            var a2 = Config("ANT-A", ANT_SHARE_MAP_VALUE.READ_ONLY);
+            foreach (var config in new[] { a, b, a2 })
+                Assert.Null(SetConfig(rig, id, ASHConfigTool_Helper.GetBufferForAntShareDataObject(false, config, bands)));
+            Assert.Equal(new[] { "ANT-B READ_ONLY", "ANT-A READ_ONLY" }, ReadConfigs(rig, id));
 
-            var back = ReadObjects(rig, id, ASH_DATAOBJECT_TYPE.ASH_DATA_CONFIGURATION);
-            Assert.Equal(2, back.Count);
-            Assert.Contains(back, o => o.SequenceEqual(b));
-            Assert.Contains(back, o => o.SequenceEqual(a2));
+            Assert.Null(SetConfig(rig, id, ASHConfigTool_Helper.GetBufferForAntShareDataObject(true, b, null)));    // delete, as the Window sends it
+            Assert.Equal(new[] { "ANT-A READ_ONLY" }, ReadConfigs(rig, id));
         }
     }
 
@@ -164,7 +165,7 @@ public class HubJobTests
             string id = rig.Connect().hdlcLink.DeviceID;
             LockFactoryMode lockMsg;
             rig.Send(cb => new LockFactoryMode(id, cb), out lockMsg);
-            var failure = Assert.IsType<FailureData>(SetConfig(rig, id, ConfigObject("ANT-A", 0, 1)));   // factory mode is locked
+            var failure = Assert.IsType<FailureData>(SetConfig(rig, id, ASHConfigTool_Helper.GetBufferForAntShareDataObject(false, Config("ANT-A", ANT_SHARE_MAP_VALUE.FULL_ACCESS), null)));   // factory mode is locked
             Assert.Equal(FailureData.FAILURE_CODE.FAIL, failure.FailCodes[1]);
         }
     }
@@ -254,24 +255,23 @@ public class HubJobTests
             System.Threading.Thread.Sleep(20);
     }
 
-    // the configuration object as ASHConfigTool_Helper.GetBufferForAntShareDataObject lays it out
-    static byte[] ConfigObject(string model, byte aisgModes, params ushort[] rows)
+    // RET1 on port B, RET2 on port E
+    static AntennaSharingHub_ConfigData Config(string model, ANT_SHARE_MAP_VALUE access)
     {
-        var b = new List<byte> { 0xFB, 0x04, 0x01, aisgModes, 0x01, (byte)model.Length };
-        b.AddRange(Encoding.ASCII.GetBytes(model));
-        b.Add(0x05);
-        b.Add((byte)(rows.Length * 3));
-        for (int i = 0; i < rows.Length; i++)
-            b.AddRange(new[] { (byte)(i + 1), (byte)rows[i], (byte)(rows[i] >> 8) });
-        return b.ToArray();
+        var config = new AntennaSharingHub_ConfigData { AntennaModelName = model };
+        config.ListAntennaShareMapData.Add(new AntennaShareMapData(ASHConfigTool_Helper.UI_ROW_START, 2) { RETBandNum = 1, AISGPortNum = 2, MapAccessValue = access });
+        config.ListAntennaShareMapData.Add(new AntennaShareMapData(ASHConfigTool_Helper.UI_ROW_START + 1, 5) { RETBandNum = 2, AISGPortNum = 5, MapAccessValue = access });
+        return config;
     }
 
-    // the value of a tag in a device info / details object (FB, then tag, length, value)
-    static string Tag(byte[] obj, byte tag)
+    // configurations read back as GetAntennaDataObjectsFromHub parses them: model and the access of RET1 on port B
+    static IEnumerable<string> ReadConfigs(HubRig rig, string id)
     {
-        for (int i = 1; i + 1 < obj.Length; i += 2 + obj[i + 1])
-            if (obj[i] == tag)
-                return Encoding.ASCII.GetString(obj, i + 2, obj[i + 1]);
-        return null;
+        return ReadObjects(rig, id, ASH_DATAOBJECT_TYPE.ASH_DATA_CONFIGURATION).Select(buffer =>
+        {
+            var config = new AntennaSharingHub_ConfigData();
+            ASHConfigTool_Helper.UpdateAntShareDataObjectFromBuffer(buffer, false, config);
+            return config.AntennaModelName + " " + config.ListAntennaShareMapData.Single(m => m.RETBandNum == 1 && m.AISGPortNum == 2).MapAccessValue;
+        }).ToList();
     }
 }
