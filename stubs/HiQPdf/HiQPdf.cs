@@ -291,13 +291,13 @@ namespace HiQPdf
         {
             RegexOptions opt = RegexOptions.IgnoreCase | RegexOptions.Singleline;
             string s = Regex.Replace(html ?? string.Empty, @"<(head|style|script)\b.*?</\1\s*>", string.Empty, opt);
-            s = Regex.Replace(s, @"</t[dh]\s*>", " | ", opt);
+            s = Regex.Replace(Regex.Replace(s, @"\s+", " "), @"</t[dh]\s*>", " | ", opt);
             s = Regex.Replace(s, @"<br\s*/?>|</(p|div|tr|h[1-6]|li|table|caption)\s*>", "\n", opt);
             s = WebUtility.HtmlDecode(Regex.Replace(s, "<[^>]*>", string.Empty));
             List<string> lines = new List<string>();
             foreach (string raw in s.Split('\n'))
             {
-                string line = Regex.Replace(raw, @"\s+", " ").Trim().TrimEnd('|').TrimEnd();
+                string line = raw.Trim().TrimEnd('|').TrimEnd();
                 if (line.Length > 0 || (lines.Count > 0 && lines[lines.Count - 1].Length > 0))
                     lines.Add(line);
             }
