@@ -8,7 +8,7 @@ using static ThreeGPP_AISGStack.Protocol.ThreeGPPData;
 
 namespace AntennaSharingHub_ConfigurationTool
 {
-    class ASHConfigTool_Helper
+    public class ASHConfigTool_Helper
     {
         public enum EnumProtocolModes { SRETMode = (int)ThreeGPP_AISGStack.Protocol.ThreeGPPType.THREEGPPDEVICE_TYPE.SRET, MRETMode = (int)ThreeGPP_AISGStack.Protocol.ThreeGPPType.THREEGPPDEVICE_TYPE.MRET }
         public static readonly int UI_ROW_START = 5;
@@ -91,6 +91,8 @@ namespace AntennaSharingHub_ConfigurationTool
                         }
                     }
                 }
+                else
+                    nIndex += dataLen;      // Step over a block not read here, e.g. 0x0A Extended Antenna Module
             }
 
 
@@ -233,6 +235,26 @@ namespace AntennaSharingHub_ConfigurationTool
             Array.Copy(m_massBuffer, 0, contents, 0, nMemIndex);
 
             return contents;
+        }
+
+        // May the RET take this access value on this AISG port under the preferences (read-only RETs, one RET on several ports)
+        public static bool IsShareMapValueAllowed(AntennaSharingHub_ConfigData ashConfigData, int retBandNum, int aisgPortNum, ANT_SHARE_MAP_VALUE mapValue,
+                                                  bool isAllowReadOnlyRETs, bool isAllowConfigMultiAISG)
+        {
+            if (mapValue == ANT_SHARE_MAP_VALUE.READ_ONLY && !isAllowReadOnlyRETs)
+                return false;
+
+            if (mapValue == ANT_SHARE_MAP_VALUE.NO_ACCESS || isAllowConfigMultiAISG)
+                return true;
+
+            return !ashConfigData.ListAntennaShareMapData.Exists(x => (x.RETBandNum == retBandNum) && (x.AISGPortNum != aisgPortNum) &&
+                                                                      (x.MapAccessValue != ANT_SHARE_MAP_VALUE.NO_ACCESS));
+        }
+
+        // No RET has access on any AISG port
+        public static bool IsAntShareMapEmpty(AntennaSharingHub_ConfigData ashConfigData)
+        {
+            return !ashConfigData.ListAntennaShareMapData.Exists(x => x.MapAccessValue != ANT_SHARE_MAP_VALUE.NO_ACCESS);
         }
 
         public static string GetFailureStringFromObject(FailureData failureData)
