@@ -112,12 +112,13 @@ namespace AntennaSharingHub_ConfigurationTool
             if (loadedConfigData == null)
                 return;
 
-            ListAntennaShareMapData = loadedConfigData.ListAntennaShareMapData.Select(x => new AntennaShareMapData(x.UIRow, x.UICol)
+            ListAntennaShareMapData.Clear();
+            ListAntennaShareMapData.AddRange(loadedConfigData.ListAntennaShareMapData.Select(x => new AntennaShareMapData(x.UIRow, x.UICol)
             {
                 AISGPortNum = x.AISGPortNum,
                 RETBandNum = x.RETBandNum,
                 MapAccessValue = x.MapAccessValue
-            }).ToList();
+            }));
             Array.Copy(loadedConfigData.arrayAISGProtoModeData, arrayAISGProtoModeData, ASHConfigTool_Helper.AISG_PORTS_MAX);
         }
 
