@@ -199,6 +199,18 @@ public class HubJobTests
     }
 
     [Fact]
+    public void AfterAPortSwitchTheOldBusDevicesStayOffTheNewBus()
+    {
+        using (var rig = new HubRig())
+            rig.Connect();
+        using (var rig = new HubRig("unique_id=ASH0002"))
+        {
+            System.Threading.Thread.Sleep(6000);       // past the old hub's keep-alive
+            Assert.DoesNotContain(File.ReadAllLines(rig.Log), l => l.StartsWith("RX"));
+        }
+    }
+
+    [Fact]
     public void TiltFieldKeepsItsHighOctet()
     {
         Assert.Equal(new byte[] { 0x06, 0x2C, 0x01 }, new ThreeGPPData.FieldData.FieldMaxTiltType(30.0).Serialize());

@@ -502,6 +502,8 @@ namespace ThreeGPPEngine.Tasks
                             }
                             break;
                         case TaskMessage.MESSAGE_ID.APP_EXIT:
+                            foreach (ThreeGPPDevice device in deviceDict.Values)
+                                device.Dispose();       // their keep-alive would post to the next manager
                             Logger.Output.WriteFormatted(DateTime.Now.ToString() + " {0}_{1}: Thread id={2:x}, SrcId={3} Thread Terminated!"
                             , Diagnostic._FILE_, Diagnostic._LINE_, System.Threading.Thread.CurrentThread.ManagedThreadId,msg.srcId);
                             return;                      
