@@ -221,7 +221,7 @@ namespace NordeVan
         {
             int userDataLen = userdata_bytes.Length;
             int startIndx = -1;
-            for (int index = 0; index < userDataLen; index++)
+            for (int index = 0; index + 2 < userDataLen; index += 3 + ((userdata_bytes[index + 1] & 0xff) | ((userdata_bytes[index + 2] & 0xff) << 8)))
             {
                 if (userdata_bytes[index] == userdata_ControlData_PI)
                 {

@@ -31,6 +31,8 @@ namespace NordeVanTests
         {
             byte[] freq = null;
             var band = NordeVanModelTests.NewBand();
+            band.LowFreq = 791; // 3GPP band 20: the frequency word 7910821 holds 0xA5, the control data's tag
+            band.HighFreq = 821;
             blocks = Block(Block_Header.STRUCT_ID.ST_DB_RET_CONFIG, 1, band.SerializeAsRET_COnfig("HDRMODEL"))
                 .Concat(Block(Block_Header.STRUCT_ID.ST_DB_FREQ, 2, band.SerializeAsAnnexB(ref freq)))
                 .Concat(Block(Block_Header.STRUCT_ID.ST_DB_CONNECTOR, 3, new NGCRHeaderDataModel { NumConnectors = 1 }.SerializeAsConnectorSt())).ToArray();
@@ -53,7 +55,7 @@ namespace NordeVanTests
             lcac.DeSerializeData(file);
             lcac.Validate_ACF_Header(file);
             Assert.Equal(3, lcac.NumberBlocks);
-            Assert.Equal(17102690, lcac.GetLowHighFreqValueForBandNum(1));
+            Assert.Equal(7910821, lcac.GetLowHighFreqValueForBandNum(1));
             Assert.Equal(2, lcac.GetUserData_NumSBTPorts());
 
             var control = new NGCRControlDataModel();
