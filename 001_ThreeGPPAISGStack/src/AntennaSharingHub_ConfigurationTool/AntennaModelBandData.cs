@@ -20,7 +20,7 @@ namespace AntennaSharingHub_ConfigurationTool
         public bool RET_extended { get; set; }
 
         /// <summary>
-        /// Returns the bands of the file in RET order, or null when there is no file or no reader for it.
+        /// Returns the bands of the file in RET order, or null when there is no file, no reader for it, or NordeVan rejects it.
         /// Text files are read relative to the working directory (NordeVan prepends it), as
         /// AntennConfigDataFileHandler.GetDataFileNameForAntennaModel gives them.
         /// </summary>
@@ -33,12 +33,19 @@ namespace AntennaSharingHub_ConfigurationTool
             acfFile.NGCRDataFileName = acfFileName;
 
             string extension = Path.GetExtension(acfFileName).ToLower();
-            if (extension == ".bin")
-                acfFile.Load_ACFBinData();
-            else if (extension == ".ngcr2e")
-                return null;
-            else
-                acfFile.LoadNGCR2SData();
+            try
+            {
+                if (extension == ".bin")
+                    acfFile.Load_ACFBinData();
+                else if (extension == ".ngcr2e")
+                    return null;
+                else
+                    acfFile.LoadNGCR2SData();
+            }
+            catch (Exception)
+            {
+                return null; // NordeVan throws for a file it cannot read (size, CRC, format)
+            }
 
             return acfFile.ngcrBandData1.Select(band => new AntennaModelBandData()
             {
