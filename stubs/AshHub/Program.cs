@@ -93,6 +93,12 @@ namespace AshHub
             systemConfig[0x0B] = new[] { Num(hub["append_array_id"]) };
             foreach (var code in hub["alarms"].Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries))
                 pendingAlarms.Enqueue(byte.Parse(code, NumberStyles.HexNumber));
+            // one configuration object per model on the ports, with no RET rows (not configured):
+            // AISG mode bit n set = the model's device on port n is MRET
+            foreach (var model in devices.GroupBy(d => d["model"]))
+                configObjects.Add(Concat((byte)0xFB, (byte)0x04, (byte)1,
+                    (byte)model.Where(d => d["mode"].ToUpperInvariant() == "MRET").Aggregate(0, (bits, d) => bits | (1 << PortNumber(d["port"]))),
+                    (byte)0x01, model.Key, (byte)0x05, (byte)0));
         }
 
         int Run(string portName)
@@ -342,16 +348,14 @@ namespace AshHub
         }
 
         // Configuration object: key FB, then tag/length/value records; tag 01 is the model name.
-        // A blob that starts with "CASHM" deletes the model it names.
-        byte SetConfig(byte[] blob)
+        // It replaces the one held for that model (the tool deletes by sending one with no RET rows).
+        byte SetConfig(byte[] obj)
         {
-            bool delete = blob.Length > 5 && Encoding.ASCII.GetString(blob, 0, 5) == "CASHM";
-            byte[] obj = delete ? blob.Skip(5).ToArray() : blob;
             string model = ModelName(obj);
             if (model == null) return INVALID_FILE_CONTENT;
             configObjects.RemoveAll(o => ModelName(o) == model);
-            if (!delete) configObjects.Add(obj);
-            Console.WriteLine("configuration {0} {1}; {2} kept", model, delete ? "deleted" : "stored", configObjects.Count);
+            configObjects.Add(obj);
+            Console.WriteLine("configuration {0} stored; {1} kept", model, configObjects.Count);
             return RC_OK;
         }
 

@@ -39,7 +39,10 @@ public class HubJobTests
             Assert.Equal((byte)0x05, GetSystemConfig(rig, id, ASH_SYSTEM_CONFIG_DATA_PI.CURRENT_AISG_PROTOCOL_MODES));
             Assert.Equal((byte)0x12, GetSystemConfig(rig, id, ASH_SYSTEM_CONFIG_DATA_PI.APPEND_ARRAY_ID_ANT_MODEL));
 
-            Assert.Empty(ReadObjects(rig, id, ASH_DATAOBJECT_TYPE.ASH_DATA_CONFIGURATION));
+            Assert.Equal(new[] { "MODEL-A65", "MODEL-M8" }, ReadConfigs(rig, id));   // not configured: no RET rows
+            var m8 = new AntennaSharingHub_ConfigData();
+            ASHConfigTool_Helper.UpdateAntShareDataObjectFromBuffer(ReadObjects(rig, id, ASH_DATAOBJECT_TYPE.ASH_DATA_CONFIGURATION)[1], false, m8);
+            Assert.Equal(new[] { true, true, false, true, true, true }, m8.arrayAISGProtoModeData);   // MRET on port C
             var info = ReadObjects(rig, id, ASH_DATAOBJECT_TYPE.ASH_DATA_DEVICE_INFO).Select(AntennaSharingHub_DeviceInfoData.GetDeviceInfoDataFromBuffer);
             Assert.Equal(new[] { "MODEL-A65 AN00000011 A65-180 1 1 0 0", "MODEL-M8 AN00000012 M8-270 17 4 2 2" }, info.Select(d => string.Join(" ",
                 d.AntennaModelName, d.AntennaDeviceID, d.AntennaProductNumber, d.AntennaProtocolMode, d.AntennaSubUnitsCount, d.AntennaArrayIDWeight, d.AntennaHubPort)));
@@ -55,15 +58,15 @@ public class HubJobTests
         {
             string id = rig.Connect().hdlcLink.DeviceID;
             var bands = new[] { new AntennaModelBandData { array_id = "R1" }, new AntennaModelBandData { array_id = "Y2" } };
-            var a = Config("ANT-A", ANT_SHARE_MAP_VALUE.FULL_ACCESS);
-            var b = Config("ANT-B", ANT_SHARE_MAP_VALUE.READ_ONLY);
-            var a2 = Config("ANT-A", ANT_SHARE_MAP_VALUE.READ_ONLY);
+            var a = Config("MODEL-A65", ANT_SHARE_MAP_VALUE.FULL_ACCESS);
+            var b = Config("MODEL-M8", ANT_SHARE_MAP_VALUE.READ_ONLY);
+            var a2 = Config("MODEL-A65", ANT_SHARE_MAP_VALUE.READ_ONLY);
             foreach (var config in new[] { a, b, a2 })
                 Assert.Null(SetConfig(rig, id, ASHConfigTool_Helper.GetBufferForAntShareDataObject(false, config, bands)));
-            Assert.Equal(new[] { "ANT-B READ_ONLY", "ANT-A READ_ONLY" }, ReadConfigs(rig, id));
+            Assert.Equal(new[] { "MODEL-M8 READ_ONLY", "MODEL-A65 READ_ONLY" }, ReadConfigs(rig, id));
 
-            Assert.Null(SetConfig(rig, id, ASHConfigTool_Helper.GetBufferForAntShareDataObject(true, b, null)));    // delete, as the Window sends it
-            Assert.Equal(new[] { "ANT-A READ_ONLY" }, ReadConfigs(rig, id));
+            Assert.Null(SetConfig(rig, id, ASHConfigTool_Helper.GetBufferForAntShareDataObject(false, b, null)));    // delete, as the Window sends it
+            Assert.Equal(new[] { "MODEL-A65 READ_ONLY", "MODEL-M8" }, ReadConfigs(rig, id));
         }
     }
 
@@ -276,14 +279,15 @@ public class HubJobTests
         return config;
     }
 
-    // configurations read back as GetAntennaDataObjectsFromHub parses them: model and the access of RET1 on port B
+    // configurations read back as GetAntennaDataObjectsFromHub parses them: model, and the access of RET1 on port B where it has RET rows
     static IEnumerable<string> ReadConfigs(HubRig rig, string id)
     {
         return ReadObjects(rig, id, ASH_DATAOBJECT_TYPE.ASH_DATA_CONFIGURATION).Select(buffer =>
         {
             var config = new AntennaSharingHub_ConfigData();
             ASHConfigTool_Helper.UpdateAntShareDataObjectFromBuffer(buffer, false, config);
-            return config.AntennaModelName + " " + config.ListAntennaShareMapData.Single(m => m.RETBandNum == 1 && m.AISGPortNum == 2).MapAccessValue;
+            return config.ListAntennaShareMapData.Count == 0 ? config.AntennaModelName
+                : config.AntennaModelName + " " + config.ListAntennaShareMapData.Single(m => m.RETBandNum == 1 && m.AISGPortNum == 2).MapAccessValue;
         }).ToList();
     }
 }
