@@ -23,6 +23,7 @@ namespace AshHub
     {
         public Dictionary<string, string> Keys = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         public string this[string key] { get { string v; return Keys.TryGetValue(key, out v) ? v : ""; } }
+        public bool Mret { get { return this["mode"].ToUpperInvariant() == "MRET"; } }
     }
 
     class Program
@@ -97,7 +98,7 @@ namespace AshHub
             // AISG mode bit n set = the model's device on port n is MRET
             foreach (var model in devices.GroupBy(d => d["model"]))
                 configObjects.Add(Concat((byte)0xFB, (byte)0x04, (byte)1,
-                    (byte)model.Where(d => d["mode"].ToUpperInvariant() == "MRET").Aggregate(0, (bits, d) => bits | (1 << PortNumber(d["port"]))),
+                    (byte)model.Where(d => d.Mret).Aggregate(0, (bits, d) => bits | (1 << PortNumber(d["port"]))),
                     (byte)0x01, model.Key, (byte)0x05, (byte)0));
         }
 
@@ -376,7 +377,7 @@ namespace AshHub
                 case 2:
                     return devices.Select(d => Concat((byte)0xFB,
                         (byte)0x01, d["model"], (byte)0x02, d["unique_id"], (byte)0x03, d["product_number"],
-                        (byte)0x04, (byte)1, (byte)(d["mode"].ToUpperInvariant() == "MRET" ? 0x11 : 0x01),
+                        (byte)0x04, (byte)1, (byte)(d.Mret ? 0x11 : 0x01),
                         (byte)0x05, (byte)1, Num(d["subunits"], 1),
                         (byte)0x06, (byte)1, Num(d["array_id_weight"]),
                         (byte)0x07, (byte)1, PortNumber(d["port"]))).ToList();

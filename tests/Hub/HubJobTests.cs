@@ -39,9 +39,10 @@ public class HubJobTests
             Assert.Equal((byte)0x05, GetSystemConfig(rig, id, ASH_SYSTEM_CONFIG_DATA_PI.CURRENT_AISG_PROTOCOL_MODES));
             Assert.Equal((byte)0x12, GetSystemConfig(rig, id, ASH_SYSTEM_CONFIG_DATA_PI.APPEND_ARRAY_ID_ANT_MODEL));
 
-            Assert.Equal(new[] { "MODEL-A65", "MODEL-M8" }, ReadConfigs(rig, id));   // not configured: no RET rows
+            var configs = ReadObjects(rig, id, ASH_DATAOBJECT_TYPE.ASH_DATA_CONFIGURATION);
+            Assert.Equal(new[] { "MODEL-A65", "MODEL-M8" }, configs.Select(Describe));   // not configured: no RET rows
             var m8 = new AntennaSharingHub_ConfigData();
-            ASHConfigTool_Helper.UpdateAntShareDataObjectFromBuffer(ReadObjects(rig, id, ASH_DATAOBJECT_TYPE.ASH_DATA_CONFIGURATION)[1], false, m8);
+            ASHConfigTool_Helper.UpdateAntShareDataObjectFromBuffer(configs[1], false, m8);
             Assert.Equal(new[] { true, true, false, true, true, true }, m8.arrayAISGProtoModeData);   // MRET on port C
             var info = ReadObjects(rig, id, ASH_DATAOBJECT_TYPE.ASH_DATA_DEVICE_INFO).Select(AntennaSharingHub_DeviceInfoData.GetDeviceInfoDataFromBuffer);
             Assert.Equal(new[] { "MODEL-A65 AN00000011 A65-180 1 1 0 0", "MODEL-M8 AN00000012 M8-270 17 4 2 2" }, info.Select(d => string.Join(" ",
@@ -279,15 +280,17 @@ public class HubJobTests
         return config;
     }
 
-    // configurations read back as GetAntennaDataObjectsFromHub parses them: model, and the access of RET1 on port B where it has RET rows
     static IEnumerable<string> ReadConfigs(HubRig rig, string id)
     {
-        return ReadObjects(rig, id, ASH_DATAOBJECT_TYPE.ASH_DATA_CONFIGURATION).Select(buffer =>
-        {
-            var config = new AntennaSharingHub_ConfigData();
-            ASHConfigTool_Helper.UpdateAntShareDataObjectFromBuffer(buffer, false, config);
-            return config.ListAntennaShareMapData.Count == 0 ? config.AntennaModelName
-                : config.AntennaModelName + " " + config.ListAntennaShareMapData.Single(m => m.RETBandNum == 1 && m.AISGPortNum == 2).MapAccessValue;
-        }).ToList();
+        return ReadObjects(rig, id, ASH_DATAOBJECT_TYPE.ASH_DATA_CONFIGURATION).Select(Describe).ToList();
+    }
+
+    // a configuration as GetAntennaDataObjectsFromHub parses it: model, and the access of RET1 on port B where it has RET rows
+    static string Describe(byte[] buffer)
+    {
+        var config = new AntennaSharingHub_ConfigData();
+        ASHConfigTool_Helper.UpdateAntShareDataObjectFromBuffer(buffer, false, config);
+        return config.ListAntennaShareMapData.Count == 0 ? config.AntennaModelName
+            : config.AntennaModelName + " " + config.ListAntennaShareMapData.Single(m => m.RETBandNum == 1 && m.AISGPortNum == 2).MapAccessValue;
     }
 }
