@@ -48,22 +48,22 @@ namespace NordeVan
                 if (antennaSharingObj.Col1_DriveRodList.Count > 0)
                 {
                     tempList = antennaSharingObj.Col1_DriveRodList.ToList<String>();
-                    retVal = this._allDriveRodNameList.Any(x => tempList.Any(y => y.Equals(x)));
+                    retVal = tempList.All(y => this._allDriveRodNameList.Any(x => y.Equals(x)));
                 }
                 if (retVal && (antennaSharingObj.Col2_DriveRodList.Count > 0))
                 {
                     tempList = antennaSharingObj.Col2_DriveRodList.ToList<String>();
-                    retVal = this._allDriveRodNameList.Any(x => tempList.Any(y => y.Equals(x)));
+                    retVal = tempList.All(y => this._allDriveRodNameList.Any(x => y.Equals(x)));
                 }
                 if (retVal && (antennaSharingObj.Col3_DriveRodList.Count > 0))
                 {
                     tempList = antennaSharingObj.Col3_DriveRodList.ToList<String>();
-                    retVal = this._allDriveRodNameList.Any(x => tempList.Any(y => y.Equals(x)));
+                    retVal = tempList.All(y => this._allDriveRodNameList.Any(x => y.Equals(x)));
                 }
                 if ((retVal) && (antennaSharingObj.DriveRodList.Count > 0))
                 {
                     tempList = antennaSharingObj.DriveRodList.ToList<String>();
-                    retVal = this._allDriveRodNameList.Any(x => tempList.Any(y => y.Equals(x)));
+                    retVal = tempList.All(y => this._allDriveRodNameList.Any(x => y.Equals(x)));
                 }
 
                 if (false == retVal)

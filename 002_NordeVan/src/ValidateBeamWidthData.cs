@@ -38,7 +38,12 @@ namespace NordeVan
                 foreach (string val in bwArray)
                 {
                     decimal convValue = 0;
-                    decimal.TryParse(val, out convValue);
+                    if (!decimal.TryParse(val, System.Globalization.NumberStyles.Integer, null, out convValue))
+                    {
+                        errorString = string.Format("Invalid {0}, valid format xx,xx,xx,xx", fieldName);
+                        validationSuccess = false;
+                        break;
+                    }
                     if (convValue != 0)
                     {
                         if ((convValue < this.minValue) || (convValue > this.maxValue))

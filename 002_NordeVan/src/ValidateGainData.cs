@@ -39,7 +39,12 @@ namespace NordeVan
                 foreach (string val in gainArray)
                 {
                     decimal convValue = 0;
-                    decimal.TryParse(val, out convValue);
+                    if (!decimal.TryParse(val, out convValue))
+                    {
+                        errorString = string.Format("Invalid Gain, valid format xx.x,xx.x,xx.x,xx.x");
+                        validationSuccess = false;
+                        break;
+                    }
                     if (convValue != 0)
                     {
                         if (CountDecimalDigits(convValue) > 1)
