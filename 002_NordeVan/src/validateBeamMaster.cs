@@ -40,7 +40,7 @@ namespace NordeVan
                     {
                         foreach (string val in masterbeam_val)
                         {
-                            if(System.Convert.ToDecimal(val) > 1)
+                            if(val.Trim() != "0" && val.Trim() != "1")
                             {
                                 errorString = string.Format("Invalid BeamMaster, valid values are either 0(none installed) or 1(installed)");
                                 validationSuccess = false;
@@ -69,7 +69,7 @@ namespace NordeVan
                             validationSuccess = false;
                             break;
                         }
-                        else if(System.Convert.ToDecimal(val) > 1)
+                        else if(val.Trim() != "0" && val.Trim() != "1")
                         {
                             errorString = string.Format("Invalid BeamMaster, valid values are either 0(none installed) or 1(installed)");
                             validationSuccess = false;

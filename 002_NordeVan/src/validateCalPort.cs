@@ -29,7 +29,7 @@ namespace NordeVan
 
             if(validationSuccess)
             {
-                cal_port = cal.Split(new char[] { ';' });
+                cal_port = string.IsNullOrEmpty(cal) ? new string[0] : cal.Split(new char[] { ';' });
                 if (cal_port == null || (cal_port != null && cal_port.Length == 0))
                 {
                     validationSuccess = true;
@@ -93,7 +93,7 @@ namespace NordeVan
                         {
                             if (string.IsNullOrEmpty(val))
                                 continue;
-                            string calport_chn = val.Substring(0, 2);
+                            string calport_chn = val.Substring(0, Math.Min(2, val.Length));
                             foreach(calPortSetting calPortVal in Enum.GetValues(typeof(calPortSetting)))
                             {
                                 if(val.Equals(calPortVal.ToString()))

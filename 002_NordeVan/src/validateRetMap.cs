@@ -82,8 +82,8 @@ namespace NordeVan
                     {
                             foreach (string value in tmp)
                             {
-                                decimal val = System.Convert.ToDecimal(value);
-                                if (((val < 1) || (val > this.NumberOfBands)))
+                                decimal val;
+                                if (!decimal.TryParse(value, out val) || ((val < 1) || (val > this.NumberOfBands)))
                                 {
                                     errorString = string.Format("Invalid Retmap, one of the value is out of range ({0} -{1})", 1, this.NumberOfBands);
                                     validationSuccess = false;

@@ -53,7 +53,13 @@ namespace NordeVan
                 foreach(string offSetForEach in offSetPerPort)
                 {
                     string[] offSets = offSetForEach.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-                    if(listBandMinMax.Count == 0)
+                    double parsedOffset;
+                    if (offSets.Any(x => !double.TryParse(x, out parsedOffset)))
+                    {
+                        this.errorString = string.Format("Invalid Ship offset value, each value should be a number");
+                        validationSuccess = false;
+                    }
+                    else if(listBandMinMax.Count == 0)
                     {                        
                         this.errorString = string.Format("Number of bands is not set ");
                         validationSuccess = false;
