@@ -16,6 +16,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Diagnostics;
+using System.Globalization;
 
 namespace NordeVan
 {
@@ -174,9 +175,9 @@ namespace NordeVan
             for (int ii = 0; ii < tiltVals.Length; ii++)
             {
                 TiltSensorDataRow temp = new TiltSensorDataRow();
-                // The tilt goes through decimal before float; both Convert calls parse with the
-                // current culture, so the decimal separator follows the machine's settings.
-                temp.TiltValue = Convert.ToSingle(Convert.ToDecimal(tiltVals[ii]));
+                // The tilt goes through decimal before float and is parsed with a dot as decimal
+                // separator whatever the machine's culture, as the comma separates the entries.
+                temp.TiltValue = Convert.ToSingle(Convert.ToDecimal(tiltVals[ii], CultureInfo.InvariantCulture));
                 temp.SensorValue = Convert.ToInt32(sensorVals[ii]);
                 TiltSensorDataList.Add(temp);
             }
@@ -202,7 +203,7 @@ namespace NordeVan
                     // Tilts are written with one decimal place, so rows (2.5, 1000) and (10, 2000)
                     // give "2.5,10.0" and "1000,2000"; assigning through the properties raises
                     // PropertyChanged.
-                    stringTilts.Append((tsDataRow.TiltValue.Value).ToString("F1"));
+                    stringTilts.Append((tsDataRow.TiltValue.Value).ToString("F1", CultureInfo.InvariantCulture));
 
                     if (stringSensors.Length > 0)
                         stringSensors.Append(",");
@@ -311,10 +312,10 @@ namespace NordeVan
             data_bytes[index++] = (byte)(tiltValue & 0xFF);
             data_bytes[index++] = (byte)((tiltValue >> 8) & 0xFF);
 
-            // Needs 1 to 16 rows, because the helper returns null otherwise and the copy needs an
-            // array.
+            // The helper returns null for no rows or more than 16; then the slots stay zero.
             byte[] tiltSensor_data_bytes = GenerateTitlSensorDataBytes();
-            Array.Copy(tiltSensor_data_bytes, 0, data_bytes, index, tiltSensor_data_bytes.Length);
+            if (tiltSensor_data_bytes != null)
+                Array.Copy(tiltSensor_data_bytes, 0, data_bytes, index, tiltSensor_data_bytes.Length);
             // The index always advances by the full 64 bytes whatever the row count, so the fields
             // after it keep fixed offsets; unused slots stay zero.
             index += (16 * 4);
@@ -459,7 +460,7 @@ namespace NordeVan
             {
                 // Gain entries that don't parse as floats are skipped the same way, and the
                 // remaining ones fill the bytes in order.
-                if (float.TryParse(gain_val, out gainvalue))
+                if (float.TryParse(gain_val, NumberStyles.Float, CultureInfo.InvariantCulture, out gainvalue))
                 {
                     // Convert.ToByte rounds to the nearest whole tenth and throws above 255; the
                     // validator's gain range of 4 to 22 dB maps to 40 to 220, which fits.
@@ -609,11 +610,11 @@ namespace NordeVan
             this.BeamWidth = beamWidths.ToString();
 
             beamWidths = new StringBuilder();
-            // Each gain byte is divided by 10 and formatted with the current culture, so 175
+            // Each gain byte is divided by 10 and formatted with a dot whatever the culture, so 175
             // becomes "17.5" and an empty slot "0".
             for (int components = 0; components < 4; components++)
             {
-                beamWidths.Append(string.Format("{0}", (float)((float)data_bytes[index++]/10.0F)));
+                beamWidths.Append(string.Format(CultureInfo.InvariantCulture, "{0}", (float)((float)data_bytes[index++]/10.0F)));
                 if (components + 1 < 4)
                 {
                     beamWidths.Append(",");

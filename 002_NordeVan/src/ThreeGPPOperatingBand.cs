@@ -375,11 +375,11 @@ namespace NordeVan
                     }
                 }
             }
-            if ((operBandExt8 != 0) && ((operBandExt8 & 0x4000) == 0x4000))
+            if ((operBandExt8 != 0) && ((operband & 0x4000) == 0x4000))
             {
-                for (int cnt = 14; cnt <= 21; cnt++)
+                for (int cnt = 14; cnt <= 27; cnt++)
                 {
-                    if ((operband & bandTable[cnt].bitValue) == bandTable[cnt].bitValue)
+                    if ((operBandExt8 & bandTable[cnt].bitValue) == bandTable[cnt].bitValue)
                     {
                         if (lowFreqband < bandTable[cnt].UL_Low)
                         {
@@ -392,11 +392,11 @@ namespace NordeVan
                     }
                 }
             }
-            if ((operBandExt9 != 0) && ((operBandExt9 & 0x8000) == 0x8000))
+            if ((operBandExt9 != 0) && ((operband & 0x8000) == 0x8000))
             {
-                for (int cnt = 22; cnt < 33; cnt++)
+                for (int cnt = 28; cnt < 43; cnt++)
                 {
-                    if ((operband & bandTable[cnt].bitValue) == bandTable[cnt].bitValue)
+                    if ((operBandExt9 & bandTable[cnt].bitValue) == bandTable[cnt].bitValue)
                     {
                         if (lowFreqband < bandTable[cnt].UL_Low)
                         {

@@ -47,6 +47,56 @@ namespace NordeVanTests
         }
 
         [Fact]
+        public void RetConfigRecordWithoutRowsKeepsItsLayout()
+        {
+            var band = NewBand();
+            band.TiltSensorDataList.Clear();
+            var back = new NGCRBandDataModel();
+            string model = null;
+            back.DeSerializeAsRET_Config(band.SerializeAsRET_COnfig("HDRMODEL"), ref model);
+            Assert.Equal(new object[] { "HDRMODEL", 0, "R1", "B", 20000 }, new object[] { model, back.NumberPoints, back.ArrayID, back.DriveRodID, back.TravelRange });
+        }
+
+        // Tilt and gain text keeps its dots on a machine whose decimal separator is a comma.
+        [Fact]
+        public void TiltAndGainTextIgnoreACommaDecimalCulture()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var band = NewBand();
+                band.GenerateTiltSensorData();
+                Assert.Equal("-2.5,0.0,6.5,12.0", band.TiltValues);
+                band.GenerateTiltSensorList();
+                Assert.Equal(new float?[] { -2.5F, 0F, 6.5F, 12F }, band.TiltSensorDataList.Select(r => r.TiltValue));
+
+                byte[] freq = null;
+                var back = new NGCRBandDataModel();
+                back.DeSerializeAsAnnexB(band.SerializeAsAnnexB(ref freq), System.BitConverter.ToInt32(freq, 0));
+                Assert.Equal("17.5,18,0,0", back.Gain);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        // Band 28 is coded in field 0x8 and band 40 in field 0x9, each flagged in field 0x3.
+        [Theory]
+        [InlineData(28, 703, 803)]
+        [InlineData(40, 2300, 2400)]
+        public void OperatingBandFieldsGiveTheBandsFrequencyLimits(int band, double low, double high)
+        {
+            var type = typeof(NGCRBandDataModel).Assembly.GetType("NordeVan.ThreeGPPOperatingBand");
+            var fields = new object[] { (double)band, (ushort)0, (ushort)0, (ushort)0, (ushort)0, (ushort)0 };
+            type.GetMethod("GetOperaBandFieldsForFreqBandValues").Invoke(null, fields);
+            var args = new object[] { fields[1], fields[2], fields[3], fields[4], null, null };
+            type.GetMethod("GetLowHighFreqForOperatingBand").Invoke(null, args);
+            Assert.Equal(new[] { low, high }, new[] { (double)args[4], (double)args[5] });
+        }
+
+        [Fact]
         public void AnnexBRecordRoundTripsWithItsFrequencyWord()
         {
             byte[] freq = null;
