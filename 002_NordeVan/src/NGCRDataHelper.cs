@@ -146,7 +146,8 @@ namespace NordeVan
             if (!string.IsNullOrEmpty(strVal))
             {
                 string[] retValStr = strVal.Split(new char[] { '|' });
-                retValue = (eNGCRDataID)Convert.ToInt32(((retValStr != null) && (retValStr.Length > 1) ? retValStr[1] : string.Empty));
+                if ((retValStr != null) && (retValStr.Length > 1))
+                    retValue = (eNGCRDataID)Convert.ToInt32(retValStr[1]);
             }
             return retValue;
         }

@@ -1,4 +1,5 @@
 using System.Text;
+using System.Globalization;
 using System.Runtime.InteropServices;
 
 using System.Windows;
@@ -14,8 +15,8 @@ namespace NordeVan
         [DllImport("kernel32", CharSet = CharSet.Unicode)]
         private static extern int GetPrivateProfileString(string Section, string Key, string Default, StringBuilder RetVal, int Size, string FilePath);
 
-        [DllImport("kernel32")]
-        private static extern long WritePrivateProfileString(string section, string key, string val, string filePath);
+        [DllImport("kernel32", CharSet = CharSet.Unicode)]
+        private static extern int WritePrivateProfileString(string section, string key, string val, string filePath);
 
         public string port_array_id;
         public string port_drive_rod_id;
@@ -60,7 +61,7 @@ namespace NordeVan
                     else if (defaultVal is float)
                     {
                         float fTryParseVal = 0;
-                        retVal = (float.TryParse(retString.ToString(), out fTryParseVal)) ? fTryParseVal : 0.0f;
+                        retVal = (float.TryParse(retString.ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out fTryParseVal)) ? fTryParseVal : 0.0f;
                     }
                 }
                 else
@@ -89,7 +90,7 @@ namespace NordeVan
                 if (objValue is int)
                     dataVal = ((int)objValue).ToString();
                 else if (objValue is float)
-                    dataVal = ((float)objValue).ToString("F1");
+                    dataVal = ((float)objValue).ToString("F1", CultureInfo.InvariantCulture);
             }
             else if (objValue is string)
             {

@@ -106,7 +106,7 @@ namespace NordeVan
 
             dataDict.Add(eNGCRDataID.ID_SENSORS, new NGCRDataItem(eNGCRDataID.ID_SENSORS, "sensor values", "band{0}", string.Empty, ""));
 
-            dataDict.Add(eNGCRDataID.ID_TRAVEL_RANGE, new NGCRDataItem(eNGCRDataID.ID_OVRSHT_AMT, "Travel Range", "band{0}", (int)0, "4380 < (Travel Range) > max sensor count"));
+            dataDict.Add(eNGCRDataID.ID_TRAVEL_RANGE, new NGCRDataItem(eNGCRDataID.ID_TRAVEL_RANGE, "Travel Range", "band{0}", (int)0, "4380 < (Travel Range) > max sensor count"));
 
         }
 
@@ -238,7 +238,7 @@ namespace NordeVan
                     ret_val.Add(acf_block_header);
                 }
 
-                index += (int)acf_block_header.block_size;
+                index += (int)Math.Min(acf_block_header.block_size, (uint)(data_bytes.Length - index));
             }
 
             return ret_val.ToArray();
