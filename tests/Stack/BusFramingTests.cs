@@ -63,4 +63,18 @@ public class BusFramingTests
     {
         Assert.Null(ThreeGPPBusManager.ExtractFrame(Hex("7E 01 73 83")));
     }
+
+    [Fact]
+    public void NegativeTiltsKeepTheirSignBothWays()
+    {
+        var set = new ProtocolMessage.SetTilt(null);
+        set.tiltData.TiltValue = -2.5;
+        Assert.Equal(Hex("E7 FF"), set.Serialize());
+
+        var get = new ProtocolMessage.GetTilt(null);
+        var antenna = new ProtocolMessage.AntennaGetTilt(1, null);
+        Assert.True(get.Deserialize(Hex("E7 FF"), 2) && antenna.Deserialize(Hex("E7 FF"), 2));
+        Assert.Equal(-2.5, get.tiltData.TiltValue, 6);
+        Assert.Equal(-2.5, antenna.tiltData.TiltValue, 6);
+    }
 }

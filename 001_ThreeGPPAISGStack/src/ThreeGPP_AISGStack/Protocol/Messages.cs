@@ -532,7 +532,7 @@ namespace ThreeGPP_AISGStack.Protocol
             }
 
             /// <summary>
-            /// The tilt is two little-endian bytes in tenths, read as an unsigned value. For
+            /// The tilt is two little-endian bytes in tenths, read as a signed value. For
             /// example, [0x2C, 0x01] gives 0x012C = 300, which is stored as 30.0. Any other size
             /// returns false and leaves tiltData untouched.
             /// </summary>
@@ -541,7 +541,7 @@ namespace ThreeGPP_AISGStack.Protocol
                 bool ret = false;
                 if (size == 2)
                 {
-                    tiltData.TiltValue = ((buff[0] & 0x00FF) | (buff[1] << 8 & 0xFF00));
+                    tiltData.TiltValue = (short)((buff[0] & 0x00FF) | (buff[1] << 8 & 0xFF00));
                     tiltData.TiltValue = tiltData.TiltValue * 0.1;
                     ret = true;
                 }
@@ -580,7 +580,7 @@ namespace ThreeGPP_AISGStack.Protocol
 
             /// <summary>
             /// Encodes the tilt in tenths as two little-endian bytes. For example, 4.5 becomes 45,
-            /// giving [0x2D, 0x00]. The conversion to ushort drops any fraction, so 4.57 also sends
+            /// giving [0x2D, 0x00]. The conversion to short drops any fraction, so 4.57 also sends
             /// 45.
             /// </summary>
             public override byte[] Serialize()
@@ -588,8 +588,8 @@ namespace ThreeGPP_AISGStack.Protocol
                
                 if (tiltData != null)
                 {
-                    return new byte[] { (byte)((ushort)(tiltData.TiltValue * 10) & 0x00FF),
-                                        (byte)((((ushort)(tiltData.TiltValue * 10)) >> 8) & 0x00FF)};
+                    return new byte[] { (byte)((short)(tiltData.TiltValue * 10) & 0x00FF),
+                                        (byte)((((short)(tiltData.TiltValue * 10)) >> 8) & 0x00FF)};
                 } 
 
                 // Reached only when tiltData has been set to null after construction. The request
@@ -792,7 +792,7 @@ namespace ThreeGPP_AISGStack.Protocol
                 bool ret = false;
                 if (size == 2)
                 {
-                    tiltData.TiltValue = ((buff[0] & 0x00FF) | (buff[1] << 8 & 0xFF00));
+                    tiltData.TiltValue = (short)((buff[0] & 0x00FF) | (buff[1] << 8 & 0xFF00));
                     tiltData.TiltValue = tiltData.TiltValue * 0.1;
                     ret = true;
                 }
