@@ -77,4 +77,10 @@ public class BusFramingTests
         Assert.Equal(-2.5, get.tiltData.TiltValue, 6);
         Assert.Equal(-2.5, antenna.tiltData.TiltValue, 6);
     }
+
+    [Fact]
+    public void MechanicalTiltFieldCarriesItsValue()
+    {
+        Assert.Equal(Hex("26 19 00"), new ThreeGPPData.FieldData.FieldMechTiltType(2.5).Serialize());
+    }
 }

@@ -283,6 +283,7 @@ namespace ThreeGPP_AISGStack.Protocol
                         {
                             case FieldData.FIELD_ID.ANTENNA_MAX_TILT:
                             case FieldData.FIELD_ID.ANTENNA_MIN_TILT:
+                            case FieldData.FIELD_ID.MECHANICAL_TILT:
                                 n = (int)((double)FieldVar.Value * 10);
                                 data = new byte[2];
                                 data[0] = (byte)(n & 0xFF);
@@ -307,6 +308,7 @@ namespace ThreeGPP_AISGStack.Protocol
                         {
                             case FieldData.FIELD_ID.ANTENNA_MAX_TILT:
                             case FieldData.FIELD_ID.ANTENNA_MIN_TILT:
+                            case FieldData.FIELD_ID.MECHANICAL_TILT:
                                 FieldVar = new Variable((double)((double)Utils.bytesToInt16(rawData) / 10));
                                 break;
                         };
