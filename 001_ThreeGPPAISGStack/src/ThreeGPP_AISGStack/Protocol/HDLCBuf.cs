@@ -512,6 +512,10 @@ namespace ThreeGPP_AISGStack.Protocol
          while (this.bytes_left > 0) {
             byte param_id = GetOctet();
             byte len = GetOctet();
+            if (len > this.bytes_left) {
+               ret = false;
+               return ret;
+            }
             switch (param_id) {
             case Identifier.USER_GROUP.UNIQUE_ID:
                _parameters.user.unique_id = new byte[len];
@@ -548,7 +552,7 @@ namespace ThreeGPP_AISGStack.Protocol
       public byte GetOctet(){
 
          byte octet = _buff[_dec_offset++];
-         if (this._dec_offset > 5 && _ctl.frameType == CtlOctet.FrameType_t.I_FRAME) {
+         if (this._dec_offset > (version == AISGVersion.AISG11 ? 6 : 5) && _ctl.frameType == CtlOctet.FrameType_t.I_FRAME) {
             iframe.dec_offset++;
          }
          return octet;
