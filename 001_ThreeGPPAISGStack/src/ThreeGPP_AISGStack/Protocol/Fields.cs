@@ -172,6 +172,10 @@ namespace ThreeGPP_AISGStack.Protocol
                     return "AntennaSerial";
                 case enumFieldNo.enumAntennaFreqBands:
                     return "AntennaFreqBands";
+                case enumFieldNo.enumAntennaMaxTilt:
+                    return "AntennaMaxTilt";
+                case enumFieldNo.enumAntennaMinTilt:
+                    return "AntennaMinTilt";
                 case enumFieldNo.enumAntennaBearing:
                     return "AntennaBearing";
                 case enumFieldNo.enumMechTilt:
