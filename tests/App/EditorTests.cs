@@ -62,6 +62,18 @@ public class EditorTests
     }
 
     [Fact]
+    public void ModelWithManyExtendedBandsSavesAndOpensBack()
+    {
+        var config = Config((1, 1, FULL_ACCESS), (20, 6, READ_ONLY));
+
+        byte[] dat = ASHConfigTool_Helper.GetBufferForAntShareDataObject(true, config, Bands(20));
+
+        var opened = Parse(dat, true);
+        Assert.Equal("1A=FULL_ACCESS 20F=READ_ONLY", Map(opened));
+        Assert.Equal(20 * ASHConfigTool_Helper.AISG_PORTS_MAX, opened.ListAntennaShareMapData.Count);
+    }
+
+    [Fact]
     public void BlockTheParserDoesNotKnowIsSteppedOver()
     {
         byte[] hub = ASHConfigTool_Helper.GetBufferForAntShareDataObject(false, Config((1, 1, FULL_ACCESS), (2, 4, READ_ONLY)), Bands(2));

@@ -149,7 +149,8 @@ namespace AntennaSharingHub_ConfigurationTool
                 DumpAntennaShareMapvalues(ashConfigData.AntennaModelName, arrayMapping, ashConfigData.arrayAISGProtoModeData, nRowItems);
             }
 
-            byte[] m_massBuffer = new byte[0x50];
+            // Header and key (6), AISG mode (3), PM name (2 + name), mapping (2 + 3 per RET), extended bands (3 + 2 per RET)
+            byte[] m_massBuffer = new byte[0x10 + ashConfigData.AntennaModelName.Length + (nRowItems * 5)];
             int nMemIndex = 0;
 
             if (needsHeader == true)
