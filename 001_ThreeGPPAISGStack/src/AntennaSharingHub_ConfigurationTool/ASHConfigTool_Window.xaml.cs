@@ -664,7 +664,9 @@ namespace AntennaSharingHub_ConfigurationTool {
 			try {
 				using (FileStream stream = new FileStream(upgradeFile, FileMode.Open, FileAccess.Read)) {
 					readLocalUpgradeReqqseBuffer = new byte[45];
-					stream.Read(readLocalUpgradeReqqseBuffer, 0, 45);
+					if (stream.Read(readLocalUpgradeReqqseBuffer, 0, 45) != 45) {
+						readLocalUpgradeReqqseBuffer = null;
+					}
 				}
 			} catch (Exception exp) {
 				throw exp;
@@ -690,16 +692,14 @@ namespace AntennaSharingHub_ConfigurationTool {
 
 			// Check the FW version - if greater than the hub FW then do FW update
 			CultureInfo culture = CultureInfo.InvariantCulture;
-			int dwQWord_Major = 0;
-			int dwDWord_Minor = 0;
+			Version dwQWord_Major = null;
+			Version dwDWord_Minor = null;
 
 			if (!string.IsNullOrEmpty(dataVersTextStr)) {
 				if (!string.IsNullOrEmpty(hubSWVersion)) {
-					string cmptVers1 = dataVersTextStr.Replace(".", string.Empty);
-					string cmptVers2 = hubSWVersion.Replace(".", string.Empty);
-
-					dwQWord_Major = Convert.ToInt32(cmptVers1);
-					dwDWord_Minor = Convert.ToInt32(cmptVers2);
+					// Part by part, so "6.31.2" is newer than "6.30.88"; a version that does not parse stays null
+					Version.TryParse(dataVersTextStr.Trim('\0', ' '), out dwQWord_Major);
+					Version.TryParse(hubSWVersion.Trim('\0', ' '), out dwDWord_Minor);
 
 					fileSWVersion = dataVersTextStr;
 				}
@@ -730,7 +730,7 @@ namespace AntennaSharingHub_ConfigurationTool {
 			} 
 
 			// Do the numeric compares...
-			if ((dwQWord_Major > 0) && (dwDWord_Minor > 0)) {
+			if ((dwQWord_Major != null) && (dwDWord_Minor != null)) {
 				if (dwDWord_Minor < dwQWord_Major) {
 					isOutdated = true;
 				} else if (dwDWord_Minor == dwQWord_Major) {

@@ -427,7 +427,7 @@ namespace AntennaSharingHub_ConfigurationTool
         /// </summary>
         private void WebBrowserViewCtrl_Navigating(object sender, System.Windows.Navigation.NavigatingCancelEventArgs e)
         {
-            if (e.Uri.AbsolutePath.Contains("navcancl.htm")) // prevent web browser for opeing an external file
+            if (e.Uri != null && e.Uri.AbsolutePath.Contains("navcancl.htm")) // prevent web browser for opeing an external file
             {
                 e.Cancel = true; // abort navigation
                 return;

@@ -92,6 +92,9 @@ namespace AntennaSharingHub_ConfigurationTool
                 SelectedComPortIndex = selectedIndex;
             }
             else SelectedComPortIndex = -1;
+            // The binding read the index when the data context was set, so the combo box shows
+            // the index chosen here only once the binding reads it again.
+            cbUse_COMPortsList.GetBindingExpression(ComboBox.SelectedIndexProperty).UpdateTarget();
 
             chkAllow_MultiAISG.IsChecked = App.toolConfiguration.IsAllowConfigMultiAISG;
             chkAllow_ReadOnly.IsChecked = App.toolConfiguration.IsAllowReadOnlyRETs;

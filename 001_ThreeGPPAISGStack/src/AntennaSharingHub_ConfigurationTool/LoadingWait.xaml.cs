@@ -2,7 +2,7 @@
  * Shows a busy indicator made of nine dots of falling opacity, which are placed on a ring when the
  * canvas loads and then turned in 36-degree steps by a dispatcher timer, with a status line below
  * them. Visibility drives the cycle. Becoming visible sets the application-wide wait cursor and
- * starts the timer. Becoming hidden or being unloaded stops the timer, restores the arrow cursor
+ * starts the timer. Becoming hidden or being unloaded stops the timer, clears the cursor override
  * and clears the status text. Callers set that text through a write-only property.
  */
 using System;
@@ -53,9 +53,9 @@ namespace AntennaSharingHub_ConfigurationTool
         private void Stop()
         {
             animationTimer.Stop();
-            // OverrideCursor applies to the whole application, so this sets the arrow cursor on
-            // every window.
-            Mouse.OverrideCursor = Cursors.Arrow;
+            // OverrideCursor applies to the whole application; clearing it gives every window its
+            // own cursors back.
+            Mouse.OverrideCursor = null;
 
             animationTimer.Tick -= HandleAnimationTick;
 

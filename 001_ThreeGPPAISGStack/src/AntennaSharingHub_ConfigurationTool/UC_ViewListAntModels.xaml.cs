@@ -706,11 +706,11 @@ namespace AntennaSharingHub_ConfigurationTool
     public class TreeListView : TreeView
     {
         /// <summary>
-        /// Both properties are registered with a null default. The constructor creates Columns for
+        /// AllowsColumnReorder defaults to false and Columns to null. The constructor creates Columns for
         /// each control, so every TreeListView gets its own collection instead of one shared
         /// through the metadata default.
         /// </summary>
-        public static readonly DependencyProperty AllowsColumnReorderProperty = DependencyProperty.Register("AllowsColumnReorder", typeof(bool), typeof(TreeListView), new UIPropertyMetadata(null));
+        public static readonly DependencyProperty AllowsColumnReorderProperty = DependencyProperty.Register("AllowsColumnReorder", typeof(bool), typeof(TreeListView), new UIPropertyMetadata(false));
         public static readonly DependencyProperty ColumnsProperty = DependencyProperty.Register("Columns", typeof(GridViewColumnCollection), typeof(TreeListView), new UIPropertyMetadata(null));
 
         static TreeListView()
