@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using ThreeGPP_AISGStack.Diagnostic;
 
 
 /*
@@ -139,10 +141,25 @@ namespace ThreeGPPEngine.Tasks
                         /* Notification */
                         case TaskMessage.MESSAGE_ID.NOTIFY:
                             NotificationMessage.NotificationBase evtMsg = ((TaskMessage.Notify)message).notification;
+                            NotificationEventDelegate handlers = null;
                             lock (_evtDict_locker)
                             {
-                                if ((evtDict != null) && (evtDict.ContainsKey(evtMsg.ID)) && (evtDict[evtMsg.ID] != null))
-                                    evtDict[evtMsg.ID](this, evtMsg);
+                                if ((evtDict != null) && (evtDict.ContainsKey(evtMsg.ID)))
+                                    handlers = evtDict[evtMsg.ID];
+                            }
+                            if (handlers != null)
+                            {
+                                foreach (NotificationEventDelegate handler in handlers.GetInvocationList())
+                                {
+                                    try
+                                    {
+                                        handler(this, evtMsg);
+                                    }
+                                    catch (Exception e)
+                                    {
+                                        Logger.Output.WriteFormatted("{0} handler failed: {1}", evtMsg.ID, e);
+                                    }
+                                }
                             }
                             break;
                         default:

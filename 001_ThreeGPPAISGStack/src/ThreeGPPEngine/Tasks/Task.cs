@@ -106,8 +106,8 @@ namespace ThreeGPPEngine.Tasks
             {
                 _worker = new Thread(Main);
                 _worker.IsBackground = true;
+                _worker.Start();
             }
-            _worker.Start();
         }
 
         public void TaskSuspend(int timeout_msec)
@@ -139,7 +139,8 @@ namespace ThreeGPPEngine.Tasks
         public virtual void Dispose()
         {
             ExitThread();
-            _worker.Join();
+            if (_worker != null)
+                _worker.Join();
             _whandle.Close();
         }
 

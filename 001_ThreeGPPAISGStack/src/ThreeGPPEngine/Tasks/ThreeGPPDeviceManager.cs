@@ -240,7 +240,10 @@ namespace ThreeGPPEngine.Tasks
                         {
                             if (!string.IsNullOrEmpty(obj.hdlcLink.DeviceID))
                             {
-                                deviceDict.Add(obj.hdlcLink.DeviceID, obj);
+                                ThreeGPPDevice oldObj = getDevice(obj.hdlcLink.DeviceID);
+                                if (oldObj != null)
+                                    oldObj.Dispose();   // the hub answers at its new address now
+                                deviceDict[obj.hdlcLink.DeviceID] = obj;
                                 obj.KeepAlive = true;
                             }
                         }

@@ -34,6 +34,7 @@ namespace ThreeGPP_AISGStack.Diagnostic
         public class Output
         {
             static Object _writeLocker = new Object();
+            static Logger _logger = new Logger();
 
             public static void WriteFormatted(string format, params Object[] paramList)
             {
@@ -43,6 +44,7 @@ namespace ThreeGPP_AISGStack.Diagnostic
 
                     sysLog.category = TextboxTraceListener.enumCategory.Output;
                     sysLog.text = string.Format(format, paramList);
+                    _logger.TaskQPost(sysLog);
                 }
             }
         }
@@ -64,6 +66,7 @@ namespace ThreeGPP_AISGStack.Diagnostic
                         case MESSAGE_ID.SYS_LOG:
                             {
                                 var pSysLog = (ThreeGPPEngine.Tasks.TaskMessage.SysLog)pMessage;
+                                Trace.Write(pSysLog.text, pSysLog.category.ToString("F"));
                                 break;
                             }
                         case MESSAGE_ID.APP_EXIT:
