@@ -53,7 +53,7 @@ namespace ThreeGPPEngine.Tasks
                 _seed = new byte[src.Length];
                 Array.Copy(src, _seed, _seed.Length);
             }
-            return false;
+            return (src != null) && (src.Length > 1);
         }
     }
        class ScanTree

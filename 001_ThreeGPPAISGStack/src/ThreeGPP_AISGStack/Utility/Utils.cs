@@ -355,7 +355,7 @@ namespace ThreeGPP_AISGStack.Utility
             string clsid;
             if (TryGetCLSIDFromDisplayName(displayName, out clsid))
             {
-                RegistryKey key = Registry.ClassesRoot.OpenSubKey(@"\CLSID\"
+                RegistryKey key = Registry.ClassesRoot.OpenSubKey(@"CLSID\"
                 + clsid);
                 if (key != null)
                 {
@@ -404,7 +404,7 @@ namespace ThreeGPP_AISGStack.Utility
                     {
                         break;
                     }
-                    if (cell.Value.ToString().Equals(searchValue))
+                    if ((cell.Value != null) && cell.Value.ToString().Equals(searchValue))
                     {
                         retVal = itemRow.Index;
                         break;
