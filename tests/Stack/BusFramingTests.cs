@@ -76,6 +76,10 @@ public class BusFramingTests
         Assert.True(get.Deserialize(Hex("E7 FF"), 2) && antenna.Deserialize(Hex("E7 FF"), 2));
         Assert.Equal(-2.5, get.tiltData.TiltValue, 6);
         Assert.Equal(-2.5, antenna.tiltData.TiltValue, 6);
+
+        var field = new ThreeGPPData.FieldData.FieldMechTiltType(0);
+        Assert.True(field.Deserialize(Hex("E7 FF"), 2));
+        Assert.Equal(-2.5, (double)field.FieldVar.Value, 6);
     }
 
     [Fact]

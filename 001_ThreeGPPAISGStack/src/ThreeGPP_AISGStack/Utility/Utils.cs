@@ -49,8 +49,7 @@ namespace ThreeGPP_AISGStack.Utility
             double result = 0;
             if (bytes.Length == 2)
             {
-                result = bytes[0];
-                result += (double)((bytes[1] << 8) & 0xff00);
+                result = (short)(bytes[0] | ((bytes[1] << 8) & 0xff00));
             }
             return result;
         }
