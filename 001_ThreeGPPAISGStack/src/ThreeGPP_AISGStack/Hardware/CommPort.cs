@@ -172,7 +172,8 @@ namespace ThreeGPP_AISGStack.Hardware
                 Byte[] rx = new Byte[this._serialPort.BytesToRead];
 				
 				// Read chars from comm buffer.
-				this._serialPort.Read(rx, 0, rx.Length);
+				int count = this._serialPort.Read(rx, 0, rx.Length);
+				Array.Resize(ref rx, count);
 
                 Utils.appendToArray(rx, ref buff);
 
