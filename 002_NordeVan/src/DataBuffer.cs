@@ -17,7 +17,7 @@ namespace NordeVan
         }
         public void ResetData()
         {
-            data_buf = null;
+            data_buf = new byte[data_buf.Length];
             data_index = 0;
         }
         public void AddData(byte data_byte)

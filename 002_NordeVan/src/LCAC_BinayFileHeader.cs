@@ -24,7 +24,7 @@ namespace NordeVan
         public static int DATA_HDR_SIZE = 58;
 
         #region user Data
-        byte[] userdata_bytes = null;
+        byte[] userdata_bytes = new byte[0];
         private const byte userdata_LowHighFreq_PI = 160;
         private const byte userdata_NumSBTPorts_PI = 161;
         private const byte userdata_ControlData_PI = 165;
@@ -340,7 +340,7 @@ namespace NordeVan
             headerBuffer.AddData((byte)'C');
             headerBuffer.AddData((byte)'M');
             headerBuffer.AddData((byte)0xFE);
-            headerBuffer.AddData(Identifier);//23
+            headerBuffer.AddData(Identifier.StartsWith("CACM") ? Identifier.Substring(5, 11) : Identifier);//23
             headerBuffer.AddData((byte)0x00);
             headerBuffer.AddData((byte)0x00);
             headerBuffer.AddData((byte)0x00);//3

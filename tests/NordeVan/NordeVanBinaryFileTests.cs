@@ -90,6 +90,44 @@ namespace NordeVanTests
         }
 
         [Fact]
+        public void BinFileHeaderReadBackSerializesToTheSameLayout()
+        {
+            byte[] blocks;
+            byte[] file = BuildFile(out blocks);
+            var lcac = new LCAC_BinayFileHeader();
+            lcac.DeSerializeData(file);
+            byte[] again = lcac.SerializeData();
+            Func<byte, int, bool> notDate = (b, i) => i < 34 || i >= 44;
+            Assert.Equal(file.Take(again.Length).Where(notDate), again.Where(notDate));
+        }
+
+        [Fact]
+        public void BinFileWithoutUserDataIsRead()
+        {
+            byte[] blocks = Block(Block_Header.STRUCT_ID.ST_DB_CONNECTOR, 1, new NGCRHeaderDataModel { NumConnectors = 1 }.SerializeAsConnectorSt());
+            var lcac = new LCAC_BinayFileHeader { numberBlocks = 1 };
+            lcac.UpdateCRCForBytes(LCAC_BinayFileHeader.GetStructDataBytesFromAllDataBytes(blocks));
+            lcac.UpdateFileSize(blocks.Length);
+            byte[] file = lcac.SerializeData().Concat(blocks).ToArray();
+
+            var read = new LCAC_BinayFileHeader();
+            read.DeSerializeData(file);
+            read.Validate_ACF_Header(file);
+            Assert.Equal(0, read.GetUserData_NumSBTPorts());
+            Assert.Single(Block_Header.GetBlockHeaderDataArray(read.DataProcess_Bytes));
+        }
+
+        [Fact]
+        public void DataBufferTakesDataAgainAfterReset()
+        {
+            var buffer = new DataBuffer(2);
+            buffer.AddData("ab");
+            buffer.ResetData();
+            buffer.AddData((byte)'c');
+            Assert.Equal(new byte[] { (byte)'c', 0 }, buffer.Data_Buffer);
+        }
+
+        [Fact]
         public void BlockChecksumIsFletcherModulo251()
         {
             var header = new Block_Header();
