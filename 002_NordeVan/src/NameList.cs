@@ -168,6 +168,10 @@ namespace NordeVan
         public static bool IsHashEqual(string hash, string msg)
         {
             string calMsg = CalHash(msg);
+            if (hash.Length != calMsg.Length)
+            {
+                return false;
+            }
 
             for (int i = 0; i < hash.Length; i++)
             {
