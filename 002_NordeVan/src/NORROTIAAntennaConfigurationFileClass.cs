@@ -624,16 +624,15 @@ namespace NordeVan
                         }
                 }
 
-                if (retBindData_list.Count > 0)
+                if (retBindData_list.Count > 0 && SaveToBinaryFile(inCurrentPathBinFileName, retBindData_list))
                 {
-                    SaveToBinaryFile(inCurrentPathBinFileName, retBindData_list);
                     bSaveMultipleFiles = true;
                 }
 
             }
             return bSaveMultipleFiles;
         }
-        private void SaveToBinaryFile(string binFileName, List<NGCRBandDataModel> bandDataList)
+        private bool SaveToBinaryFile(string binFileName, List<NGCRBandDataModel> bandDataList)
         {
             int seqId = 1;
             try
@@ -687,10 +686,12 @@ namespace NordeVan
                     writeStream.Write(fullDataBytes, 0, fullDataBytes.Length);
                 }
 
+                return true;
             }
             catch (Exception ex)
             {
                 MessageBox.Show(string.Format("SaveToBinaryFile ERROR:\n{0} \nStack Trace:\n{1}", ex.Message, ex.StackTrace), "cRETv2S ACF Builder Validate Tool");
+                return false;
             }
         }
 
