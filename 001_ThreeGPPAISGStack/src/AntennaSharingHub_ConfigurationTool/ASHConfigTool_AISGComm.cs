@@ -285,7 +285,10 @@ namespace AntennaSharingHub_ConfigurationTool
             }
 
             //get the ASH sw version and initialize active modes with default to be enabled..
-            Int32 ashSwVersion = Convert.ToInt32(deviceTableEntry.GetStringValueForKey(DeviceTableEntryBase.RECORD_ID.SW_VERSION).Replace(".", string.Empty));
+            // Part by part, so 6.30.88 gives 63088 and 6.31.2 gives 63102; a version that does not parse gives 0
+            Version swVersion;
+            Int32 ashSwVersion = Version.TryParse(deviceTableEntry.GetStringValueForKey(DeviceTableEntryBase.RECORD_ID.SW_VERSION).Trim('\0', ' '), out swVersion) ?
+                                 swVersion.Major * 10000 + swVersion.Minor * 100 + Math.Max(swVersion.Build, 0) : 0;
             bool[] activeAISGProtoModes = GetDefaultActiveAISGProtocolModes(ashSwVersion);
 
             //Get the Active Protocol Modes from the ASH
