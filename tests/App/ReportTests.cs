@@ -43,9 +43,9 @@ namespace AppTests
         private static string TransformWithShippedXslt(string xml)
         {
             string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, "001_ThreeGPPAISGStack")))
+            while (!Directory.Exists(Path.Combine(dir, "src")))
                 dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
-            string xsltPath = Path.Combine(dir, "001_ThreeGPPAISGStack", "src", "AntennaSharingHub_ConfigurationTool", "Properties", "Resources", "ASH_ReportTransform1.xslt");
+            string xsltPath = Path.Combine(dir, "src", "AntennaSharingHub_ConfigurationTool", "Properties", "Resources", "ASH_ReportTransform1.xslt");
 
             var transform = new XslCompiledTransform();
             using (XmlReader reader = XmlReader.Create(new StringReader(File.ReadAllText(xsltPath))))
