@@ -536,10 +536,10 @@ namespace NordeVan
         private byte[] GetEncryptDecryptKeyBytes()
         {
             byte[] keyBytes = new byte[6];
-            Random attr = new Random();
+            Random random = new Random();
             for (int i = 0; i < 6; i++)
             {
-                keyBytes[i] = Convert.ToByte(attr.Next(127, 256));
+                keyBytes[i] = Convert.ToByte(random.Next(127, 256));
             }
             return keyBytes;
         }
@@ -604,20 +604,20 @@ namespace NordeVan
 
                 inCurrentPathBinFileName = string.Format("{0}.bin", pns_forAllRbsMapped[i]);
 
-                string[] tempStrList = null;
+                string[] retNumStrs = null;
                 if (i < retMaps.Length && !string.IsNullOrEmpty(retMaps[i]))
                 {
-                    tempStrList = retMaps[i].Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                    retNumStrs = retMaps[i].Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 }
-                if (tempStrList == null || tempStrList.Length == 0)
+                if (retNumStrs == null || retNumStrs.Length == 0)
                 {
                     continue;
                 }
 
-                foreach (string uniqStr in tempStrList)
+                foreach (string retNumStr in retNumStrs)
                 {
                     int retNum = -1;
-                    if (int.TryParse(uniqStr, out retNum))
+                    if (int.TryParse(retNumStr, out retNum))
                         if (retNum > 0 && retNum - 1 < ngcrBandData1.Count)
                         {
                             retBindData_list.Add(ngcrBandData1[retNum - 1]);
