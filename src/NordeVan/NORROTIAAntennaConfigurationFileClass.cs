@@ -959,7 +959,7 @@ namespace NordeVan
             Block_Header dataBlockHeader = new Block_Header();
             dataBlockHeader.db_struct_id = (ushort)(Block_Header.STRUCT_ID.ST_DB_MFG);
             dataBlockHeader.sequenc_ID = (byte)(seqID++);
-            dataBlockHeader.block_type = 2;  // to identify process data is formatted as Input/Output/Config for protocol mode Accessory BUS
+            dataBlockHeader.block_type = (byte)Block_Header.BlockType.NORROTIA_DATA;  // to identify process data is formatted as Input/Output/Config for protocol mode Accessory BUS
             byte port1Proto = (byte)1, port2Proto = (byte)1, port3Proto = (byte)1;
             this.ngcrAntennaSharing.GetEachPortPortocolModes(ref port1Proto, ref port2Proto, ref port3Proto);
             this.ngcrHeaderData1.SetupEachPortProtoMode(port1Proto, port2Proto, port3Proto);
@@ -983,7 +983,7 @@ namespace NordeVan
             Block_Header dataBlockHeader = new Block_Header();
             dataBlockHeader.db_struct_id = (ushort)(Block_Header.STRUCT_ID.ST_DB_TILT_RANGE);
             dataBlockHeader.sequenc_ID = (byte)(seqID++);
-            dataBlockHeader.block_type = 1;
+            dataBlockHeader.block_type = (byte)Block_Header.BlockType.NORROTIA_STRUCT;
             int travelSensorLength = 105;
             if (this.ngcrBandData1.Count > 0)
             {
@@ -1009,7 +1009,7 @@ namespace NordeVan
             Block_Header dataBlockHeader = new Block_Header();
             dataBlockHeader.db_struct_id = (ushort)(Block_Header.STRUCT_ID.ST_DB_TILT_RANGE);
             dataBlockHeader.sequenc_ID = (byte)(seqID++);
-            dataBlockHeader.block_type = 1;
+            dataBlockHeader.block_type = (byte)Block_Header.BlockType.NORROTIA_STRUCT;
             int travelSensorLength = 105;
             if (bandDataList.Count > 0)
             {
