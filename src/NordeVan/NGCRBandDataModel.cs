@@ -174,12 +174,12 @@ namespace NordeVan
 
             for (int ii = 0; ii < tiltVals.Length; ii++)
             {
-                TiltSensorDataRow temp = new TiltSensorDataRow();
+                TiltSensorDataRow row = new TiltSensorDataRow();
                 // The tilt goes through decimal before float and is parsed with a dot as decimal
                 // separator whatever the machine's culture, as the comma separates the entries.
-                temp.TiltValue = Convert.ToSingle(Convert.ToDecimal(tiltVals[ii], CultureInfo.InvariantCulture));
-                temp.SensorValue = Convert.ToInt32(sensorVals[ii]);
-                TiltSensorDataList.Add(temp);
+                row.TiltValue = Convert.ToSingle(Convert.ToDecimal(tiltVals[ii], CultureInfo.InvariantCulture));
+                row.SensorValue = Convert.ToInt32(sensorVals[ii]);
+                TiltSensorDataList.Add(row);
             }
         }
 
@@ -272,10 +272,10 @@ namespace NordeVan
                 float tilt = (float)((short)(data_bytes[index++] | (data_bytes[index++] << 8)) / 10.0);
                 int sensor = (short)(data_bytes[index++] | (data_bytes[index++] << 8));
 
-                var temp = new TiltSensorDataRow();
-                temp.TiltValue = tilt;
-                temp.SensorValue = sensor;
-                TiltSensorDataList.Add(temp);
+                var row = new TiltSensorDataRow();
+                row.TiltValue = tilt;
+                row.SensorValue = sensor;
+                TiltSensorDataList.Add(row);
             }
         }
 
@@ -349,15 +349,15 @@ namespace NordeVan
             data_bytes[index++] = (byte)(this.DriveRodID[0]);
             // The travel range is stored as a signed 16-bit little-endian value at offsets 96 to
             // 97.
-            short sptr = (short)this.TravelRange;
-            data_bytes[index++] = (byte)(sptr & 0xFF);
-            data_bytes[index++] = (byte)((sptr >> 8) & 0xFF);
+            short travelRange = (short)this.TravelRange;
+            data_bytes[index++] = (byte)(travelRange & 0xFF);
+            data_bytes[index++] = (byte)((travelRange >> 8) & 0xFF);
             // The screw pitch is stored in ten-thousandths, and only the low 16 bits are written:
             // 1.5 becomes 15000, which is 0x98 0x3A. The reader divides the unsigned value back by
             // 10000.
-            int iptr = (Convert.ToInt32(this.ScrewPitch * 10000.0F));
-            data_bytes[index++] = (byte)((iptr) & 0xFF);
-            data_bytes[index++] = (byte)((iptr >> 8) & 0xFF);
+            int screwPitch = Convert.ToInt32(this.ScrewPitch * 10000.0F);
+            data_bytes[index++] = (byte)(screwPitch & 0xFF);
+            data_bytes[index++] = (byte)((screwPitch >> 8) & 0xFF);
             return data_bytes;
         }
 
@@ -506,7 +506,7 @@ namespace NordeVan
             // sizes the slot copy below.
             shortValue = data_bytes[index++];
             shortValue |= (short)(data_bytes[index++] << 8);
-            int arrayIndex = shortValue;
+            int numPoints = shortValue;
 
 
             shortValue = data_bytes[index++];
@@ -520,13 +520,13 @@ namespace NordeVan
 
             // NumberPoints is taken from the stored count, so after loading it matches the number
             // of rebuilt rows.
-            this.NumberPoints = arrayIndex;
+            this.NumberPoints = numPoints;
 
             // Only count*4 bytes of the 64-byte slot area are decoded; the index still skips all
             // 64 to reach the model at offset 74.
-            byte[] arrayTemp = new byte[(arrayIndex) * 4];
-            Buffer.BlockCopy(data_bytes, index, arrayTemp, 0, (arrayIndex) * 4);
-            GenerateTitlSensorListfromBytes(arrayTemp);
+            byte[] tiltSensorBytes = new byte[numPoints * 4];
+            Buffer.BlockCopy(data_bytes, index, tiltSensorBytes, 0, numPoints * 4);
+            GenerateTitlSensorListfromBytes(tiltSensorBytes);
 
             index += (16 * 4);
             // The model string comes back through the ref parameter as well as the property, with
@@ -609,18 +609,18 @@ namespace NordeVan
             }
             this.BeamWidth = beamWidths.ToString();
 
-            beamWidths = new StringBuilder();
+            StringBuilder gains = new StringBuilder();
             // Each gain byte is divided by 10 and formatted with a dot whatever the culture, so 175
             // becomes "17.5" and an empty slot "0".
             for (int components = 0; components < 4; components++)
             {
-                beamWidths.Append(string.Format(CultureInfo.InvariantCulture, "{0}", (float)((float)data_bytes[index++]/10.0F)));
+                gains.Append(string.Format(CultureInfo.InvariantCulture, "{0}", data_bytes[index++] / 10.0F));
                 if (components + 1 < 4)
                 {
-                    beamWidths.Append(",");
+                    gains.Append(",");
                 }
             }
-            this.Gain = beamWidths.ToString();
+            this.Gain = gains.ToString();
 
 
             // Field 0xB is read only when two more bytes remain, so a 38-byte record is accepted
@@ -637,17 +637,17 @@ namespace NordeVan
                 Operating_Band_Field_0x9, Operating_Band_Field_0xA, Operating_Band_Field_0xB);
             if (FreqBandValueArray != null)
             {
-                StringBuilder temp = new StringBuilder();
+                StringBuilder freqBands = new StringBuilder();
 
                 foreach (var freqBand in FreqBandValueArray)
                 {
-                    if (temp.Length > 0)
-                        temp.Append(",");
+                    if (freqBands.Length > 0)
+                        freqBands.Append(",");
 
-                    temp.Append(string.Format("{0}", freqBand));
+                    freqBands.Append(string.Format("{0}", freqBand));
                 }
 
-                FreqBandsList = temp.ToString();
+                FreqBandsList = freqBands.ToString();
             }
 
             Trace.WriteLine(string.Format("  DeSerializeAsAnnexB: Operating Band Field_0x3:{0:X4} Field_0x8]:{1:X4} Field_0x9:{2:X4} Field_0xA:{3:X4}  Field_0xB:{4:X4}; FreqBands[{5}] ",
