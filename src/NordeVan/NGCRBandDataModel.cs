@@ -238,7 +238,7 @@ namespace NordeVan
                 // The tilt is stored as signed tenths of a degree, with the float-to-short cast
                 // cutting off anything below a tenth; 2.5 becomes 25, and -1.5 becomes -15, stored
                 // as 0xF1 0xFF.
-                short tiltValue = (short)(((float)tsDataRow.TiltValue.Value) * 10.0F);
+                short tiltValue = (short)(tsDataRow.TiltValue.Value * 10.0F);
                 short sensorValue = (short)(tsDataRow.SensorValue.Value);
                 // Each row takes four little-endian bytes: tilt low, tilt high, sensor low, sensor
                 // high. Row (2.5, 1000) gives 0x19 0x00 0xE8 0x03.
@@ -464,8 +464,7 @@ namespace NordeVan
                 {
                     // Convert.ToByte rounds to the nearest whole tenth and throws above 255; the
                     // validator's gain range of 4 to 22 dB maps to 40 to 220, which fits.
-                    byte temp = Convert.ToByte(gainvalue * 10);
-                    gain[bIdx++] = (byte)(temp & 0xFF);
+                    gain[bIdx++] = Convert.ToByte(gainvalue * 10);
                 }
             }
 
@@ -512,11 +511,11 @@ namespace NordeVan
             shortValue = data_bytes[index++];
             shortValue |= (short)(data_bytes[index++] << 8);
             // Tenths are divided back to degrees; 0xF1 0xFF gives -15, then -1.5.
-            this.MinTilt = (float)(((float)shortValue) / 10.0);
+            this.MinTilt = (float)(shortValue / 10.0);
 
             shortValue = data_bytes[index++];
             shortValue |= (short)(data_bytes[index++] << 8);
-            this.MaxTilt = (float)(((float)shortValue) / 10.0);
+            this.MaxTilt = (float)(shortValue / 10.0);
 
             // NumberPoints is taken from the stored count, so after loading it matches the number
             // of rebuilt rows.
@@ -554,7 +553,7 @@ namespace NordeVan
             // 6.5535.
             ushortValue = (ushort)(data_bytes[index++]);
             ushortValue |= (ushort)(data_bytes[index++] << 8);
-            this.ScrewPitch = (float)(((float)ushortValue) / 10000.0F);
+            this.ScrewPitch = ushortValue / 10000.0F;
 
         }
 
@@ -590,8 +589,8 @@ namespace NordeVan
 
             // The frequency word is unpacked as Low*10000+High; 17102690 gives LowFreq 1710 and
             // HighFreq 2690.
-            this.LowFreq = (int)(lowHighFreqData / 10000);
-            this.HighFreq = (int)(lowHighFreqData % 10000);
+            this.LowFreq = lowHighFreqData / 10000;
+            this.HighFreq = lowHighFreqData % 10000;
 
             StringBuilder beamWidths = new StringBuilder();
 
