@@ -30,13 +30,11 @@ namespace NordeVan
         }
         public void AddData(string strdata)
         {
-            string tstStr = strdata;
-            for (int cntr = 0; cntr < tstStr.Length; cntr++)
+            for (int cntr = 0; cntr < strdata.Length; cntr++)
             {
-                byte temp = (byte)tstStr[cntr];
                 if (data_index < data_buf.Length)
                 {
-                    data_buf[data_index] = (byte)temp;
+                    data_buf[data_index] = (byte)strdata[cntr];
                     data_index++;
                 }
             }
