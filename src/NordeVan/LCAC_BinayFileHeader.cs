@@ -612,9 +612,9 @@ namespace NordeVan
             {
                 data_indx += (bandNum - 1) * 4;
                 freqValue = userdata_bytes[data_indx++];
-                freqValue |= (Int32)(userdata_bytes[data_indx++] << 8);
-                freqValue |= (Int32)(userdata_bytes[data_indx++] << 16);
-                freqValue |= (Int32)(userdata_bytes[data_indx++] << 24);
+                freqValue |= userdata_bytes[data_indx++] << 8;
+                freqValue |= userdata_bytes[data_indx++] << 16;
+                freqValue |= userdata_bytes[data_indx++] << 24;
             }
 
             return freqValue;

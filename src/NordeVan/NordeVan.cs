@@ -257,7 +257,7 @@ namespace NordeVan
                 sum2 = (UInt16)((sum2 + sum1) % 251);
             }
 
-            crc16 = (UInt16)((((UInt16)sum2 << 8) & 0xFF00) | sum1);
+            crc16 = (UInt16)(((sum2 << 8) & 0xFF00) | sum1);
         }
     }
 
