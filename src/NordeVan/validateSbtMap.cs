@@ -30,7 +30,7 @@ namespace NordeVan
             }
             if (validationSuccess)
             {
-                string[] tmp = sbtpform.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+                string[] sbtMapEntries = sbtpform.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                 if (SbtPorts == -1)
                 {
                     errorString = string.Format("SbtPorts value should be set");
@@ -51,25 +51,25 @@ namespace NordeVan
                 }
                 else if(SbtPorts == 1)
                 {
-                    if(tmp != null && tmp.Length > 2)
+                    if(sbtMapEntries != null && sbtMapEntries.Length > 2)
                     {
                         errorString = string.Format("Only 2 SBT ports mapping allowed");
                         validationSuccess = false;                        
                     }
-                    else if(tmp == null  || (tmp != null && tmp.Length == 0))
+                    else if(sbtMapEntries == null  || (sbtMapEntries != null && sbtMapEntries.Length == 0))
                     {
                         errorString = string.Format("Enter valid SBT map values");
                         validationSuccess = false;
                     }
                     if (validationSuccess)
                     {
-                        foreach (string value in tmp)
+                        foreach (string value in sbtMapEntries)
                         {
                             string sbtPortNum = value.Substring(0, 1);
 
-                            foreach (sbtSetting squ in Enum.GetValues(typeof(sbtSetting)))
+                            foreach (sbtSetting setting in Enum.GetValues(typeof(sbtSetting)))
                             {
-                                if (value.Equals(squ.ToString()))
+                                if (value.Equals(setting.ToString()))
                                 {
                                     validationSuccess = true;
                                     break;
