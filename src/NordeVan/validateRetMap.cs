@@ -64,23 +64,23 @@ namespace NordeVan
             }
             if (validationSuccess)
             {
-                int countOfCommas = 0;
+                int countOfValues = 0;
                 foreach(string entry in retmap)
                 {
                     if (string.IsNullOrEmpty(entry))
                     {
                         continue;
                     }
-                    string[] tmp = entry.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                    string[] bandNums = entry.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 
-                    if (tmp == null)
+                    if (bandNums == null)
                     {
                         errorString = string.Format("Invalid Retmap, valid format xx,xx,xx,xx");
                         validationSuccess = false;
                     }
                     else if (validationSuccess)
                     {
-                            foreach (string value in tmp)
+                            foreach (string value in bandNums)
                             {
                                 decimal val;
                                 if (!decimal.TryParse(value, out val) || ((val < 1) || (val > this.NumberOfBands)))
@@ -89,13 +89,13 @@ namespace NordeVan
                                     validationSuccess = false;
                                     break;
                                 }
-                                countOfCommas++;
+                                countOfValues++;
                             }
                     }
                     if (!validationSuccess)
                         break;
                 }
-                if(countOfCommas != NumberOfBands)
+                if(countOfValues != NumberOfBands)
                 {
                     errorString = string.Format("Invalid Retmap, number of vlaues should match number of bands({0})", NumberOfBands);
                     validationSuccess = false;
