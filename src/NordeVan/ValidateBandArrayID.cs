@@ -50,8 +50,8 @@ namespace NordeVan
             {
                 //Valid Band label chars
                 char[] arrBandChars = new char[] { 'R', 'G', 'B', 'Y', 'V', 'P', 'O' };
-                String retStr = strData.ToUpper();
-                if (retStr.IndexOfAny(arrBandChars) < 0)
+                String upperStr = strData.ToUpper();
+                if (upperStr.IndexOfAny(arrBandChars) < 0)
                 {
                     this.errorString = string.Format("Invalid Array ID <format>: XN (X->[R|G|B|Y|V|P|O], N->[1-9])");
                     retVal = false;
@@ -69,7 +69,7 @@ namespace NordeVan
                 {
                     ValidateNumRangeData freqQueryLowObj = validateDataDict[eNGCRDataID.ID_LOW_FREQ] as ValidateNumRangeData;
                     ValidateNumRangeData freqQueryHighObj = validateDataDict[eNGCRDataID.ID_HIG_FREQ] as ValidateNumRangeData;
-                    char initial = retStr[0];
+                    char initial = upperStr[0];
 
                     switch (initial)
                     {
@@ -153,8 +153,8 @@ namespace NordeVan
             {
                 //Valid Band label chars
                 char[] arrBandChars = new char[] { 'R', 'G', 'B', 'Y', 'V', 'P', 'O' };
-                String retStr = strData.ToUpper();
-                if (retStr.IndexOfAny(arrBandChars) < 0)
+                String upperStr = strData.ToUpper();
+                if (upperStr.IndexOfAny(arrBandChars) < 0)
                 {
                     this.errorString = string.Format("Invalid Array ID <format>: XN (X->[R|G|B|Y|V|P|O], N->[1-9])");
                     retVal = false;
