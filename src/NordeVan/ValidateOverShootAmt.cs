@@ -22,10 +22,10 @@ namespace NordeVan
             {
                 if((SensorLength == 48) || (SensorLength == 105) || (SensorLength == 88) || (SensorLength == 47) || (SensorLength == 68))
                 {
-                    float numSteps = NGCRDataHelper.BandRangeVal.GetCountsPerMM(ScrewPitch);
-                    if ((validationInt < 1) || (validationInt > (numSteps * 4)))
+                    float countsPerMM = NGCRDataHelper.BandRangeVal.GetCountsPerMM(ScrewPitch);
+                    if ((validationInt < 1) || (validationInt > (countsPerMM * 4)))
                     {
-                       errorString = string.Format("Invalid Overshoot Amount value for Sensor Length {0} mm, valid range 1 - {1:f0}", SensorLength, (numSteps * 4));
+                       errorString = string.Format("Invalid Overshoot Amount value for Sensor Length {0} mm, valid range 1 - {1:f0}", SensorLength, (countsPerMM * 4));
                        validationSuccess = false;
                     }
                 }
