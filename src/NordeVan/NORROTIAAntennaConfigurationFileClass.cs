@@ -204,7 +204,7 @@ namespace NordeVan
             // Process Data
             Block_Header[] dataBlocks = Block_Header.GetBlockHeaderDataArray(lcf_binHeaderData.DataProcess_Bytes);
             string bandModelName = string.Empty;
-            int lastIndex = 0;
+            int bandCount = 0;
             this.ngcrHeaderData1.ScrewPitch = 0;
             foreach (Block_Header item in dataBlocks)
             {
@@ -223,7 +223,7 @@ namespace NordeVan
                             this.ngcrHeaderData1.ScrewPitch = bandData.ScrewPitch;
                             this.ngcrHeaderData1.EdgesPerMMValue = String.Format("Counts per mm: {0:F1}", NGCRDataHelper.BandRangeVal.GetCountsPerMM((float)this.ngcrHeaderData1.ScrewPitch));
                         }
-                        lastIndex++;
+                        bandCount++;
                         Block_Header annexDataBlock = null;
                         int m = startSeq;
                         while (m < dataBlocks.Length)
@@ -242,7 +242,7 @@ namespace NordeVan
                         ngcrBandData1.Add(bandData);
                         break;
                     case (ushort)Block_Header.STRUCT_ID.ST_DB_CONNECTOR:
-                        this.ngcrHeaderData1.NumBands = lastIndex;
+                        this.ngcrHeaderData1.NumBands = bandCount;
                         this.ngcrHeaderData1.DeSerializeAsConnectorSt(item.buff_payload);
                         break;
                     case (ushort)Block_Header.STRUCT_ID.ST_DB_MFG:
@@ -879,7 +879,7 @@ namespace NordeVan
         private byte[] Save_Connecor_Data(ref int seqID)
         {
             int blockID = 1;
-            byte[] protocolBytes = new byte[23];
+            byte[] connectorBytes = new byte[23];
             int index = 0;
             Block_Header dataBlockHeader = new Block_Header();
             dataBlockHeader.db_struct_id = (ushort)(Block_Header.STRUCT_ID.ST_DB_CONNECTOR);
@@ -896,11 +896,11 @@ namespace NordeVan
             dataBlockHeader.Calc_CRC16(data_bytes);
             dataBlockHeader.buff_index = (byte)(blockID++);
             byte[] headerBytes = dataBlockHeader.Serialize();
-            Buffer.BlockCopy(headerBytes, 0, protocolBytes, index, headerBytes.Length);
+            Buffer.BlockCopy(headerBytes, 0, connectorBytes, index, headerBytes.Length);
             index += headerBytes.Length;
-            Buffer.BlockCopy(data_bytes, 0, protocolBytes, index, data_bytes.Length);
+            Buffer.BlockCopy(data_bytes, 0, connectorBytes, index, data_bytes.Length);
             index += data_bytes.Length;
-            return protocolBytes;
+            return connectorBytes;
         }
         private byte[] Save_AntennaSharing_Data(ref int seqID)
         {
