@@ -662,7 +662,7 @@ namespace NordeVan
         /// <returns></returns>
         public bool ValidateBandData(out string errorString, float ScrewPitchValue, List<NGCRBandDataModel> bandDataList)
         {
-            // Each check runs only if all earlier ones passed, and arrayEntryName always names the
+            // Each check runs only if all earlier ones passed, and entryName always names the
             // last check run. On failure the error reads, for example, "Min Tilt: " followed by
             // that validator's ErrorString.
             bool isBandValid = false;
@@ -671,7 +671,7 @@ namespace NordeVan
 
             curValidator = new ValidateAntModel(null);
             isBandValid = curValidator.Validate(this.AntennaModel);
-            string arrayEntryName = "Antenna model";
+            string entryName = "Antenna model";
             if (isBandValid)
             {
                 // Array IDs are gathered from every band in bandDataList, with empty ones left
@@ -680,7 +680,7 @@ namespace NordeVan
                 (curValidator as ValidateBandArrayID).AllArrayIDList = NGCRBandDataModel.GetReqDataFromBandList(bandDataList,
                    eNGCRDataID.ID_ARRAY_ID);
                 isBandValid = curValidator.Validate(this.ArrayID);
-                arrayEntryName = "Array_ID";
+                entryName = "Array_ID";
             }
             if (isBandValid)
             {
@@ -690,7 +690,7 @@ namespace NordeVan
                 (curValidator as ValidateBandDriveRodID).AllArrayIDList = NGCRBandDataModel.GetReqDataFromBandList(bandDataList,
                    eNGCRDataID.ID_DRIVE_ROD);
                 isBandValid = curValidator.Validate(this.DriveRodID);
-                arrayEntryName = "Drive Rod_ID";
+                entryName = "Drive Rod_ID";
             }
             if (isBandValid)
             {
@@ -698,7 +698,7 @@ namespace NordeVan
                 // passes.
                 curValidator = new ValidateNumRangeData(null, 1, 1, false);
                 isBandValid = curValidator.Validate(this.ConnNum);
-                arrayEntryName = "Connector Num";
+                entryName = "Connector Num";
             }
             if (isBandValid)
             {
@@ -706,19 +706,19 @@ namespace NordeVan
                 // is turned into a string first.
                 curValidator = new ValidateStringRangeData(null, new string[] { "47", "48", "68", "88", "105" });
                 isBandValid = curValidator.Validate(this.SensorLen.ToString());
-                arrayEntryName = "Sensor Len";
+                entryName = "Sensor Len";
             }
             if (isBandValid)
             {
                 curValidator = new ValidateNumRangeData(null, 4, 16, false);
                 isBandValid = curValidator.Validate(this.NumberPoints);
-                arrayEntryName = "Number of Points";
+                entryName = "Number of Points";
             }
             if (isBandValid)
             {
                 curValidator = new ValidateNumRangeData(null, 0, 2, false);
                 isBandValid = curValidator.Validate(this.OvershootDir);
-                arrayEntryName = "Overshoot Dir";
+                entryName = "Overshoot Dir";
             }
             if (isBandValid)
             {
@@ -730,13 +730,13 @@ namespace NordeVan
                 (curValidator as ValidateOverShootAmt).SensorLength = this.SensorLen.Value;
                 (curValidator as ValidateOverShootAmt).OvershootDir = this.OvershootDir;
                 isBandValid = curValidator.Validate(this.OvershootAmt);
-                arrayEntryName = "Overshoot Amount";
+                entryName = "Overshoot Amount";
             }
             if (isBandValid)
             {
                 curValidator = new ValidateNumRangeData(null, -10F, 35F, false);
                 isBandValid = curValidator.Validate(this.MinTilt);
-                arrayEntryName = "Min Tilt";
+                entryName = "Min Tilt";
             }
             if (isBandValid)
             {
@@ -746,13 +746,13 @@ namespace NordeVan
                 curValidator = new ValidateNumRangeData(null, 0F, 80F, true, 45F) as NGCRDataValidate;
                 (curValidator as ValidateNumRangeData).CompareValue = this.MinTilt.Value;
                 isBandValid = curValidator.Validate(this.MaxTilt);
-                arrayEntryName = "Max Tilt";
+                entryName = "Max Tilt";
             }
             if (isBandValid)
             {
                 curValidator = new ValidateNumRangeData(null, 380, 6000, false);
                 isBandValid = curValidator.Validate(this.LowFreq);
-                arrayEntryName = "Low Frequency";
+                entryName = "Low Frequency";
             }
             if (isBandValid)
             {
@@ -761,7 +761,7 @@ namespace NordeVan
                 curValidator = new ValidateNumRangeData(null, 380, 6000, true);
                 (curValidator as ValidateNumRangeData).CompareValue = this.LowFreq.Value;
                 isBandValid = curValidator.Validate(this.HighFreq);
-                arrayEntryName = "High Frequency";
+                entryName = "High Frequency";
             }
             if (isBandValid)
             {
@@ -769,13 +769,13 @@ namespace NordeVan
                 // the four slots SerializeAsAnnexB reserves for each.
                 curValidator = new ValidateBeamWidthData(null, "Beamwidth", 10M, 360M, 4);
                 isBandValid = curValidator.Validate(this.BeamWidth);
-                arrayEntryName = "Beamwidth";
+                entryName = "Beamwidth";
             }
             if (isBandValid)
             {
                 curValidator = new ValidateGainData(null, 4M, 22M, 4);
                 isBandValid = curValidator.Validate(this.Gain);
-                arrayEntryName = "Gain";
+                entryName = "Gain";
             }
             if (isBandValid)
             {
@@ -792,7 +792,7 @@ namespace NordeVan
                 (curValidator as ValidateTiltSensorValuesData).HostDataGrid = null;
                 (curValidator as ValidateTiltSensorValuesData).TravelRange = this.TravelRange;
                 isBandValid = curValidator.Validate(this.TiltSensorDataList.ToList<TiltSensorDataRow>());
-                arrayEntryName = "Tilt Sensor Values";
+                entryName = "Tilt Sensor Values";
             }
             if (isBandValid)
             {
@@ -803,13 +803,13 @@ namespace NordeVan
                 (curValidator as ValidateTravelRange).SensorLength = this.SensorLen.Value;
                 (curValidator as ValidateTravelRange).listTiltSensor = this.TiltSensorDataList.ToList<TiltSensorDataRow>();
                 isBandValid = curValidator.Validate(this.TravelRange);
-                arrayEntryName = "Travel Range";
+                entryName = "Travel Range";
             }
 
             // curValidator is never null here, because the antenna model check always runs first.
             if (!isBandValid)
             {
-                errorString = $"{arrayEntryName}: {curValidator.ErrorString}";
+                errorString = $"{entryName}: {curValidator.ErrorString}";
             }
 
             return isBandValid;
