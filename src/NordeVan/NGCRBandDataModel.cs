@@ -174,12 +174,12 @@ namespace NordeVan
 
             for (int ii = 0; ii < tiltVals.Length; ii++)
             {
-                TiltSensorDataRow temp = new TiltSensorDataRow();
+                TiltSensorDataRow row = new TiltSensorDataRow();
                 // The tilt goes through decimal before float and is parsed with a dot as decimal
                 // separator whatever the machine's culture, as the comma separates the entries.
-                temp.TiltValue = Convert.ToSingle(Convert.ToDecimal(tiltVals[ii], CultureInfo.InvariantCulture));
-                temp.SensorValue = Convert.ToInt32(sensorVals[ii]);
-                TiltSensorDataList.Add(temp);
+                row.TiltValue = Convert.ToSingle(Convert.ToDecimal(tiltVals[ii], CultureInfo.InvariantCulture));
+                row.SensorValue = Convert.ToInt32(sensorVals[ii]);
+                TiltSensorDataList.Add(row);
             }
         }
 
@@ -238,7 +238,7 @@ namespace NordeVan
                 // The tilt is stored as signed tenths of a degree, with the float-to-short cast
                 // cutting off anything below a tenth; 2.5 becomes 25, and -1.5 becomes -15, stored
                 // as 0xF1 0xFF.
-                short tiltValue = (short)(((float)tsDataRow.TiltValue.Value) * 10.0F);
+                short tiltValue = (short)(tsDataRow.TiltValue.Value * 10.0F);
                 short sensorValue = (short)(tsDataRow.SensorValue.Value);
                 // Each row takes four little-endian bytes: tilt low, tilt high, sensor low, sensor
                 // high. Row (2.5, 1000) gives 0x19 0x00 0xE8 0x03.
@@ -272,10 +272,10 @@ namespace NordeVan
                 float tilt = (float)((short)(data_bytes[index++] | (data_bytes[index++] << 8)) / 10.0);
                 int sensor = (short)(data_bytes[index++] | (data_bytes[index++] << 8));
 
-                var temp = new TiltSensorDataRow();
-                temp.TiltValue = tilt;
-                temp.SensorValue = sensor;
-                TiltSensorDataList.Add(temp);
+                var row = new TiltSensorDataRow();
+                row.TiltValue = tilt;
+                row.SensorValue = sensor;
+                TiltSensorDataList.Add(row);
             }
         }
 
@@ -349,15 +349,15 @@ namespace NordeVan
             data_bytes[index++] = (byte)(this.DriveRodID[0]);
             // The travel range is stored as a signed 16-bit little-endian value at offsets 96 to
             // 97.
-            short sptr = (short)this.TravelRange;
-            data_bytes[index++] = (byte)(sptr & 0xFF);
-            data_bytes[index++] = (byte)((sptr >> 8) & 0xFF);
+            short travelRange = (short)this.TravelRange;
+            data_bytes[index++] = (byte)(travelRange & 0xFF);
+            data_bytes[index++] = (byte)((travelRange >> 8) & 0xFF);
             // The screw pitch is stored in ten-thousandths, and only the low 16 bits are written:
             // 1.5 becomes 15000, which is 0x98 0x3A. The reader divides the unsigned value back by
             // 10000.
-            int iptr = (Convert.ToInt32(this.ScrewPitch * 10000.0F));
-            data_bytes[index++] = (byte)((iptr) & 0xFF);
-            data_bytes[index++] = (byte)((iptr >> 8) & 0xFF);
+            int screwPitch = Convert.ToInt32(this.ScrewPitch * 10000.0F);
+            data_bytes[index++] = (byte)(screwPitch & 0xFF);
+            data_bytes[index++] = (byte)((screwPitch >> 8) & 0xFF);
             return data_bytes;
         }
 
@@ -464,8 +464,7 @@ namespace NordeVan
                 {
                     // Convert.ToByte rounds to the nearest whole tenth and throws above 255; the
                     // validator's gain range of 4 to 22 dB maps to 40 to 220, which fits.
-                    byte temp = Convert.ToByte(gainvalue * 10);
-                    gain[bIdx++] = (byte)(temp & 0xFF);
+                    gain[bIdx++] = Convert.ToByte(gainvalue * 10);
                 }
             }
 
@@ -506,27 +505,27 @@ namespace NordeVan
             // sizes the slot copy below.
             shortValue = data_bytes[index++];
             shortValue |= (short)(data_bytes[index++] << 8);
-            int arrayIndex = shortValue;
+            int numPoints = shortValue;
 
 
             shortValue = data_bytes[index++];
             shortValue |= (short)(data_bytes[index++] << 8);
             // Tenths are divided back to degrees; 0xF1 0xFF gives -15, then -1.5.
-            this.MinTilt = (float)(((float)shortValue) / 10.0);
+            this.MinTilt = (float)(shortValue / 10.0);
 
             shortValue = data_bytes[index++];
             shortValue |= (short)(data_bytes[index++] << 8);
-            this.MaxTilt = (float)(((float)shortValue) / 10.0);
+            this.MaxTilt = (float)(shortValue / 10.0);
 
             // NumberPoints is taken from the stored count, so after loading it matches the number
             // of rebuilt rows.
-            this.NumberPoints = arrayIndex;
+            this.NumberPoints = numPoints;
 
             // Only count*4 bytes of the 64-byte slot area are decoded; the index still skips all
             // 64 to reach the model at offset 74.
-            byte[] arrayTemp = new byte[(arrayIndex) * 4];
-            Buffer.BlockCopy(data_bytes, index, arrayTemp, 0, (arrayIndex) * 4);
-            GenerateTitlSensorListfromBytes(arrayTemp);
+            byte[] tiltSensorBytes = new byte[numPoints * 4];
+            Buffer.BlockCopy(data_bytes, index, tiltSensorBytes, 0, numPoints * 4);
+            GenerateTitlSensorListfromBytes(tiltSensorBytes);
 
             index += (16 * 4);
             // The model string comes back through the ref parameter as well as the property, with
@@ -554,7 +553,7 @@ namespace NordeVan
             // 6.5535.
             ushortValue = (ushort)(data_bytes[index++]);
             ushortValue |= (ushort)(data_bytes[index++] << 8);
-            this.ScrewPitch = (float)(((float)ushortValue) / 10000.0F);
+            this.ScrewPitch = ushortValue / 10000.0F;
 
         }
 
@@ -590,8 +589,8 @@ namespace NordeVan
 
             // The frequency word is unpacked as Low*10000+High; 17102690 gives LowFreq 1710 and
             // HighFreq 2690.
-            this.LowFreq = (int)(lowHighFreqData / 10000);
-            this.HighFreq = (int)(lowHighFreqData % 10000);
+            this.LowFreq = lowHighFreqData / 10000;
+            this.HighFreq = lowHighFreqData % 10000;
 
             StringBuilder beamWidths = new StringBuilder();
 
@@ -609,18 +608,18 @@ namespace NordeVan
             }
             this.BeamWidth = beamWidths.ToString();
 
-            beamWidths = new StringBuilder();
+            StringBuilder gains = new StringBuilder();
             // Each gain byte is divided by 10 and formatted with a dot whatever the culture, so 175
             // becomes "17.5" and an empty slot "0".
             for (int components = 0; components < 4; components++)
             {
-                beamWidths.Append(string.Format(CultureInfo.InvariantCulture, "{0}", (float)((float)data_bytes[index++]/10.0F)));
+                gains.Append(string.Format(CultureInfo.InvariantCulture, "{0}", data_bytes[index++] / 10.0F));
                 if (components + 1 < 4)
                 {
-                    beamWidths.Append(",");
+                    gains.Append(",");
                 }
             }
-            this.Gain = beamWidths.ToString();
+            this.Gain = gains.ToString();
 
 
             // Field 0xB is read only when two more bytes remain, so a 38-byte record is accepted
@@ -637,17 +636,17 @@ namespace NordeVan
                 Operating_Band_Field_0x9, Operating_Band_Field_0xA, Operating_Band_Field_0xB);
             if (FreqBandValueArray != null)
             {
-                StringBuilder temp = new StringBuilder();
+                StringBuilder freqBands = new StringBuilder();
 
                 foreach (var freqBand in FreqBandValueArray)
                 {
-                    if (temp.Length > 0)
-                        temp.Append(",");
+                    if (freqBands.Length > 0)
+                        freqBands.Append(",");
 
-                    temp.Append(string.Format("{0}", freqBand));
+                    freqBands.Append(string.Format("{0}", freqBand));
                 }
 
-                FreqBandsList = temp.ToString();
+                FreqBandsList = freqBands.ToString();
             }
 
             Trace.WriteLine(string.Format("  DeSerializeAsAnnexB: Operating Band Field_0x3:{0:X4} Field_0x8]:{1:X4} Field_0x9:{2:X4} Field_0xA:{3:X4}  Field_0xB:{4:X4}; FreqBands[{5}] ",
@@ -663,7 +662,7 @@ namespace NordeVan
         /// <returns></returns>
         public bool ValidateBandData(out string errorString, float ScrewPitchValue, List<NGCRBandDataModel> bandDataList)
         {
-            // Each check runs only if all earlier ones passed, and arrayEntryName always names the
+            // Each check runs only if all earlier ones passed, and entryName always names the
             // last check run. On failure the error reads, for example, "Min Tilt: " followed by
             // that validator's ErrorString.
             bool isBandValid = false;
@@ -672,7 +671,7 @@ namespace NordeVan
 
             curValidator = new ValidateAntModel(null);
             isBandValid = curValidator.Validate(this.AntennaModel);
-            string arrayEntryName = "Antenna model";
+            string entryName = "Antenna model";
             if (isBandValid)
             {
                 // Array IDs are gathered from every band in bandDataList, with empty ones left
@@ -681,7 +680,7 @@ namespace NordeVan
                 (curValidator as ValidateBandArrayID).AllArrayIDList = NGCRBandDataModel.GetReqDataFromBandList(bandDataList,
                    eNGCRDataID.ID_ARRAY_ID);
                 isBandValid = curValidator.Validate(this.ArrayID);
-                arrayEntryName = "Array_ID";
+                entryName = "Array_ID";
             }
             if (isBandValid)
             {
@@ -691,7 +690,7 @@ namespace NordeVan
                 (curValidator as ValidateBandDriveRodID).AllArrayIDList = NGCRBandDataModel.GetReqDataFromBandList(bandDataList,
                    eNGCRDataID.ID_DRIVE_ROD);
                 isBandValid = curValidator.Validate(this.DriveRodID);
-                arrayEntryName = "Drive Rod_ID";
+                entryName = "Drive Rod_ID";
             }
             if (isBandValid)
             {
@@ -699,7 +698,7 @@ namespace NordeVan
                 // passes.
                 curValidator = new ValidateNumRangeData(null, 1, 1, false);
                 isBandValid = curValidator.Validate(this.ConnNum);
-                arrayEntryName = "Connector Num";
+                entryName = "Connector Num";
             }
             if (isBandValid)
             {
@@ -707,19 +706,19 @@ namespace NordeVan
                 // is turned into a string first.
                 curValidator = new ValidateStringRangeData(null, new string[] { "47", "48", "68", "88", "105" });
                 isBandValid = curValidator.Validate(this.SensorLen.ToString());
-                arrayEntryName = "Sensor Len";
+                entryName = "Sensor Len";
             }
             if (isBandValid)
             {
                 curValidator = new ValidateNumRangeData(null, 4, 16, false);
                 isBandValid = curValidator.Validate(this.NumberPoints);
-                arrayEntryName = "Number of Points";
+                entryName = "Number of Points";
             }
             if (isBandValid)
             {
                 curValidator = new ValidateNumRangeData(null, 0, 2, false);
                 isBandValid = curValidator.Validate(this.OvershootDir);
-                arrayEntryName = "Overshoot Dir";
+                entryName = "Overshoot Dir";
             }
             if (isBandValid)
             {
@@ -731,13 +730,13 @@ namespace NordeVan
                 (curValidator as ValidateOverShootAmt).SensorLength = this.SensorLen.Value;
                 (curValidator as ValidateOverShootAmt).OvershootDir = this.OvershootDir;
                 isBandValid = curValidator.Validate(this.OvershootAmt);
-                arrayEntryName = "Overshoot Amount";
+                entryName = "Overshoot Amount";
             }
             if (isBandValid)
             {
                 curValidator = new ValidateNumRangeData(null, -10F, 35F, false);
                 isBandValid = curValidator.Validate(this.MinTilt);
-                arrayEntryName = "Min Tilt";
+                entryName = "Min Tilt";
             }
             if (isBandValid)
             {
@@ -747,13 +746,13 @@ namespace NordeVan
                 curValidator = new ValidateNumRangeData(null, 0F, 80F, true, 45F) as NGCRDataValidate;
                 (curValidator as ValidateNumRangeData).CompareValue = this.MinTilt.Value;
                 isBandValid = curValidator.Validate(this.MaxTilt);
-                arrayEntryName = "Max Tilt";
+                entryName = "Max Tilt";
             }
             if (isBandValid)
             {
                 curValidator = new ValidateNumRangeData(null, 380, 6000, false);
                 isBandValid = curValidator.Validate(this.LowFreq);
-                arrayEntryName = "Low Frequency";
+                entryName = "Low Frequency";
             }
             if (isBandValid)
             {
@@ -762,7 +761,7 @@ namespace NordeVan
                 curValidator = new ValidateNumRangeData(null, 380, 6000, true);
                 (curValidator as ValidateNumRangeData).CompareValue = this.LowFreq.Value;
                 isBandValid = curValidator.Validate(this.HighFreq);
-                arrayEntryName = "High Frequency";
+                entryName = "High Frequency";
             }
             if (isBandValid)
             {
@@ -770,13 +769,13 @@ namespace NordeVan
                 // the four slots SerializeAsAnnexB reserves for each.
                 curValidator = new ValidateBeamWidthData(null, "Beamwidth", 10M, 360M, 4);
                 isBandValid = curValidator.Validate(this.BeamWidth);
-                arrayEntryName = "Beamwidth";
+                entryName = "Beamwidth";
             }
             if (isBandValid)
             {
                 curValidator = new ValidateGainData(null, 4M, 22M, 4);
                 isBandValid = curValidator.Validate(this.Gain);
-                arrayEntryName = "Gain";
+                entryName = "Gain";
             }
             if (isBandValid)
             {
@@ -793,7 +792,7 @@ namespace NordeVan
                 (curValidator as ValidateTiltSensorValuesData).HostDataGrid = null;
                 (curValidator as ValidateTiltSensorValuesData).TravelRange = this.TravelRange;
                 isBandValid = curValidator.Validate(this.TiltSensorDataList.ToList<TiltSensorDataRow>());
-                arrayEntryName = "Tilt Sensor Values";
+                entryName = "Tilt Sensor Values";
             }
             if (isBandValid)
             {
@@ -804,13 +803,13 @@ namespace NordeVan
                 (curValidator as ValidateTravelRange).SensorLength = this.SensorLen.Value;
                 (curValidator as ValidateTravelRange).listTiltSensor = this.TiltSensorDataList.ToList<TiltSensorDataRow>();
                 isBandValid = curValidator.Validate(this.TravelRange);
-                arrayEntryName = "Travel Range";
+                entryName = "Travel Range";
             }
 
             // curValidator is never null here, because the antenna model check always runs first.
             if (!isBandValid)
             {
-                errorString = $"{arrayEntryName}: {curValidator.ErrorString}";
+                errorString = $"{entryName}: {curValidator.ErrorString}";
             }
 
             return isBandValid;

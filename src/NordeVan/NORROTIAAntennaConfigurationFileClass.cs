@@ -204,7 +204,7 @@ namespace NordeVan
             // Process Data
             Block_Header[] dataBlocks = Block_Header.GetBlockHeaderDataArray(lcf_binHeaderData.DataProcess_Bytes);
             string bandModelName = string.Empty;
-            int lastIndex = 0;
+            int bandCount = 0;
             this.ngcrHeaderData1.ScrewPitch = 0;
             foreach (Block_Header item in dataBlocks)
             {
@@ -223,7 +223,7 @@ namespace NordeVan
                             this.ngcrHeaderData1.ScrewPitch = bandData.ScrewPitch;
                             this.ngcrHeaderData1.EdgesPerMMValue = String.Format("Counts per mm: {0:F1}", NGCRDataHelper.BandRangeVal.GetCountsPerMM((float)this.ngcrHeaderData1.ScrewPitch));
                         }
-                        lastIndex++;
+                        bandCount++;
                         Block_Header annexDataBlock = null;
                         int m = startSeq;
                         while (m < dataBlocks.Length)
@@ -242,7 +242,7 @@ namespace NordeVan
                         ngcrBandData1.Add(bandData);
                         break;
                     case (ushort)Block_Header.STRUCT_ID.ST_DB_CONNECTOR:
-                        this.ngcrHeaderData1.NumBands = lastIndex;
+                        this.ngcrHeaderData1.NumBands = bandCount;
                         this.ngcrHeaderData1.DeSerializeAsConnectorSt(item.buff_payload);
                         break;
                     case (ushort)Block_Header.STRUCT_ID.ST_DB_MFG:
@@ -536,10 +536,10 @@ namespace NordeVan
         private byte[] GetEncryptDecryptKeyBytes()
         {
             byte[] keyBytes = new byte[6];
-            Random attr = new Random();
+            Random random = new Random();
             for (int i = 0; i < 6; i++)
             {
-                keyBytes[i] = Convert.ToByte(attr.Next(127, 256));
+                keyBytes[i] = Convert.ToByte(random.Next(127, 256));
             }
             return keyBytes;
         }
@@ -604,20 +604,20 @@ namespace NordeVan
 
                 inCurrentPathBinFileName = string.Format("{0}.bin", pns_forAllRbsMapped[i]);
 
-                string[] tempStrList = null;
+                string[] retNumStrs = null;
                 if (i < retMaps.Length && !string.IsNullOrEmpty(retMaps[i]))
                 {
-                    tempStrList = retMaps[i].Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                    retNumStrs = retMaps[i].Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 }
-                if (tempStrList == null || tempStrList.Length == 0)
+                if (retNumStrs == null || retNumStrs.Length == 0)
                 {
                     continue;
                 }
 
-                foreach (string uniqStr in tempStrList)
+                foreach (string retNumStr in retNumStrs)
                 {
                     int retNum = -1;
-                    if (int.TryParse(uniqStr, out retNum))
+                    if (int.TryParse(retNumStr, out retNum))
                         if (retNum > 0 && retNum - 1 < ngcrBandData1.Count)
                         {
                             retBindData_list.Add(ngcrBandData1[retNum - 1]);
@@ -879,7 +879,7 @@ namespace NordeVan
         private byte[] Save_Connecor_Data(ref int seqID)
         {
             int blockID = 1;
-            byte[] protocolBytes = new byte[23];
+            byte[] connectorBytes = new byte[23];
             int index = 0;
             Block_Header dataBlockHeader = new Block_Header();
             dataBlockHeader.db_struct_id = (ushort)(Block_Header.STRUCT_ID.ST_DB_CONNECTOR);
@@ -896,11 +896,11 @@ namespace NordeVan
             dataBlockHeader.Calc_CRC16(data_bytes);
             dataBlockHeader.buff_index = (byte)(blockID++);
             byte[] headerBytes = dataBlockHeader.Serialize();
-            Buffer.BlockCopy(headerBytes, 0, protocolBytes, index, headerBytes.Length);
+            Buffer.BlockCopy(headerBytes, 0, connectorBytes, index, headerBytes.Length);
             index += headerBytes.Length;
-            Buffer.BlockCopy(data_bytes, 0, protocolBytes, index, data_bytes.Length);
+            Buffer.BlockCopy(data_bytes, 0, connectorBytes, index, data_bytes.Length);
             index += data_bytes.Length;
-            return protocolBytes;
+            return connectorBytes;
         }
         private byte[] Save_AntennaSharing_Data(ref int seqID)
         {
@@ -959,7 +959,7 @@ namespace NordeVan
             Block_Header dataBlockHeader = new Block_Header();
             dataBlockHeader.db_struct_id = (ushort)(Block_Header.STRUCT_ID.ST_DB_MFG);
             dataBlockHeader.sequenc_ID = (byte)(seqID++);
-            dataBlockHeader.block_type = 2;  // to identify process data is formatted as Input/Output/Config for protocol mode Accessory BUS
+            dataBlockHeader.block_type = (byte)Block_Header.BlockType.NORROTIA_DATA;  // to identify process data is formatted as Input/Output/Config for protocol mode Accessory BUS
             byte port1Proto = (byte)1, port2Proto = (byte)1, port3Proto = (byte)1;
             this.ngcrAntennaSharing.GetEachPortPortocolModes(ref port1Proto, ref port2Proto, ref port3Proto);
             this.ngcrHeaderData1.SetupEachPortProtoMode(port1Proto, port2Proto, port3Proto);
@@ -983,7 +983,7 @@ namespace NordeVan
             Block_Header dataBlockHeader = new Block_Header();
             dataBlockHeader.db_struct_id = (ushort)(Block_Header.STRUCT_ID.ST_DB_TILT_RANGE);
             dataBlockHeader.sequenc_ID = (byte)(seqID++);
-            dataBlockHeader.block_type = 1;
+            dataBlockHeader.block_type = (byte)Block_Header.BlockType.NORROTIA_STRUCT;
             int travelSensorLength = 105;
             if (this.ngcrBandData1.Count > 0)
             {
@@ -1009,7 +1009,7 @@ namespace NordeVan
             Block_Header dataBlockHeader = new Block_Header();
             dataBlockHeader.db_struct_id = (ushort)(Block_Header.STRUCT_ID.ST_DB_TILT_RANGE);
             dataBlockHeader.sequenc_ID = (byte)(seqID++);
-            dataBlockHeader.block_type = 1;
+            dataBlockHeader.block_type = (byte)Block_Header.BlockType.NORROTIA_STRUCT;
             int travelSensorLength = 105;
             if (bandDataList.Count > 0)
             {
