@@ -104,7 +104,7 @@ namespace AntennaSharingHub_ConfigurationTool
             StringBuilder s = new StringBuilder();
             s.Append(string.Format("Antenna Model: {0}\n", antennaModelName));
             s.Append("AISG modes: ");
-            for (int cnt =0; cnt<6; cnt++)
+            for (int cnt =0; cnt<AISG_PORTS_MAX; cnt++)
             {
                 s.Append((arrayAisgMap[cnt] == false) ? "MRET" : "SRET");
                 s.Append(", ");
@@ -162,23 +162,23 @@ namespace AntennaSharingHub_ConfigurationTool
                 m_massBuffer[nMemIndex++] = (byte)'M';
             }
 
-            m_massBuffer[nMemIndex++] = (byte)0xFB;     // ASH Key ID
+            m_massBuffer[nMemIndex++] = AntennaSharingHub_DataBase.ASH_DATA_KEY_ID;     // ASH Key ID
             m_massBuffer[nMemIndex++] = (byte)0x04;     // 0x04 = AISG Mode
             m_massBuffer[nMemIndex++] = (byte)0x01;     // data len
             byte aisg_Mode = 0;
-            for (int cnt = 0; cnt < 6; cnt++)
+            for (int cnt = 0; cnt < AISG_PORTS_MAX; cnt++)
             {
                 if (ashConfigData.arrayAISGProtoModeData[cnt] == false)
                     aisg_Mode |= (byte)(1 << cnt);
             }
-            m_massBuffer[nMemIndex++] = (byte)aisg_Mode;
+            m_massBuffer[nMemIndex++] = aisg_Mode;
 
 
 
             m_massBuffer[nMemIndex++] = (byte)0x01;     // 0x01 = Antenna PM
             m_massBuffer[nMemIndex++] = (byte)ashConfigData.AntennaModelName.Length;     // data len
             foreach (char ch in ashConfigData.AntennaModelName)
-                m_massBuffer[nMemIndex++] = (byte)Convert.ToByte(ch);
+                m_massBuffer[nMemIndex++] = Convert.ToByte(ch);
 
 
             m_massBuffer[nMemIndex++] = (byte)0x05;     // 0x05 = Mapping information
@@ -196,7 +196,7 @@ namespace AntennaSharingHub_ConfigurationTool
                 {
                     int mapValue = (arrayMapping != null) ? arrayMapping[rowCount + 1, colCount + 1] : 0;
                     if (mapValue > 0)
-                        mapDataBit |= (UInt16)((UInt16)(mapValue << (colCount * 2)));
+                        mapDataBit |= (UInt16)(mapValue << (colCount * 2));
                 }
 
                 m_massBuffer[nMemIndex++] = (byte)(mapDataBit & 0xFF);
