@@ -38,13 +38,13 @@ namespace AntennaSharingHub_ConfigurationTool
 
                 if ((ControlByte == 4) && (dataLen > 0) && ((nIndex + dataLen) <= contents.Length)) // AISG Mode & Value
                 {
-                    byte AISG_PROTO_MODE = contents[nIndex++];
+                    byte protoModeBits = contents[nIndex++];
                     
-                    // taking the complement of AISG_PROTO_MODE so that the output is correct
+                    // taking the complement of protoModeBits so that the output is correct
                     for (int cnt=0; cnt<AISG_PORTS_MAX; cnt++)
                     {
                         curAntModelData.arrayAISGProtoModeData[cnt] = true; // true === "SRET"
-                        if ((AISG_PROTO_MODE & (1 << cnt)) > 0)
+                        if ((protoModeBits & (1 << cnt)) > 0)
                             curAntModelData.arrayAISGProtoModeData[cnt] = false; // false === "MRET"                        
                     }
                 }
@@ -99,14 +99,14 @@ namespace AntennaSharingHub_ConfigurationTool
             DumpAntennaShareMapvalues(curAntModelData.AntennaModelName, arrayMapping, curAntModelData.arrayAISGProtoModeData, nCount);
         }
 
-        public static void DumpAntennaShareMapvalues(string antennaModelName, int[,] arrayMapping, bool[] arrayAisgMap, int nRowItems)
+        public static void DumpAntennaShareMapvalues(string antennaModelName, int[,] arrayMapping, bool[] arrayAisgProtoModes, int nRowItems)
         {
             StringBuilder s = new StringBuilder();
             s.Append(string.Format("Antenna Model: {0}\n", antennaModelName));
             s.Append("AISG modes: ");
             for (int cnt =0; cnt<AISG_PORTS_MAX; cnt++)
             {
-                s.Append((arrayAisgMap[cnt] == false) ? "MRET" : "SRET");
+                s.Append((arrayAisgProtoModes[cnt] == false) ? "MRET" : "SRET");
                 s.Append(", ");
             }
 
@@ -184,7 +184,7 @@ namespace AntennaSharingHub_ConfigurationTool
             m_massBuffer[nMemIndex++] = (byte)0x05;     // 0x05 = Mapping information
             m_massBuffer[nMemIndex++] = (byte)(nRowItems * 3);     // data len
 
-            int nMramsFound = 0;
+            int firstMramRET = 0;
             List<char[]> MramBands = new List<char[]>();
             
             for (int rowCount = 0; rowCount < nRowItems; rowCount++)
@@ -205,8 +205,8 @@ namespace AntennaSharingHub_ConfigurationTool
                 // Identify the extended bands
                 if (bandDataArray[rowCount].RET_extended == true)
                 {
-                    if (nMramsFound == 0)
-                        nMramsFound = rowCount + 1;
+                    if (firstMramRET == 0)
+                        firstMramRET = rowCount + 1;
 
                     char[] bandType = new char[2];
                     bandType[0] = bandDataArray[rowCount].array_id[0];
@@ -217,11 +217,11 @@ namespace AntennaSharingHub_ConfigurationTool
             }
 
             // Append Extended Band Info
-            if (nMramsFound > 0 && MramBands.Count > 0)
+            if (firstMramRET > 0 && MramBands.Count > 0)
             {
                 m_massBuffer[nMemIndex++] = (byte)0x0A;     // 0x0A = Extended Antenna Module
                 m_massBuffer[nMemIndex++] = (byte)((MramBands.Count * 2) + 1);     // data len
-                m_massBuffer[nMemIndex++] = (byte)(nMramsFound);
+                m_massBuffer[nMemIndex++] = (byte)(firstMramRET);
                 foreach (char[] band in MramBands)
                 {
                     m_massBuffer[nMemIndex++] = (byte)band[0];
