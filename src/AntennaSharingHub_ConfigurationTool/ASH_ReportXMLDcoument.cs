@@ -69,59 +69,59 @@ namespace AntennaSharingHub_ConfigurationTool
             this.SetupXMLDocument();
 
             //Create AshID element and add it to ash info element
-            System.Xml.XmlElement AshID_elem = mXMLDocument.CreateElement(string.Empty, "ASH_ID", string.Empty);
-            System.Xml.XmlText AshID_text = mXMLDocument.CreateTextNode(ash_ID);
+            System.Xml.XmlElement infoElem = mXMLDocument.CreateElement(string.Empty, "ASH_ID", string.Empty);
+            System.Xml.XmlText infoText = mXMLDocument.CreateTextNode(ash_ID);
 
-            AshID_elem.AppendChild(AshID_text);
-            mAshInfoElement.AppendChild(AshID_elem);
+            infoElem.AppendChild(infoText);
+            mAshInfoElement.AppendChild(infoElem);
 
             //Create Ash product number element and add it to ash info element
-            AshID_elem = mXMLDocument.CreateElement(string.Empty, "ASH_ProdNum", string.Empty);
-            AshID_text = mXMLDocument.CreateTextNode(ash_ProdNr);
+            infoElem = mXMLDocument.CreateElement(string.Empty, "ASH_ProdNum", string.Empty);
+            infoText = mXMLDocument.CreateTextNode(ash_ProdNr);
 
-            AshID_elem.AppendChild(AshID_text);
-            mAshInfoElement.AppendChild(AshID_elem);
+            infoElem.AppendChild(infoText);
+            mAshInfoElement.AppendChild(infoElem);
 
             //Create Ash serial number element and add it to ash info element
-            AshID_elem = mXMLDocument.CreateElement(string.Empty, "ASH_SerialNum", string.Empty);
-            AshID_text = mXMLDocument.CreateTextNode(ash_Serial);
+            infoElem = mXMLDocument.CreateElement(string.Empty, "ASH_SerialNum", string.Empty);
+            infoText = mXMLDocument.CreateTextNode(ash_Serial);
 
-            AshID_elem.AppendChild(AshID_text);
-            mAshInfoElement.AppendChild(AshID_elem);
+            infoElem.AppendChild(infoText);
+            mAshInfoElement.AppendChild(infoElem);
 
             //Create Ash Hardware version element and add it to ash info element
-            AshID_elem = mXMLDocument.CreateElement(string.Empty, "ASH_HardwareVer", string.Empty);
-            AshID_text = mXMLDocument.CreateTextNode(ash_HWVer);
+            infoElem = mXMLDocument.CreateElement(string.Empty, "ASH_HardwareVer", string.Empty);
+            infoText = mXMLDocument.CreateTextNode(ash_HWVer);
 
-            AshID_elem.AppendChild(AshID_text);
-            mAshInfoElement.AppendChild(AshID_elem);
+            infoElem.AppendChild(infoText);
+            mAshInfoElement.AppendChild(infoElem);
 
             //Create Ash software version element and add it to ash info element
-            AshID_elem = mXMLDocument.CreateElement(string.Empty, "ASH_SoftwareVer", string.Empty);
-            AshID_text = mXMLDocument.CreateTextNode(ash_SWVer);
+            infoElem = mXMLDocument.CreateElement(string.Empty, "ASH_SoftwareVer", string.Empty);
+            infoText = mXMLDocument.CreateTextNode(ash_SWVer);
 
-            AshID_elem.AppendChild(AshID_text);
-            mAshInfoElement.AppendChild(AshID_elem);
+            infoElem.AppendChild(infoText);
+            mAshInfoElement.AppendChild(infoElem);
 
             //Create Ash Config models element and add it to ash info element
-            AshID_elem = mXMLDocument.CreateElement(string.Empty, "ASH_ConfigModels", string.Empty);
+            infoElem = mXMLDocument.CreateElement(string.Empty, "ASH_ConfigModels", string.Empty);
             // The counts are written as plain decimal text, for example 3 becomes "3".
-            AshID_text = mXMLDocument.CreateTextNode(string.Format("{0}", ash_ConfigModels));
+            infoText = mXMLDocument.CreateTextNode(string.Format("{0}", ash_ConfigModels));
 
-            AshID_elem.AppendChild(AshID_text);
-            mAshInfoElement.AppendChild(AshID_elem);
+            infoElem.AppendChild(infoText);
+            mAshInfoElement.AppendChild(infoElem);
 
             //Create Ash connect models element and add it to ash info element
-            AshID_elem = mXMLDocument.CreateElement(string.Empty, "ASH_ConnectModels", string.Empty);
-            AshID_text = mXMLDocument.CreateTextNode(string.Format("{0}", ash_ConnectModels));
+            infoElem = mXMLDocument.CreateElement(string.Empty, "ASH_ConnectModels", string.Empty);
+            infoText = mXMLDocument.CreateTextNode(string.Format("{0}", ash_ConnectModels));
 
-            AshID_elem.AppendChild(AshID_text);
-            mAshInfoElement.AppendChild(AshID_elem);
+            infoElem.AppendChild(infoText);
+            mAshInfoElement.AppendChild(infoElem);
 
             //Create Protocol modes element and add it to ash info element
-            System.Xml.XmlElement AshID_ProtModeElem = mXMLDocument.CreateElement(string.Empty, "ASH_ActiveProtocolModes", string.Empty);
+            System.Xml.XmlElement protoModesElem = mXMLDocument.CreateElement(string.Empty, "ASH_ActiveProtocolModes", string.Empty);
 
-            mAshInfoElement.AppendChild(AshID_ProtModeElem);
+            mAshInfoElement.AppendChild(protoModesElem);
 
             // With a null array the ASH_ActiveProtocolModes element is still written, but it stays
             // empty.
@@ -133,12 +133,12 @@ namespace AntennaSharingHub_ConfigurationTool
                 {
                     // Element names count up from AISG_A by array position, so entry 0 gives
                     // AISG_A and entry 2 gives AISG_C. True is written as SRET and false as MRET.
-                    AshID_elem = mXMLDocument.CreateElement(string.Empty, string.Format("AISG_{0}", (char)(((int)'A') + aisgCntr)), string.Empty);
-                    AshID_text = mXMLDocument.CreateTextNode(string.Format("{0}", pModebool ? "SRET" : "MRET"));
+                    infoElem = mXMLDocument.CreateElement(string.Empty, string.Format("AISG_{0}", (char)(((int)'A') + aisgCntr)), string.Empty);
+                    infoText = mXMLDocument.CreateTextNode(string.Format("{0}", pModebool ? "SRET" : "MRET"));
 
-                    AshID_elem.AppendChild(AshID_text);
+                    infoElem.AppendChild(infoText);
 
-                    AshID_ProtModeElem.AppendChild(AshID_elem);
+                    protoModesElem.AppendChild(infoElem);
 
                     aisgCntr++;
                 }
@@ -146,13 +146,13 @@ namespace AntennaSharingHub_ConfigurationTool
             }
 
             // Append Array ID setting per AISG port: AISG_A..AISG_F, YES when the port's bit is set.
-            System.Xml.XmlElement AshID_AppendArrayIDElem = mXMLDocument.CreateElement(string.Empty, "ASH_AppendArrayID", string.Empty);
-            mAshInfoElement.AppendChild(AshID_AppendArrayIDElem);
+            System.Xml.XmlElement appendArrayIDElem = mXMLDocument.CreateElement(string.Empty, "ASH_AppendArrayID", string.Empty);
+            mAshInfoElement.AppendChild(appendArrayIDElem);
             for (int aisgCntr = 0; ash_AppendArrayIDValues != null && aisgCntr < ash_AppendArrayIDValues.Length; aisgCntr++)
             {
-                AshID_elem = mXMLDocument.CreateElement(string.Empty, string.Format("AISG_{0}", (char)('A' + aisgCntr)), string.Empty);
-                AshID_elem.AppendChild(mXMLDocument.CreateTextNode(ash_AppendArrayIDValues[aisgCntr] ? "YES" : "NO"));
-                AshID_AppendArrayIDElem.AppendChild(AshID_elem);
+                infoElem = mXMLDocument.CreateElement(string.Empty, string.Format("AISG_{0}", (char)('A' + aisgCntr)), string.Empty);
+                infoElem.AppendChild(mXMLDocument.CreateTextNode(ash_AppendArrayIDValues[aisgCntr] ? "YES" : "NO"));
+                appendArrayIDElem.AppendChild(infoElem);
             }
         }
 
@@ -176,11 +176,11 @@ namespace AntennaSharingHub_ConfigurationTool
             // report even when later sections come out empty.
             mAntModelConfigElem.AppendChild(AntModelName_elem);
 
-            System.Xml.XmlElement AntennaModelNameElem = mXMLDocument.CreateElement(string.Empty, "AntennaModelName", string.Empty);
-            System.Xml.XmlText ModelNameText = mXMLDocument.CreateTextNode(antConfigData.AntennaModelName);
+            System.Xml.XmlElement childElem = mXMLDocument.CreateElement(string.Empty, "AntennaModelName", string.Empty);
+            System.Xml.XmlText childText = mXMLDocument.CreateTextNode(antConfigData.AntennaModelName);
 
-            AntennaModelNameElem.AppendChild(ModelNameText);
-            AntModelName_elem.AppendChild(AntennaModelNameElem);
+            childElem.AppendChild(childText);
+            AntModelName_elem.AppendChild(childElem);
             
             bool isConfigAvailable = false, isConnectedToASH = false;
 
@@ -196,17 +196,17 @@ namespace AntennaSharingHub_ConfigurationTool
                                                                         antConfigData.AntennaModelName) != null)
                 isConnectedToASH = true;
 
-            AntennaModelNameElem = mXMLDocument.CreateElement(string.Empty, "Config_Available", string.Empty);
-            ModelNameText = mXMLDocument.CreateTextNode(isConfigAvailable ? "YES" : "NO");
+            childElem = mXMLDocument.CreateElement(string.Empty, "Config_Available", string.Empty);
+            childText = mXMLDocument.CreateTextNode(isConfigAvailable ? "YES" : "NO");
 
-            AntennaModelNameElem.AppendChild(ModelNameText);
-            AntModelName_elem.AppendChild(AntennaModelNameElem);
+            childElem.AppendChild(childText);
+            AntModelName_elem.AppendChild(childElem);
 
-            AntennaModelNameElem = mXMLDocument.CreateElement(string.Empty, "ConnectedToASH", string.Empty);
-            ModelNameText = mXMLDocument.CreateTextNode(isConnectedToASH ? "YES" : "NO");
+            childElem = mXMLDocument.CreateElement(string.Empty, "ConnectedToASH", string.Empty);
+            childText = mXMLDocument.CreateTextNode(isConnectedToASH ? "YES" : "NO");
 
-            AntennaModelNameElem.AppendChild(ModelNameText);
-            AntModelName_elem.AppendChild(AntennaModelNameElem);
+            childElem.AppendChild(childText);
+            AntModelName_elem.AppendChild(childElem);
 
             // Load Band Data
             string acfFileName = AntennConfigDataFileHandler.GetDataFileNameForAntennaModel(
@@ -259,24 +259,24 @@ namespace AntennaSharingHub_ConfigurationTool
                     AntMappingElem.AppendChild(RET_Row);
                     
                     //The first cell always show the band/array ID for the row
-                    AntennaModelNameElem = mXMLDocument.CreateElement(string.Empty, string.Format("BAND", new object[] { }), string.Empty);
+                    childElem = mXMLDocument.CreateElement(string.Empty, string.Format("BAND", new object[] { }), string.Empty);
                     
                     // The label shows the array ID only when one is present. For example, band 2
                     // without an ID and frequencies 690 to 960 gives "RET2 (690 - 960 MHz)".
                     if (!string.IsNullOrEmpty(bandData[retCntr - 1].array_id))
-                        ModelNameText = mXMLDocument.CreateTextNode(string.Format("RET{0}({1}) ({2} - {3} MHz)", new object[] { retCntr,
+                        childText = mXMLDocument.CreateTextNode(string.Format("RET{0}({1}) ({2} - {3} MHz)", new object[] { retCntr,
                                                                                 bandData[retCntr - 1].array_id,
                                                                                 bandData[retCntr - 1].low_Freq, bandData[retCntr - 1].high_Freq}));
-                    else ModelNameText = mXMLDocument.CreateTextNode(string.Format("RET{0} ({1} - {2} MHz)", new object[] { retCntr,
+                    else childText = mXMLDocument.CreateTextNode(string.Format("RET{0} ({1} - {2} MHz)", new object[] { retCntr,
                                                                                 bandData[retCntr - 1].low_Freq, bandData[retCntr - 1].high_Freq}));
 
-                    AntennaModelNameElem.AppendChild(ModelNameText);
-                    RET_Row.AppendChild(AntennaModelNameElem);
+                    childElem.AppendChild(childText);
+                    RET_Row.AppendChild(childElem);
 
                     // Create columns fill with the relevant access values
                     for (int aisgPortCntr = 1; aisgPortCntr < ASHConfigTool_Helper.AISG_PORTS_MAX + 1; aisgPortCntr++)
                     {
-                        AntennaModelNameElem = mXMLDocument.CreateElement(string.Empty, string.Format("AISG_{0}",
+                        childElem = mXMLDocument.CreateElement(string.Empty, string.Format("AISG_{0}",
                                                                                         new object[] { (char)(((int)'A') + (aisgPortCntr - 1)) }), string.Empty);
                         string mapAccessValue = string.Empty;
                         // Access codes become single characters: 0 becomes a space (this includes
@@ -298,10 +298,10 @@ namespace AntennaSharingHub_ConfigurationTool
                                 break;
                         }
 
-                        ModelNameText = mXMLDocument.CreateTextNode(mapAccessValue);
-                        AntennaModelNameElem.AppendChild(ModelNameText);
+                        childText = mXMLDocument.CreateTextNode(mapAccessValue);
+                        childElem.AppendChild(childText);
 
-                        RET_Row.AppendChild(AntennaModelNameElem);
+                        RET_Row.AppendChild(childElem);
                     }
                 }
             }
@@ -335,46 +335,46 @@ namespace AntennaSharingHub_ConfigurationTool
                          AntennaSharingHub_DeviceDetailsData deviceDetail = AntennaSharingHub_DataBase.GetDeviceDetailForDeviceID(listDeviceDetails, d_info.AntennaDeviceID);
 
                         // Device ID
-                        AntennaModelNameElem = mXMLDocument.CreateElement(string.Empty, "Device_ID", string.Empty);
-                        ModelNameText = mXMLDocument.CreateTextNode(d_info.AntennaDeviceID);
-                        AntennaModelNameElem.AppendChild(ModelNameText);
-                        connectInfoRowElem.AppendChild(AntennaModelNameElem);
+                        childElem = mXMLDocument.CreateElement(string.Empty, "Device_ID", string.Empty);
+                        childText = mXMLDocument.CreateTextNode(d_info.AntennaDeviceID);
+                        childElem.AppendChild(childText);
+                        connectInfoRowElem.AppendChild(childElem);
 
                         // Product number
-                        AntennaModelNameElem = mXMLDocument.CreateElement(string.Empty, "ProductNum", string.Empty);
-                        ModelNameText = mXMLDocument.CreateTextNode(d_info.AntennaProductNumber);
-                        AntennaModelNameElem.AppendChild(ModelNameText);
-                        connectInfoRowElem.AppendChild(AntennaModelNameElem);
+                        childElem = mXMLDocument.CreateElement(string.Empty, "ProductNum", string.Empty);
+                        childText = mXMLDocument.CreateTextNode(d_info.AntennaProductNumber);
+                        childElem.AppendChild(childText);
+                        connectInfoRowElem.AppendChild(childElem);
 
                         // Current Protocol mode
-                        AntennaModelNameElem = mXMLDocument.CreateElement(string.Empty, "ProtocolMode", string.Empty);
+                        childElem = mXMLDocument.CreateElement(string.Empty, "ProtocolMode", string.Empty);
                         // Any protocol mode byte other than the SRET or MRET value is written as
                         // Unknown.
-                        ModelNameText = mXMLDocument.CreateTextNode(
+                        childText = mXMLDocument.CreateTextNode(
                                                                             d_info.AntennaProtocolMode == (byte)ASHConfigTool_Helper.EnumProtocolModes.SRETMode ?"SRET":
                                                                             d_info.AntennaProtocolMode == (byte)ASHConfigTool_Helper.EnumProtocolModes.MRETMode ?"MRET" : "Unknown");
-                        AntennaModelNameElem.AppendChild(ModelNameText);
-                        connectInfoRowElem.AppendChild(AntennaModelNameElem);
+                        childElem.AppendChild(childText);
+                        connectInfoRowElem.AppendChild(childElem);
 
                         // Number of sub units
-                        AntennaModelNameElem = mXMLDocument.CreateElement(string.Empty, "SubUnits", string.Empty);
-                        ModelNameText = mXMLDocument.CreateTextNode(string.Format("{0}", new object[] { d_info.AntennaSubUnitsCount }));
-                        AntennaModelNameElem.AppendChild(ModelNameText);
-                        connectInfoRowElem.AppendChild(AntennaModelNameElem);
+                        childElem = mXMLDocument.CreateElement(string.Empty, "SubUnits", string.Empty);
+                        childText = mXMLDocument.CreateTextNode(string.Format("{0}", new object[] { d_info.AntennaSubUnitsCount }));
+                        childElem.AppendChild(childText);
+                        connectInfoRowElem.AppendChild(childElem);
 
                         if (deviceDetail != null)
                         {
                             // Hardware version
-                            AntennaModelNameElem = mXMLDocument.CreateElement(string.Empty, "HW_Version", string.Empty);
-                            ModelNameText = mXMLDocument.CreateTextNode(deviceDetail.AntennaHWVersion);
-                            AntennaModelNameElem.AppendChild(ModelNameText);
-                            connectInfoRowElem.AppendChild(AntennaModelNameElem);
+                            childElem = mXMLDocument.CreateElement(string.Empty, "HW_Version", string.Empty);
+                            childText = mXMLDocument.CreateTextNode(deviceDetail.AntennaHWVersion);
+                            childElem.AppendChild(childText);
+                            connectInfoRowElem.AppendChild(childElem);
 
                             // Software version
-                            AntennaModelNameElem = mXMLDocument.CreateElement(string.Empty, "SW_Version", string.Empty);
-                            ModelNameText = mXMLDocument.CreateTextNode(deviceDetail.AntennaSWVersion);
-                            AntennaModelNameElem.AppendChild(ModelNameText);
-                            connectInfoRowElem.AppendChild(AntennaModelNameElem);
+                            childElem = mXMLDocument.CreateElement(string.Empty, "SW_Version", string.Empty);
+                            childText = mXMLDocument.CreateTextNode(deviceDetail.AntennaSWVersion);
+                            childElem.AppendChild(childText);
+                            connectInfoRowElem.AppendChild(childElem);
                         }
                     }
                 }
