@@ -29,7 +29,7 @@ namespace AntennaSharingHub_ConfigurationTool
         /// has run. AddReportAntennaConfigInfo appends to mAntModelConfigElem without checking it,
         /// so it depends on that call order.
         /// </summary>
-        System.Xml.XmlElement mREportElement = null;
+        System.Xml.XmlElement mReportElement = null;
         System.Xml.XmlElement mAshInfoElement = null;
         System.Xml.XmlElement mAntModelConfigElem = null;
 
@@ -48,16 +48,16 @@ namespace AntennaSharingHub_ConfigurationTool
             mXMLDocument.InsertBefore(xmldecl, root);
 
             //Create report element and add it to the document
-            mREportElement = mXMLDocument.CreateElement(string.Empty, "ASH_Report", string.Empty);
-            mXMLDocument.AppendChild(mREportElement);
+            mReportElement = mXMLDocument.CreateElement(string.Empty, "ASH_Report", string.Empty);
+            mXMLDocument.AppendChild(mReportElement);
 
             //Create Ash Information element and add it to report element
             mAshInfoElement = mXMLDocument.CreateElement(string.Empty, "ASH_Information", string.Empty);
-            mREportElement.AppendChild(mAshInfoElement);
+            mReportElement.AppendChild(mAshInfoElement);
 
             //Create  Antenna and configuration information element and add it to report element
             mAntModelConfigElem = mXMLDocument.CreateElement(string.Empty, "ASH_AntennaConfigInfo", string.Empty);
-            mREportElement.AppendChild(mAntModelConfigElem);
+            mReportElement.AppendChild(mAntModelConfigElem);
         }
 
         public void Add_ASHInformation( string ash_ID,  string ash_ProdNr, string ash_Serial, string ash_HWVer, string ash_SWVer, 
@@ -134,7 +134,7 @@ namespace AntennaSharingHub_ConfigurationTool
                     // Element names count up from AISG_A by array position, so entry 0 gives
                     // AISG_A and entry 2 gives AISG_C. True is written as SRET and false as MRET.
                     infoElem = mXMLDocument.CreateElement(string.Empty, string.Format("AISG_{0}", (char)(((int)'A') + aisgCntr)), string.Empty);
-                    infoText = mXMLDocument.CreateTextNode(string.Format("{0}", pModebool ? "SRET" : "MRET"));
+                    infoText = mXMLDocument.CreateTextNode(pModebool ? "SRET" : "MRET");
 
                     infoElem.AppendChild(infoText);
 
@@ -259,7 +259,7 @@ namespace AntennaSharingHub_ConfigurationTool
                     AntMappingElem.AppendChild(RET_Row);
                     
                     //The first cell always show the band/array ID for the row
-                    childElem = mXMLDocument.CreateElement(string.Empty, string.Format("BAND", new object[] { }), string.Empty);
+                    childElem = mXMLDocument.CreateElement(string.Empty, "BAND", string.Empty);
                     
                     // The label shows the array ID only when one is present. For example, band 2
                     // without an ID and frequencies 690 to 960 gives "RET2 (690 - 960 MHz)".
@@ -285,16 +285,16 @@ namespace AntennaSharingHub_ConfigurationTool
                         switch (antShareMapArray[retCntr, aisgPortCntr])
                         {
                             case 0:
-                                mapAccessValue = string.Format(" ");
+                                mapAccessValue = " ";
                                 break;
                             case 1:
-                                mapAccessValue = string.Format("F");
+                                mapAccessValue = "F";
                                 break;
                             case 2:
-                                mapAccessValue = string.Format("R");
+                                mapAccessValue = "R";
                                 break;
                             default:
-                                mapAccessValue = string.Format("U");
+                                mapAccessValue = "U";
                                 break;
                         }
 
@@ -307,7 +307,7 @@ namespace AntennaSharingHub_ConfigurationTool
             }
 
             //Create connected RET info element and add it to antenna model element
-            System.Xml.XmlElement connectInfoElem = mXMLDocument.CreateElement(string.Empty, string.Format("ConnectedRET_Info", new object[] { }), string.Empty);
+            System.Xml.XmlElement connectInfoElem = mXMLDocument.CreateElement(string.Empty, "ConnectedRET_Info", string.Empty);
             AntModelName_elem.AppendChild(connectInfoElem);
 
             // Add connected RET info if device is connected
@@ -327,7 +327,7 @@ namespace AntennaSharingHub_ConfigurationTool
                     if (d_info.AntennaModelName == antConfigData.AntennaModelName)
                     {
                         System.Xml.XmlElement connectInfoRowElem = mXMLDocument.CreateElement(string.Empty,
-                                                                    string.Format("ConnectedRET", new object[] { }), string.Empty);
+                                                                    "ConnectedRET", string.Empty);
                         connectInfoElem.AppendChild(connectInfoRowElem);
                         
                          // Details are looked up by device ID and may be missing. In that case the
@@ -358,7 +358,7 @@ namespace AntennaSharingHub_ConfigurationTool
 
                         // Number of sub units
                         childElem = mXMLDocument.CreateElement(string.Empty, "SubUnits", string.Empty);
-                        childText = mXMLDocument.CreateTextNode(string.Format("{0}", new object[] { d_info.AntennaSubUnitsCount }));
+                        childText = mXMLDocument.CreateTextNode(string.Format("{0}", d_info.AntennaSubUnitsCount));
                         childElem.AppendChild(childText);
                         connectInfoRowElem.AppendChild(childElem);
 
@@ -394,9 +394,9 @@ namespace AntennaSharingHub_ConfigurationTool
         /// Writes the current tree to the given path through XmlDocument.Save. It does not reset
         /// anything, so it can be called after all models have been added.
         /// </summary>
-        public void SaveXMLDocument(string folderPath)
+        public void SaveXMLDocument(string filePath)
         {
-            mXMLDocument.Save(folderPath);
+            mXMLDocument.Save(filePath);
         }
     }
 }
