@@ -299,8 +299,8 @@ namespace AntennaSharingHub_ConfigurationTool
             htmlToPdfDocument.Footer.Layout(footerHeaderHtml);
 
             // Page number text with {PageCount} and {CrtPage} tags
-            System.Drawing.Font fontHelvetica = new System.Drawing.Font(new System.Drawing.FontFamily("Times New Roman"), 8, System.Drawing.GraphicsUnit.Point);
-            PdfText pdfHTMLPageNumText = new PdfText(5, footerHeight - 12, "Page {CrtPage} of {PageCount}", fontHelvetica);
+            System.Drawing.Font pageNumFont = new System.Drawing.Font(new System.Drawing.FontFamily("Times New Roman"), 8, System.Drawing.GraphicsUnit.Point);
+            PdfText pdfHTMLPageNumText = new PdfText(5, footerHeight - 12, "Page {CrtPage} of {PageCount}", pageNumFont);
             // can align the footer to left, center or right
             pdfHTMLPageNumText.HorizontalAlign = PdfTextHAlign.Center;
             // embed the system font to the pdf text
@@ -481,10 +481,10 @@ namespace AntennaSharingHub_ConfigurationTool
 
         private void txtb_marginT_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            bool isValid = false;
+            bool isInvalid = false;
             // Get the control
-            TextBox txtb_ctrl_IS_ID = e.Source as TextBox;
-            if (txtb_ctrl_IS_ID == null)
+            TextBox marginTextBox = e.Source as TextBox;
+            if (marginTextBox == null)
                 return;
             // get the string of selected control
             string newText = e.Text;
@@ -493,24 +493,24 @@ namespace AntennaSharingHub_ConfigurationTool
 
             // construct the merged string for verification
             string mergedText = string.Empty;
-            if (!string.IsNullOrEmpty(txtb_ctrl_IS_ID.SelectedText))
+            if (!string.IsNullOrEmpty(marginTextBox.SelectedText))
             {
-                string firstPart     = txtb_ctrl_IS_ID.Text.Substring(0, txtb_ctrl_IS_ID.SelectionStart);
-                string lastPart     = txtb_ctrl_IS_ID.Text.Substring(txtb_ctrl_IS_ID.SelectionStart + txtb_ctrl_IS_ID.SelectionLength,
-                                               txtb_ctrl_IS_ID.Text.Length - (txtb_ctrl_IS_ID.SelectionStart + txtb_ctrl_IS_ID.SelectionLength));
+                string firstPart     = marginTextBox.Text.Substring(0, marginTextBox.SelectionStart);
+                string lastPart     = marginTextBox.Text.Substring(marginTextBox.SelectionStart + marginTextBox.SelectionLength,
+                                               marginTextBox.Text.Length - (marginTextBox.SelectionStart + marginTextBox.SelectionLength));
                 mergedText = firstPart + newText + lastPart;
             }
             else
             {
-                string firstPart = txtb_ctrl_IS_ID.Text.Substring(0, txtb_ctrl_IS_ID.SelectionStart);
-                string lastPart = txtb_ctrl_IS_ID.Text.Substring(txtb_ctrl_IS_ID.SelectionStart,
-                                               txtb_ctrl_IS_ID.Text.Length - txtb_ctrl_IS_ID.SelectionStart);
+                string firstPart = marginTextBox.Text.Substring(0, marginTextBox.SelectionStart);
+                string lastPart = marginTextBox.Text.Substring(marginTextBox.SelectionStart,
+                                               marginTextBox.Text.Length - marginTextBox.SelectionStart);
                 mergedText = firstPart + newText + lastPart;
             }
-            isValid = !regexObj.IsMatch(mergedText);
+            isInvalid = !regexObj.IsMatch(mergedText);
 
             // inform the sytem that it has handled the control itself if the input is invalid.
-            e.Handled = isValid;
+            e.Handled = isInvalid;
         }
     }
 }
