@@ -85,7 +85,7 @@ namespace AntennaSharingHub_ConfigurationTool
                     {
                         // Delete is offered only for STATE_CONFIGURED; STATE_NOCONFIG_PRESENT and
                         // any other state, such as STATE_EDITED, disable it.
-                        deleteConfigBtn.IsEnabled = (dataObj.AntennaConfiguredState == STATE_ANTCONFIG.STATE_CONFIGURED) ? true : false;
+                        deleteConfigBtn.IsEnabled = (dataObj.AntennaConfiguredState == STATE_ANTCONFIG.STATE_CONFIGURED);
                         eventAntennaModelSelected(AISG_COMM_MSG_TYPE.MSG_VIEWLIST_SHOW_AMODEL, dataObj.AntennaModelName);
                     }
                 }
@@ -239,7 +239,7 @@ namespace AntennaSharingHub_ConfigurationTool
 
             // Orders first-level items by model name with String.Compare, which is culture-aware;
             // InsertSorted uses it to place each new model row.
-            Comparison<HubListViewItem> comparison_Antenna_Weightage = delegate (HubListViewItem s1, HubListViewItem s2)
+            Comparison<HubListViewItem> compareModelNames = delegate (HubListViewItem s1, HubListViewItem s2)
             {
                 return String.Compare(s1.AntennaModelName, s2.AntennaModelName);
             };
@@ -313,7 +313,7 @@ namespace AntennaSharingHub_ConfigurationTool
                             string antInfo = string.Format("Product Number:  {0} \nHardware Version:  {1} \nSoftware Version:  {2}\nProtocol Mode: {3}\nSubunits: {4}", devInfo.AntennaProductNumber,
                                                                                                                                                         devDetailsData.AntennaHWVersion, 
                                                                                                                                                         devDetailsData.AntennaSWVersion,
-                                                                                                                                                        (devInfo.AntennaProtocolMode == 0x01) ? "SRET" : (devInfo.AntennaProtocolMode == 0x11 ? "MRET" : "unkown"), 
+                                                                                                                                                        (devInfo.AntennaProtocolMode == (byte)ASHConfigTool_Helper.EnumProtocolModes.SRETMode) ? "SRET" : (devInfo.AntennaProtocolMode == (byte)ASHConfigTool_Helper.EnumProtocolModes.MRETMode ? "MRET" : "unkown"), 
                                                                                                                                                         devInfo.AntennaSubUnitsCount);
                             // The format string already holds real newlines; this Replace only
                             // turns literal backslash-n sequences coming from the device data into
@@ -339,7 +339,7 @@ namespace AntennaSharingHub_ConfigurationTool
                 hubViewItem_FirstLevel.AntennaModelName_ToolTipInfo = antModel_TooltipStr;
 
                 // Finally add the created object to the list, Sorted list
-                hubViewDataSource.HubViewDataSourceList.InsertSorted(hubViewItem_FirstLevel, comparison_Antenna_Weightage); 
+                hubViewDataSource.HubViewDataSourceList.InsertSorted(hubViewItem_FirstLevel, compareModelNames); 
             }
 
             // Select the first item 
@@ -407,8 +407,7 @@ namespace AntennaSharingHub_ConfigurationTool
             // The tab index is cast straight to TAB_VIEWTYPE, so the enum values must match the
             // tab order in the XAML, with Hub View first and File View second. With no tab
             // selected the result is (TAB_VIEWTYPE)-1.
-            int selIndex = tabControl.SelectedIndex;
-            return (TAB_VIEWTYPE)selIndex;
+            return (TAB_VIEWTYPE)tabControl.SelectedIndex;
         }
 
         /// <summary>
@@ -436,9 +435,9 @@ namespace AntennaSharingHub_ConfigurationTool
             if (tabType == TAB_VIEWTYPE.TAB_TYPE_HUB)
             {
                 // Get first details
-                foreach (HubListViewItem sob in HubViewTreeListViewCtrl.Items)
+                foreach (HubListViewItem hubItem in HubViewTreeListViewCtrl.Items)
                 {
-                    if (sob.AntennaModelName == loadedHubConfigData.AntennaModelName)
+                    if (hubItem.AntennaModelName == loadedHubConfigData.AntennaModelName)
                     {
                         bRet = true;
                         // Update the handle object with the new data
@@ -461,9 +460,9 @@ namespace AntennaSharingHub_ConfigurationTool
             else if (tabType == TAB_VIEWTYPE.TAB_TYPE_FILES)
             {
                 // Set the file selected index
-                foreach (FileViewList_BindData sob in listBoxFilesView.Items)
+                foreach (FileViewList_BindData fileItem in listBoxFilesView.Items)
                 {
-                    if (sob.AntennaModelName == loadedHubConfigData.AntennaModelName)
+                    if (fileItem.AntennaModelName == loadedHubConfigData.AntennaModelName)
                     {
                         bRet = true;
                         // Update the handle object with the new data
@@ -472,7 +471,7 @@ namespace AntennaSharingHub_ConfigurationTool
                         // selection actually changes, and that handler raises
                         // MSG_VIEWLIST_SHOW_AMODEL. The explicit raise below also covers an item
                         // that was already selected, where no change event fires.
-                        listBoxFilesView.SelectedItem = sob;
+                        listBoxFilesView.SelectedItem = fileItem;
                         if (listBoxFilesView.SelectedItem == null)
                         {
                             break;
@@ -573,9 +572,9 @@ namespace AntennaSharingHub_ConfigurationTool
             if (HubViewTreeListViewCtrl.Items != null && HubViewTreeListViewCtrl.Items.Count > 0)
             {
                 // Loop to find any item with edited state
-                foreach (HubListViewItem obj in HubViewTreeListViewCtrl.Items)
+                foreach (HubListViewItem hubItem in HubViewTreeListViewCtrl.Items)
                 {
-                    if(obj.isFirstLevelItem && obj.AntennaConfiguredState == STATE_ANTCONFIG.STATE_EDITED)
+                    if(hubItem.isFirstLevelItem && hubItem.AntennaConfiguredState == STATE_ANTCONFIG.STATE_EDITED)
                     {
                         isEditedConfiData = true;
                         break;
@@ -589,9 +588,9 @@ namespace AntennaSharingHub_ConfigurationTool
                 if (listBoxFilesView.Items != null && listBoxFilesView.Items.Count > 0)
                 {
                     // Loop to find any item with edited state
-                    foreach (FileViewList_BindData obj in listBoxFilesView.Items)
+                    foreach (FileViewList_BindData fileItem in listBoxFilesView.Items)
                     {
-                        if (obj.AntennaConfigChangeState == STATE_ANTCONFIG.STATE_EDITED)
+                        if (fileItem.AntennaConfigChangeState == STATE_ANTCONFIG.STATE_EDITED)
                         {
                             isEditedConfiData = true;
                             break;
@@ -664,13 +663,13 @@ namespace AntennaSharingHub_ConfigurationTool
         public void UpdateStatus_InHubViewListForAntModel(string antennaModelName, STATE_ANTCONFIG configState)
         {
             // find the model to update
-            foreach (HubListViewItem bsob in hubViewDataSource.HubViewDataSourceList)
+            foreach (HubListViewItem hubItem in hubViewDataSource.HubViewDataSourceList)
             {
                 // Searches only the first-level models in the bound source, by exact
                 // case-sensitive name, and updates the first match; an unknown name is ignored.
-                if (bsob.AntennaModelName == antennaModelName)
+                if (hubItem.AntennaModelName == antennaModelName)
                 {
-                    bsob.AntennaConfiguredState = configState;
+                    hubItem.AntennaConfiguredState = configState;
                     break;
                 }
             }
@@ -684,14 +683,14 @@ namespace AntennaSharingHub_ConfigurationTool
         public void UpdateStatus_InFileViewListForAntModel(string antennaModelName, STATE_ANTCONFIG configState)
         {
             // Find the model to update
-            foreach (FileViewList_BindData bsob in listBoxFilesView.Items)
+            foreach (FileViewList_BindData fileItem in listBoxFilesView.Items)
             {
                 // Updates the first item with this exact name; an unknown name is ignored. The
                 // list template shows only AntennaModelName, so this state feeds
                 // IsAnyConfigDataChangedInViewLists rather than the display.
-                if (bsob.AntennaModelName == antennaModelName)
+                if (fileItem.AntennaModelName == antennaModelName)
                 {
-                    bsob.AntennaConfigChangeState = configState;
+                    fileItem.AntennaConfigChangeState = configState;
                     break;
                 }
             }
