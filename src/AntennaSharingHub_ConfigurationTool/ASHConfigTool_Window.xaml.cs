@@ -660,20 +660,20 @@ namespace AntennaSharingHub_ConfigurationTool {
 			}
 
 			// Load the header only (45 bytes), if invalid return
-			byte[] readLocalUpgradeReqqseBuffer = null;
+			byte[] headerBuffer = null;
 			try {
 				using (FileStream stream = new FileStream(upgradeFile, FileMode.Open, FileAccess.Read)) {
-					readLocalUpgradeReqqseBuffer = new byte[45];
-					if (stream.Read(readLocalUpgradeReqqseBuffer, 0, 45) != 45) {
-						readLocalUpgradeReqqseBuffer = null;
+					headerBuffer = new byte[45];
+					if (stream.Read(headerBuffer, 0, 45) != 45) {
+						headerBuffer = null;
 					}
 				}
 			} catch (Exception exp) {
 				throw exp;
 			}
 
-			if ((readLocalUpgradeReqqseBuffer == null) || ((readLocalUpgradeReqqseBuffer != null) &&
-				(readLocalUpgradeReqqseBuffer.Length != 45))) {
+			if ((headerBuffer == null) || ((headerBuffer != null) &&
+				(headerBuffer.Length != 45))) {
 				return isOutdated;
 			}
 
@@ -682,9 +682,9 @@ namespace AntennaSharingHub_ConfigurationTool {
 			byte[] dataVersDateTimeText = new byte[12];
 
 			// Copy the extracted text string
-			Array.Copy(readLocalUpgradeReqqseBuffer, 18,
+			Array.Copy(headerBuffer, 18,
 				dataVersText, 0, 11);
-			Array.Copy(readLocalUpgradeReqqseBuffer, 29,
+			Array.Copy(headerBuffer, 29,
 				dataVersDateTimeText, 0, 12);
 
 			string dataVersTextStr = System.Text.Encoding.UTF8.GetString(dataVersText);
@@ -692,14 +692,14 @@ namespace AntennaSharingHub_ConfigurationTool {
 
 			// Check the FW version - if greater than the hub FW then do FW update
 			CultureInfo culture = CultureInfo.InvariantCulture;
-			Version dwQWord_Major = null;
-			Version dwDWord_Minor = null;
+			Version fileVersion = null;
+			Version hubVersion = null;
 
 			if (!string.IsNullOrEmpty(dataVersTextStr)) {
 				if (!string.IsNullOrEmpty(hubSWVersion)) {
 					// Part by part, so "6.31.2" is newer than "6.30.88"; a version that does not parse stays null
-					Version.TryParse(dataVersTextStr.Trim('\0', ' '), out dwQWord_Major);
-					Version.TryParse(hubSWVersion.Trim('\0', ' '), out dwDWord_Minor);
+					Version.TryParse(dataVersTextStr.Trim('\0', ' '), out fileVersion);
+					Version.TryParse(hubSWVersion.Trim('\0', ' '), out hubVersion);
 
 					fileSWVersion = dataVersTextStr;
 				}
@@ -707,7 +707,7 @@ namespace AntennaSharingHub_ConfigurationTool {
 
 			// Convert Hub's SW Build Date and upload file build date to DateTime values to compare
 			if (!string.IsNullOrEmpty(hubProductionDate)) {
-				DateTime temp_hubProduction = DateTime.Now;
+				DateTime parsedHubDate = DateTime.Now;
 
 				// Hub's date "Feb. 27, 2020" comes out with a period after abbreviated months except-
 				// ... "May", "Jun", "Jul" and "Sept" is abbreviated as "Sept." and not "Sep." 
@@ -716,8 +716,8 @@ namespace AntennaSharingHub_ConfigurationTool {
 					hubProductionDate = hubProductionDate.Replace("Sept", "Sep");
 				}
 
-				if (DateTime.TryParse(hubProductionDate, culture, DateTimeStyles.None, out temp_hubProduction)) {
-					date_build_Hub = new DateTime(temp_hubProduction.Year, temp_hubProduction.Month, temp_hubProduction.Day, temp_hubProduction.Hour, temp_hubProduction.Minute, 0);
+				if (DateTime.TryParse(hubProductionDate, culture, DateTimeStyles.None, out parsedHubDate)) {
+					date_build_Hub = new DateTime(parsedHubDate.Year, parsedHubDate.Month, parsedHubDate.Day, parsedHubDate.Hour, parsedHubDate.Minute, 0);
 				}
 			}
 
@@ -730,10 +730,10 @@ namespace AntennaSharingHub_ConfigurationTool {
 			} 
 
 			// Do the numeric compares...
-			if ((dwQWord_Major != null) && (dwDWord_Minor != null)) {
-				if (dwDWord_Minor < dwQWord_Major) {
+			if ((fileVersion != null) && (hubVersion != null)) {
+				if (hubVersion < fileVersion) {
 					isOutdated = true;
-				} else if (dwDWord_Minor == dwQWord_Major) {
+				} else if (hubVersion == fileVersion) {
 					if (date_build_Hub.CompareTo(date_build_FWFile) < 0) {
 						isOutdated = true;
 					}
