@@ -257,7 +257,7 @@ namespace AntennaSharingHub_ConfigurationTool {
 			param.expObject = null;
 
 			try {
-				DoGetAntennaDataFromHubAndUpdateView2(param.hubDeviceID, param.isRefresh);
+				DoGetAntennaDataFromHub(param.hubDeviceID, param.isRefresh);
 				param.isRunSuccess = true;
 			} catch (Exception exp) {
 				param.expObject = exp;
@@ -505,10 +505,10 @@ namespace AntennaSharingHub_ConfigurationTool {
 
 					obj_AISGComm.SendASHConfigData(currentASHGhostDeviceID, sendData.ASH_ConfigData_Buffer);
 				} else if (msgtype == AISG_COMM_MSG_TYPE.MSG_ASH_GHOST_STATUS_CHANGE) {
-					DeviceStatusChanged obj = dataObject as DeviceStatusChanged;
-					if (obj != null) {
+					DeviceStatusChanged statusChange = dataObject as DeviceStatusChanged;
+					if (statusChange != null) {
 						// Update the status
-						switch (obj.Status_t) {
+						switch (statusChange.Status_t) {
 							case Status_t.CONNECTED:
 								HubStatusReportLabel.Tag = "1"; // Updates the UI label - 1=Green,2=Red,3=Yellow
 								break;
@@ -526,7 +526,7 @@ namespace AntennaSharingHub_ConfigurationTool {
 								break;
 						}
 
-						hubStatusReportItem.StatusComponentTitleText = obj.Status;
+						hubStatusReportItem.StatusComponentTitleText = statusChange.Status;
 					}
 				} else if (msgtype == AISG_COMM_MSG_TYPE.MSG_ASH_GHOST_DEVICE_DISCONNECTED) {
 					// Clean out the Hub view data list
@@ -815,7 +815,7 @@ namespace AntennaSharingHub_ConfigurationTool {
 			workerDoGetASHData.RunWorkerAsync(param);
 		}
 
-		private void DoGetAntennaDataFromHubAndUpdateView2(String hubDeviceID, Boolean isRefresh) {
+		private void DoGetAntennaDataFromHub(String hubDeviceID, Boolean isRefresh) {
 
 			// Clean out the current 'List<AntennaSharingHub_DataBase>' for this refresh
 			if (list_HubViewAntModelData != null) {
@@ -1442,11 +1442,11 @@ namespace AntennaSharingHub_ConfigurationTool {
 					AntennaSharingHub_ConfigData configEntry = new AntennaSharingHub_ConfigData();
 
 					// Get the model name from one of the opened ANT
-					var obj_section = "header";
+					var section = "header";
 					if ((filePath.ToLower().EndsWith(".ini")) || (filePath.ToLower().EndsWith(".def"))) {
-						obj_section = "general";
+						section = "general";
 					}
-					var modelName = (String)AntennConfigDataFileHandler.LoadAntConfigDataFromFile(obj_section, "model", string.Empty, filePath);
+					var modelName = (String)AntennConfigDataFileHandler.LoadAntConfigDataFromFile(section, "model", string.Empty, filePath);
 
 					// if model name available, assign as model name else assign filename without extension as model name
 					if (!String.IsNullOrEmpty((String)modelName)) {
