@@ -271,7 +271,7 @@ namespace AntennaSharingHub_ConfigurationTool {
 			const byte isEnabled = 1;
 			const byte isActive = 2;
 
-			for (int i = 1; i <= 6; i++) {
+			for (int i = 1; i <= ASHConfigTool_Helper.AISG_PORTS_MAX; i++) {
 				byte tagValue = notEnabled;
 
 				if (aisgProtoModes != null) {
@@ -304,7 +304,7 @@ namespace AntennaSharingHub_ConfigurationTool {
 				}
 
 				// TEXTActiveProtocolMode
-				TEXTActiveProtocolMode.IsEnabled = (tagValue == notEnabled) ? false : true;
+				TEXTActiveProtocolMode.IsEnabled = (tagValue != notEnabled);
 			}
 		}
 
@@ -313,27 +313,27 @@ namespace AntennaSharingHub_ConfigurationTool {
 		}
 
 		private bool[] GetHubActiveStatusValues() {
-			bool[] retValues = new bool[6];
+			bool[] retValues = new bool[ASHConfigTool_Helper.AISG_PORTS_MAX];
 			int nIndex = 0;
 			int status = 0;
 
 			status = GetLabelTageValueAsInt(HubCurProtoModeReport_A);
-			retValues[nIndex++] = (status == 2) ? true : false;
+			retValues[nIndex++] = (status == 2);
 
 			status = GetLabelTageValueAsInt(HubCurProtoModeReport_B);
-			retValues[nIndex++] = (status == 2) ? true : false;
+			retValues[nIndex++] = (status == 2);
 
 			status = GetLabelTageValueAsInt(HubCurProtoModeReport_C);
-			retValues[nIndex++] = (status == 2) ? true : false;
+			retValues[nIndex++] = (status == 2);
 
 			status = GetLabelTageValueAsInt(HubCurProtoModeReport_D);
-			retValues[nIndex++] = (status == 2) ? true : false;
+			retValues[nIndex++] = (status == 2);
 
 			status = GetLabelTageValueAsInt(HubCurProtoModeReport_E);
-			retValues[nIndex++] = (status == 2) ? true : false;
+			retValues[nIndex++] = (status == 2);
 
 			status = GetLabelTageValueAsInt(HubCurProtoModeReport_F);
-			retValues[nIndex++] = (status == 2) ? true : false;
+			retValues[nIndex++] = (status == 2);
 
 			return retValues;
 		}
@@ -480,7 +480,7 @@ namespace AntennaSharingHub_ConfigurationTool {
 					// Get the active AISG Port modes of the Hub
 					try {
 						DoGetAntennaDataFromHubAndUpdateView_CONNECT(entryBase.GetStringValueForKey(DeviceTableEntryBase.RECORD_ID.DEVICE_ID),
-							(DeviceTableEntryBase)dataObject);
+							entryBase);
 					} catch (Exception) {
 						DisplayCommErrorMessage();
 					}
@@ -1115,7 +1115,7 @@ namespace AntennaSharingHub_ConfigurationTool {
 
 		private void btnAbout_Click(object sender, RoutedEventArgs e) {
 			HelpAboutDlg abtDlg = new HelpAboutDlg() { Owner = this, };
-			System.Nullable<bool> dlgResult = abtDlg.ShowDialog();
+			abtDlg.ShowDialog();
 		}
 
 		private void btnReports_Click(object sender, RoutedEventArgs e) {
@@ -1350,7 +1350,7 @@ namespace AntennaSharingHub_ConfigurationTool {
 
 				// Check the header
 				if ((buffer[0] != 0x43) || (buffer[1] != 0x41) || (buffer[2] != 0x53) || (buffer[3] != 0x48) ||
-					(buffer[4] != 0x4D) || (buffer[5] != 0xFB)) {
+					(buffer[4] != 0x4D) || (buffer[5] != AntennaSharingHub_DataBase.ASH_DATA_KEY_ID)) {
 					throw new Exception(string.Format("Invalid Antennat Sharing Hub Configuration Data!"));
 				}
 
@@ -1449,7 +1449,7 @@ namespace AntennaSharingHub_ConfigurationTool {
 					var modelName = (String)AntennConfigDataFileHandler.LoadAntConfigDataFromFile(section, "model", string.Empty, filePath);
 
 					// if model name available, assign as model name else assign filename without extension as model name
-					if (!String.IsNullOrEmpty((String)modelName)) {
+					if (!String.IsNullOrEmpty(modelName)) {
 						configEntry.AntennaModelName = modelName;
 					} else {
 						configEntry.AntennaModelName = Path.GetFileNameWithoutExtension(filePath);
