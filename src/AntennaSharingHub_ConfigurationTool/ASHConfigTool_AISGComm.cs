@@ -394,7 +394,7 @@ namespace AntennaSharingHub_ConfigurationTool
                 for (int portNo = 0; portNo < ASHConfigTool_Helper.AISG_PORTS_MAX; portNo++)
                 {
                     //if bit is set, bit is 1 for Append Array Setting
-                    appendArrayIDPortsStatus[portNo] = ((data & (1 << portNo)) == (1 << portNo)) ? true : false;
+                    appendArrayIDPortsStatus[portNo] = ((data & (1 << portNo)) == (1 << portNo));
                 }
             }
 
@@ -455,7 +455,7 @@ namespace AntennaSharingHub_ConfigurationTool
 
             //Get the Count for the Data
             commMethodCallWaitEvent.Reset();
-            var getCountOfDataAckMessage = new ASHMessage.GetCountOfASHDataMessage(hubDeviceID, OnComplete_ASHMessageCommand1);
+            var getCountOfDataAckMessage = new ASHMessage.GetCountOfASHDataMessage(hubDeviceID, OnComplete_GetCountOfASHData);
             getCountOfDataAckMessage.ASH_Data = new ThreeGPPData.ASHDataObjectCount();
             getCountOfDataAckMessage.ASH_Data.ASHDataObjectType = dataObjType;
 
@@ -811,7 +811,7 @@ namespace AntennaSharingHub_ConfigurationTool
             aisgTask_DeviceMgr.TaskQPost(aisgDownloadTaskMsg);
         }
 
-        private void OnComplete_ASHMessageCommand1(object sender, ProtocolMessage.InvokeEventArgs args)
+        private void OnComplete_GetCountOfASHData(object sender, ProtocolMessage.InvokeEventArgs args)
         {
             var hub = (ThreeGPPDevice)sender;
             var ash = hub as ThreeGPPASH;
@@ -897,7 +897,7 @@ namespace AntennaSharingHub_ConfigurationTool
                 var argv = args.paramList;
                 int argc = (argv != null) ? argv.Count : 0;
 
-                CheckForErrorsInResponse(builder, device as ThreeGPPDevice, null, argc, argv);
+                CheckForErrorsInResponse(builder, device, null, argc, argv);
             }
 
             commMethodCallWaitEvent.Set();
