@@ -54,8 +54,8 @@ namespace AntennaSharingHub_ConfigurationTool
             // All folders are resolved against the current working directory, not the executable's
             // folder.
             DirectoryInfo AntennaConfigDataFolder = new DirectoryInfo(String.Format("{0}\\{1}", Directory.GetCurrentDirectory(), AntennConfigDataFileHandler.ACF_FOLDER_NAME));
-            DirectoryInfo logFolder = new DirectoryInfo(String.Format("{0}\\{1}", Directory.GetCurrentDirectory(), ASHConfigTool_Helper.ASH_REPORT_FILE_FOLDER));
-            if(!hubConfigDataFolder.Exists || !AntennaConfigDataFolder.Exists || !logFolder.Exists)
+            DirectoryInfo reportFolder = new DirectoryInfo(String.Format("{0}\\{1}", Directory.GetCurrentDirectory(), ASHConfigTool_Helper.ASH_REPORT_FILE_FOLDER));
+            if(!hubConfigDataFolder.Exists || !AntennaConfigDataFolder.Exists || !reportFolder.Exists)
             {
                 // If system does not have valid privileges, start application as administrator
                 if(!CurrentUserSecurity.IsRunasAdministrator())
@@ -85,10 +85,10 @@ namespace AntennaSharingHub_ConfigurationTool
                         {
                             AntennaConfigDataFolder.Create();
                         }
-                        if (!logFolder.Exists && CurrentUserSecurity.IsRunasAdministrator())
+                        if (!reportFolder.Exists && CurrentUserSecurity.IsRunasAdministrator())
                         {
-                            logFolder.Create();
-                            logFolder.Refresh();
+                            reportFolder.Create();
+                            reportFolder.Refresh();
                         }
                     }
                     catch (Exception)
@@ -100,14 +100,14 @@ namespace AntennaSharingHub_ConfigurationTool
 
             // Only the hub config and report folders are checked for permissions, and this check
             // may itself relaunch the tool elevated.
-            if (hubConfigDataFolder.Exists || logFolder.Exists)
+            if (hubConfigDataFolder.Exists || reportFolder.Exists)
             {
                 // Add the folder paths to the validate list which need privileges for the app
                 List<DirectoryInfo> validateFolderLists = new List<DirectoryInfo>();
                 if(hubConfigDataFolder.Exists)
                     validateFolderLists.Add(hubConfigDataFolder);
-                if (logFolder.Exists)
-                    validateFolderLists.Add(logFolder);
+                if (reportFolder.Exists)
+                    validateFolderLists.Add(reportFolder);
 
                 // An elevated copy was started and this one is shutting down
                 if(validateFolderLists.Count> 0 && CheckPrivilegesAssignForFolders(validateFolderLists, argsStr) && !CurrentUserSecurity.IsRunasAdministrator())
