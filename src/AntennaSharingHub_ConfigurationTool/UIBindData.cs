@@ -185,7 +185,7 @@ namespace AntennaSharingHub_ConfigurationTool
             private string antennaModelName;
             private string atennaModelToolTipInfo;
             private bool isDevicePresent = false;
-            private STATE_ANTCONFIG isDeviceConfigured = STATE_ANTCONFIG.STATE_NONE;
+            private STATE_ANTCONFIG antennaConfiguredState = STATE_ANTCONFIG.STATE_NONE;
 
             private string antennaInfo;
             private bool isDeviceInfoAvailable = false;
@@ -249,12 +249,12 @@ namespace AntennaSharingHub_ConfigurationTool
 
             public STATE_ANTCONFIG AntennaConfiguredState
             {
-                get { return isDeviceConfigured; }
+                get { return antennaConfiguredState; }
                 set
                 {
-                    if (value != isDeviceConfigured)
+                    if (value != antennaConfiguredState)
                     {
-                        isDeviceConfigured = value;
+                        antennaConfiguredState = value;
                         NotifyPropertyChanged("AntennaConfiguredState");
                     }
                 }
