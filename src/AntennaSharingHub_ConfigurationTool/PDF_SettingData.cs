@@ -216,93 +216,91 @@ namespace AntennaSharingHub_ConfigurationTool
         /// </summary>
         public PdfPageSize GetPdfPageSizeValue()
         {
-            PdfPageSize pdfPageSize = PdfPageSize.A4;
-
             if (pdf_PageSize == "A0")
-                return pdfPageSize = PdfPageSize.A0;
+                return PdfPageSize.A0;
 
             if (pdf_PageSize == "A1")
-                return pdfPageSize = PdfPageSize.A1;
+                return PdfPageSize.A1;
 
             if (pdf_PageSize == "A2")
-                return pdfPageSize = PdfPageSize.A2;
+                return PdfPageSize.A2;
 
             if (pdf_PageSize == "A3")
-                return pdfPageSize = PdfPageSize.A3;
+                return PdfPageSize.A3;
 
             if (pdf_PageSize == "A4")
-                return pdfPageSize = PdfPageSize.A4;
+                return PdfPageSize.A4;
 
             if (pdf_PageSize == "A5")
-                return pdfPageSize = PdfPageSize.A5;
+                return PdfPageSize.A5;
 
             if (pdf_PageSize == "A6")
-                return pdfPageSize = PdfPageSize.A6;
+                return PdfPageSize.A6;
 
             if (pdf_PageSize == "A7")
-                return pdfPageSize = PdfPageSize.A7;
+                return PdfPageSize.A7;
 
             if (pdf_PageSize == "A8")
-                return pdfPageSize = PdfPageSize.A8;
+                return PdfPageSize.A8;
 
             if (pdf_PageSize == "A9")
-                return pdfPageSize = PdfPageSize.A9;
+                return PdfPageSize.A9;
 
             if (pdf_PageSize == "A10")
-                return pdfPageSize = PdfPageSize.A10;
+                return PdfPageSize.A10;
 
             if (pdf_PageSize == "B0")
-                return pdfPageSize = PdfPageSize.B0;
+                return PdfPageSize.B0;
 
             if (pdf_PageSize == "B1")
-                return pdfPageSize = PdfPageSize.B1;
+                return PdfPageSize.B1;
 
             if (pdf_PageSize == "B2")
-                return pdfPageSize = PdfPageSize.B2;
+                return PdfPageSize.B2;
 
             if (pdf_PageSize == "B3")
-                return pdfPageSize = PdfPageSize.B3;
+                return PdfPageSize.B3;
 
             if (pdf_PageSize == "B4")
-                return pdfPageSize = PdfPageSize.B4;
+                return PdfPageSize.B4;
 
             if (pdf_PageSize == "B5")
-                return pdfPageSize = PdfPageSize.B5;
+                return PdfPageSize.B5;
             
             if (pdf_PageSize == "ArchA")
-                return pdfPageSize = PdfPageSize.ArchA;
+                return PdfPageSize.ArchA;
             
             if (pdf_PageSize == "ArchB")
-                return pdfPageSize = PdfPageSize.ArchB;
+                return PdfPageSize.ArchB;
 
             if (pdf_PageSize == "ArchC")
-                return pdfPageSize = PdfPageSize.ArchC;
+                return PdfPageSize.ArchC;
 
             if (pdf_PageSize == "ArchD")
-                return pdfPageSize = PdfPageSize.ArchD;
+                return PdfPageSize.ArchD;
 
             if (pdf_PageSize == "ArchE")
-                return pdfPageSize = PdfPageSize.ArchE;
+                return PdfPageSize.ArchE;
 
             if (pdf_PageSize == "Flsa")
-                return pdfPageSize = PdfPageSize.Flsa;
+                return PdfPageSize.Flsa;
 
             if (pdf_PageSize == "HalfLetter")
-                return pdfPageSize = PdfPageSize.HalfLetter;
+                return PdfPageSize.HalfLetter;
 
             if (pdf_PageSize == "Ledger")
-                return pdfPageSize = PdfPageSize.Ledger;
+                return PdfPageSize.Ledger;
 
             if (pdf_PageSize == "Legal")
-                return pdfPageSize = PdfPageSize.Legal;
+                return PdfPageSize.Legal;
 
             if (pdf_PageSize == "Letter")
-                return pdfPageSize = PdfPageSize.Letter;
+                return PdfPageSize.Letter;
 
             if (pdf_PageSize == "Letter11x17")
-                return pdfPageSize = PdfPageSize.Letter11x17;
+                return PdfPageSize.Letter11x17;
 
-            return pdfPageSize;
+            return PdfPageSize.A4;
         }
 
         /// <summary>
