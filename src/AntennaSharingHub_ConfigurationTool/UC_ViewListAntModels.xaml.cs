@@ -629,8 +629,8 @@ namespace AntennaSharingHub_ConfigurationTool
             // SelectionChanged is a bubbling routed event, so selection changes in the File view
             // ListBox also reach this handler; requiring a TabControl as the original source
             // ignores them.
-            TabControl tabDataSnd = e.OriginalSource as TabControl;
-            if(tabControl.SelectedIndex != -1 && eventViewTabSelected != null && tabDataSnd != null)
+            TabControl sourceTab = e.OriginalSource as TabControl;
+            if(tabControl.SelectedIndex != -1 && eventViewTabSelected != null && sourceTab != null)
             {
                 // Set background colors of the tab selected
                 if(tabControl.SelectedIndex == (int)TAB_VIEWTYPE.TAB_TYPE_HUB)
@@ -638,11 +638,11 @@ namespace AntennaSharingHub_ConfigurationTool
                     // Each tab colours the whole tab control with a brush from App.xaml.
                     // TryFindResource returns null for a missing key, which clears the background
                     // instead of throwing.
-                    tabDataSnd.Background = Application.Current.TryFindResource("BrushLightGoldenrodYellow") as SolidColorBrush;
+                    sourceTab.Background = Application.Current.TryFindResource("BrushLightGoldenrodYellow") as SolidColorBrush;
                 }
                 else if(tabControl.SelectedIndex == (int)TAB_VIEWTYPE.TAB_TYPE_FILES)
                 {
-                    tabDataSnd.Background = Application.Current.TryFindResource("BrushNavajoWhite") as SolidColorBrush;
+                    sourceTab.Background = Application.Current.TryFindResource("BrushNavajoWhite") as SolidColorBrush;
                 }
 
                 // This runs only when eventViewTabSelected has a subscriber, so without one
