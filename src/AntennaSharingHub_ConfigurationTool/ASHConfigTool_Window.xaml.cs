@@ -257,7 +257,7 @@ namespace AntennaSharingHub_ConfigurationTool {
 			param.expObject = null;
 
 			try {
-				DoGetAntennaDataFromHubAndUpdateView2(param.hubDeviceID, param.isRefresh);
+				DoGetAntennaDataFromHub(param.hubDeviceID, param.isRefresh);
 				param.isRunSuccess = true;
 			} catch (Exception exp) {
 				param.expObject = exp;
@@ -271,7 +271,7 @@ namespace AntennaSharingHub_ConfigurationTool {
 			const byte isEnabled = 1;
 			const byte isActive = 2;
 
-			for (int i = 1; i <= 6; i++) {
+			for (int i = 1; i <= ASHConfigTool_Helper.AISG_PORTS_MAX; i++) {
 				byte tagValue = notEnabled;
 
 				if (aisgProtoModes != null) {
@@ -304,7 +304,7 @@ namespace AntennaSharingHub_ConfigurationTool {
 				}
 
 				// TEXTActiveProtocolMode
-				TEXTActiveProtocolMode.IsEnabled = (tagValue == notEnabled) ? false : true;
+				TEXTActiveProtocolMode.IsEnabled = (tagValue != notEnabled);
 			}
 		}
 
@@ -313,27 +313,27 @@ namespace AntennaSharingHub_ConfigurationTool {
 		}
 
 		private bool[] GetHubActiveStatusValues() {
-			bool[] retValues = new bool[6];
+			bool[] retValues = new bool[ASHConfigTool_Helper.AISG_PORTS_MAX];
 			int nIndex = 0;
 			int status = 0;
 
 			status = GetLabelTageValueAsInt(HubCurProtoModeReport_A);
-			retValues[nIndex++] = (status == 2) ? true : false;
+			retValues[nIndex++] = (status == 2);
 
 			status = GetLabelTageValueAsInt(HubCurProtoModeReport_B);
-			retValues[nIndex++] = (status == 2) ? true : false;
+			retValues[nIndex++] = (status == 2);
 
 			status = GetLabelTageValueAsInt(HubCurProtoModeReport_C);
-			retValues[nIndex++] = (status == 2) ? true : false;
+			retValues[nIndex++] = (status == 2);
 
 			status = GetLabelTageValueAsInt(HubCurProtoModeReport_D);
-			retValues[nIndex++] = (status == 2) ? true : false;
+			retValues[nIndex++] = (status == 2);
 
 			status = GetLabelTageValueAsInt(HubCurProtoModeReport_E);
-			retValues[nIndex++] = (status == 2) ? true : false;
+			retValues[nIndex++] = (status == 2);
 
 			status = GetLabelTageValueAsInt(HubCurProtoModeReport_F);
-			retValues[nIndex++] = (status == 2) ? true : false;
+			retValues[nIndex++] = (status == 2);
 
 			return retValues;
 		}
@@ -480,7 +480,7 @@ namespace AntennaSharingHub_ConfigurationTool {
 					// Get the active AISG Port modes of the Hub
 					try {
 						DoGetAntennaDataFromHubAndUpdateView_CONNECT(entryBase.GetStringValueForKey(DeviceTableEntryBase.RECORD_ID.DEVICE_ID),
-							(DeviceTableEntryBase)dataObject);
+							entryBase);
 					} catch (Exception) {
 						DisplayCommErrorMessage();
 					}
@@ -505,10 +505,10 @@ namespace AntennaSharingHub_ConfigurationTool {
 
 					obj_AISGComm.SendASHConfigData(currentASHGhostDeviceID, sendData.ASH_ConfigData_Buffer);
 				} else if (msgtype == AISG_COMM_MSG_TYPE.MSG_ASH_GHOST_STATUS_CHANGE) {
-					DeviceStatusChanged obj = dataObject as DeviceStatusChanged;
-					if (obj != null) {
+					DeviceStatusChanged statusChange = dataObject as DeviceStatusChanged;
+					if (statusChange != null) {
 						// Update the status
-						switch (obj.Status_t) {
+						switch (statusChange.Status_t) {
 							case Status_t.CONNECTED:
 								HubStatusReportLabel.Tag = "1"; // Updates the UI label - 1=Green,2=Red,3=Yellow
 								break;
@@ -526,7 +526,7 @@ namespace AntennaSharingHub_ConfigurationTool {
 								break;
 						}
 
-						hubStatusReportItem.StatusComponentTitleText = obj.Status;
+						hubStatusReportItem.StatusComponentTitleText = statusChange.Status;
 					}
 				} else if (msgtype == AISG_COMM_MSG_TYPE.MSG_ASH_GHOST_DEVICE_DISCONNECTED) {
 					// Clean out the Hub view data list
@@ -660,20 +660,20 @@ namespace AntennaSharingHub_ConfigurationTool {
 			}
 
 			// Load the header only (45 bytes), if invalid return
-			byte[] readLocalUpgradeReqqseBuffer = null;
+			byte[] headerBuffer = null;
 			try {
 				using (FileStream stream = new FileStream(upgradeFile, FileMode.Open, FileAccess.Read)) {
-					readLocalUpgradeReqqseBuffer = new byte[45];
-					if (stream.Read(readLocalUpgradeReqqseBuffer, 0, 45) != 45) {
-						readLocalUpgradeReqqseBuffer = null;
+					headerBuffer = new byte[45];
+					if (stream.Read(headerBuffer, 0, 45) != 45) {
+						headerBuffer = null;
 					}
 				}
 			} catch (Exception exp) {
 				throw exp;
 			}
 
-			if ((readLocalUpgradeReqqseBuffer == null) || ((readLocalUpgradeReqqseBuffer != null) &&
-				(readLocalUpgradeReqqseBuffer.Length != 45))) {
+			if ((headerBuffer == null) || ((headerBuffer != null) &&
+				(headerBuffer.Length != 45))) {
 				return isOutdated;
 			}
 
@@ -682,9 +682,9 @@ namespace AntennaSharingHub_ConfigurationTool {
 			byte[] dataVersDateTimeText = new byte[12];
 
 			// Copy the extracted text string
-			Array.Copy(readLocalUpgradeReqqseBuffer, 18,
+			Array.Copy(headerBuffer, 18,
 				dataVersText, 0, 11);
-			Array.Copy(readLocalUpgradeReqqseBuffer, 29,
+			Array.Copy(headerBuffer, 29,
 				dataVersDateTimeText, 0, 12);
 
 			string dataVersTextStr = System.Text.Encoding.UTF8.GetString(dataVersText);
@@ -692,14 +692,14 @@ namespace AntennaSharingHub_ConfigurationTool {
 
 			// Check the FW version - if greater than the hub FW then do FW update
 			CultureInfo culture = CultureInfo.InvariantCulture;
-			Version dwQWord_Major = null;
-			Version dwDWord_Minor = null;
+			Version fileVersion = null;
+			Version hubVersion = null;
 
 			if (!string.IsNullOrEmpty(dataVersTextStr)) {
 				if (!string.IsNullOrEmpty(hubSWVersion)) {
 					// Part by part, so "6.31.2" is newer than "6.30.88"; a version that does not parse stays null
-					Version.TryParse(dataVersTextStr.Trim('\0', ' '), out dwQWord_Major);
-					Version.TryParse(hubSWVersion.Trim('\0', ' '), out dwDWord_Minor);
+					Version.TryParse(dataVersTextStr.Trim('\0', ' '), out fileVersion);
+					Version.TryParse(hubSWVersion.Trim('\0', ' '), out hubVersion);
 
 					fileSWVersion = dataVersTextStr;
 				}
@@ -707,7 +707,7 @@ namespace AntennaSharingHub_ConfigurationTool {
 
 			// Convert Hub's SW Build Date and upload file build date to DateTime values to compare
 			if (!string.IsNullOrEmpty(hubProductionDate)) {
-				DateTime temp_hubProduction = DateTime.Now;
+				DateTime parsedHubDate = DateTime.Now;
 
 				// Hub's date "Feb. 27, 2020" comes out with a period after abbreviated months except-
 				// ... "May", "Jun", "Jul" and "Sept" is abbreviated as "Sept." and not "Sep." 
@@ -716,8 +716,8 @@ namespace AntennaSharingHub_ConfigurationTool {
 					hubProductionDate = hubProductionDate.Replace("Sept", "Sep");
 				}
 
-				if (DateTime.TryParse(hubProductionDate, culture, DateTimeStyles.None, out temp_hubProduction)) {
-					date_build_Hub = new DateTime(temp_hubProduction.Year, temp_hubProduction.Month, temp_hubProduction.Day, temp_hubProduction.Hour, temp_hubProduction.Minute, 0);
+				if (DateTime.TryParse(hubProductionDate, culture, DateTimeStyles.None, out parsedHubDate)) {
+					date_build_Hub = new DateTime(parsedHubDate.Year, parsedHubDate.Month, parsedHubDate.Day, parsedHubDate.Hour, parsedHubDate.Minute, 0);
 				}
 			}
 
@@ -730,10 +730,10 @@ namespace AntennaSharingHub_ConfigurationTool {
 			} 
 
 			// Do the numeric compares...
-			if ((dwQWord_Major != null) && (dwDWord_Minor != null)) {
-				if (dwDWord_Minor < dwQWord_Major) {
+			if ((fileVersion != null) && (hubVersion != null)) {
+				if (hubVersion < fileVersion) {
 					isOutdated = true;
-				} else if (dwDWord_Minor == dwQWord_Major) {
+				} else if (hubVersion == fileVersion) {
 					if (date_build_Hub.CompareTo(date_build_FWFile) < 0) {
 						isOutdated = true;
 					}
@@ -815,7 +815,7 @@ namespace AntennaSharingHub_ConfigurationTool {
 			workerDoGetASHData.RunWorkerAsync(param);
 		}
 
-		private void DoGetAntennaDataFromHubAndUpdateView2(String hubDeviceID, Boolean isRefresh) {
+		private void DoGetAntennaDataFromHub(String hubDeviceID, Boolean isRefresh) {
 
 			// Clean out the current 'List<AntennaSharingHub_DataBase>' for this refresh
 			if (list_HubViewAntModelData != null) {
@@ -1115,7 +1115,7 @@ namespace AntennaSharingHub_ConfigurationTool {
 
 		private void btnAbout_Click(object sender, RoutedEventArgs e) {
 			HelpAboutDlg abtDlg = new HelpAboutDlg() { Owner = this, };
-			System.Nullable<bool> dlgResult = abtDlg.ShowDialog();
+			abtDlg.ShowDialog();
 		}
 
 		private void btnReports_Click(object sender, RoutedEventArgs e) {
@@ -1350,7 +1350,7 @@ namespace AntennaSharingHub_ConfigurationTool {
 
 				// Check the header
 				if ((buffer[0] != 0x43) || (buffer[1] != 0x41) || (buffer[2] != 0x53) || (buffer[3] != 0x48) ||
-					(buffer[4] != 0x4D) || (buffer[5] != 0xFB)) {
+					(buffer[4] != 0x4D) || (buffer[5] != AntennaSharingHub_DataBase.ASH_DATA_KEY_ID)) {
 					throw new Exception(string.Format("Invalid Antennat Sharing Hub Configuration Data!"));
 				}
 
@@ -1442,14 +1442,14 @@ namespace AntennaSharingHub_ConfigurationTool {
 					AntennaSharingHub_ConfigData configEntry = new AntennaSharingHub_ConfigData();
 
 					// Get the model name from one of the opened ANT
-					var obj_section = "header";
+					var section = "header";
 					if ((filePath.ToLower().EndsWith(".ini")) || (filePath.ToLower().EndsWith(".def"))) {
-						obj_section = "general";
+						section = "general";
 					}
-					var modelName = (String)AntennConfigDataFileHandler.LoadAntConfigDataFromFile(obj_section, "model", string.Empty, filePath);
+					var modelName = (String)AntennConfigDataFileHandler.LoadAntConfigDataFromFile(section, "model", string.Empty, filePath);
 
 					// if model name available, assign as model name else assign filename without extension as model name
-					if (!String.IsNullOrEmpty((String)modelName)) {
+					if (!String.IsNullOrEmpty(modelName)) {
 						configEntry.AntennaModelName = modelName;
 					} else {
 						configEntry.AntennaModelName = Path.GetFileNameWithoutExtension(filePath);
