@@ -21,12 +21,12 @@ namespace ThreeGPPEngine.Tasks
 {
     public class EventLoop : Task
     {
-        static List<EventLoop> instances1 = new List<EventLoop>();
+        static List<EventLoop> eventLoops = new List<EventLoop>();
         protected int ID;
         
         static public EventLoop GetInstance(int ID)
         {
-            foreach (EventLoop task in instances1)
+            foreach (EventLoop task in eventLoops)
             {
                 if (task.ID == ID)
                     return task;
@@ -168,7 +168,7 @@ namespace ThreeGPPEngine.Tasks
                 }
                 else
                 {
-                    this.NotifyThreadStatus(ToString(), (int)0, "IDLE");
+                    this.NotifyThreadStatus(ToString(), 0, "IDLE");
                 }
             }
         }
@@ -176,7 +176,7 @@ namespace ThreeGPPEngine.Tasks
         public EventLoop(int ID, bool autostart) : base(autostart)
         {
             this.ID = ID;
-            instances1.Add(this);
+            eventLoops.Add(this);
         }
     }
 }

@@ -7,7 +7,7 @@ namespace ThreeGPPEngine.Tasks
 {
     public abstract class Task : IDisposable
     {
-        protected int af;
+        protected int id;
 
         static protected List<Task> instances = new List<Task>();
         static public Task GetInstanceByThreadID()
@@ -22,7 +22,7 @@ namespace ThreeGPPEngine.Tasks
 
         public int GetID()
         {
-            return af;
+            return id;
         }
 
         public  int instance { get;  protected set; }
