@@ -40,7 +40,7 @@ namespace ThreeGPP_AISGStack.Diagnostic
             {
                 lock (_writeLocker)
                 {
-                    var sysLog = new ThreeGPPEngine.Tasks.TaskMessage.SysLog(1, 0, (ThreeGPPEngine.Tasks.Task)null);
+                    var sysLog = new ThreeGPPEngine.Tasks.TaskMessage.SysLog(1, 0, null);
 
                     sysLog.category = TextboxTraceListener.enumCategory.Output;
                     sysLog.text = string.Format(format, paramList);
