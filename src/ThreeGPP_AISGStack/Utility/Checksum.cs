@@ -6,8 +6,8 @@ namespace ThreeGPP_AISGStack.Utility
     {
         public const Int32 FCS_INITIAL = 0xFFFF;
 
-        private const int FCS_POLYNOMIAL = 33800;       //  0x8408	
-        public const Int32 FCS_GOOD = 61624;            //  0xF0B8
+        private const int FCS_POLYNOMIAL = 0x8408;
+        public const Int32 FCS_GOOD = 0xF0B8;
 
         public static int fcs_table(int b)
         {
