@@ -166,12 +166,12 @@ namespace ThreeGPP_AISGStack
             if ((list != null) && (list.Count > 0))
             {
                 dataRow = new string[list.Count];
-                for (int type = 0; type < list.Count; type++)
+                for (int i = 0; i < list.Count; i++)
                 {
-                    dataRow[type] = string.Empty;
-                    if (entryDict.ContainsKey(list[type]))
+                    dataRow[i] = string.Empty;
+                    if (entryDict.ContainsKey(list[i]))
                     {
-                        dataRow[type] = entryDict[list[type]].ToString();
+                        dataRow[i] = entryDict[list[i]].ToString();
                     }
                 }
             }
