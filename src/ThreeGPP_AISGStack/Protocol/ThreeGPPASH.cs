@@ -34,10 +34,10 @@ namespace ThreeGPP_AISGStack.Protocol
         
         protected override bool ProcessAutonomousAlarmResponse(HDLCBuf frame, ref HDLCLink hdlcLink, out List<object> returnArgs)
         {
-            bool bFWDownload = false;
+            bool returnValue = false;
             returnArgs = null;
 
-            if (frame.ctl.frameType == HDLCBuf.CtlOctet.FrameType_t.I_FRAME && frame.iframe.ep == 7)
+            if (frame.ctl.frameType == HDLCBuf.CtlOctet.FrameType_t.I_FRAME && frame.iframe.ep == EP.AISG20.ALARM_INDICATION)
             {
                 hdlcLink.AckNo = hdlcLink.nextAckNo();
                 ThreeGPPEngine.Tasks.NotificationMessage.DeviceOnAutomonousAlarmResponse notificationMessage =
@@ -60,7 +60,7 @@ namespace ThreeGPP_AISGStack.Protocol
                 EventLoop.Notification.Fire(notificationMessage);
             }
 
-            return bFWDownload;
+            return returnValue;
         }
         
         public void ProcessAISGDownloadSTART(ProtocolMessage.ProtocolBase message, HDLCBuf frame)
