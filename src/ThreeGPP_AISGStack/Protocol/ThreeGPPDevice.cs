@@ -197,7 +197,7 @@ namespace ThreeGPP_AISGStack.Protocol {
 		// 2. RSP_TIMEOUT retransmit
 		// returns true if the queued message is finished
 		public bool ProcessResponse(TaskMessage.MessageResponse response, HDLCBuf hdlcRxBuf) {
-			bool isStay = false;
+			bool isFinished = false;
 
 			if (response.ResponseCode == TaskMessage.RESPONSE_CODE.RCS_DoneOK) {
 				List<object> args = null;
@@ -207,7 +207,7 @@ namespace ThreeGPP_AISGStack.Protocol {
 						message.InvokeEventHandler(this, new ProtocolMessage.InvokeEventArgs(args));
 					}
 					pmsgQ.Dequeue();
-					isStay = true;
+					isFinished = true;
 				}
 				else { // for POLLING from ATCC
 					ProcessAutonomousAlarmResponse(hdlcRxBuf, ref m_hdlcLink, out args);
@@ -221,14 +221,14 @@ namespace ThreeGPP_AISGStack.Protocol {
 				ProtocolMessage.ProtocolBase message = pmsgQ.Peek();
 				if (message.retries > 0) { //keep sending
 					message.retries--;
-					isStay = false;	// NO, retry....
+					isFinished = false;	// NO, retry....
 				}
 				
 				if (message.retries == 0) { //NG, give up
 					message = pmsgQ.Dequeue();
 					hdlcLink.Status = HDLCLink.Status_t.NOT_RESPONDING;
 					message.InvokeEventHandler(this, null);
-					isStay = true;	// YES, leave....
+					isFinished = true;	// YES, leave....
 
 					if (KeepAlive) {
 						keepAliveTimer.SetExpiry(5000);
@@ -236,7 +236,7 @@ namespace ThreeGPP_AISGStack.Protocol {
 				}
 			}
 
-			return isStay;
+			return isFinished;
 		}
 
 /* protected Methods */
