@@ -369,15 +369,15 @@ namespace ThreeGPP_AISGStack.Protocol {
 					message.parameters.user = new HDLCBuf.Identifier.USER_GROUP();
 					message.parameters.user.unique_id = Utils.stringToBytes(protocolMessage.deviceID);
 					message.parameters.user.hdlc_address = protocolMessage.address;
-					message.parameters.user.device_type = 202;
+					message.parameters.user.device_type = (byte)ThreeGPPType.THREEGPPDEVICE_TYPE.ASH;
 				}
 				else if (IsSameOrSubclass(typeof(ProtocolMessage.AssignAddressWType), protocolMessage.GetType())) {
-					var message2 = protocolMessage as ProtocolMessage.AssignAddressWType;
+					var assignAddressWType = protocolMessage as ProtocolMessage.AssignAddressWType;
 					message.address = 0xff;
 					message.ctl.frameType = HDLCBuf.CtlOctet.FrameType_t.U_FRAME_XID;
 					message.parameters.user = new HDLCBuf.Identifier.USER_GROUP();
 					message.parameters.user.hdlc_address = protocolMessage.address;
-					message.parameters.user.device_type = message2.DeviceTypeToAddress;
+					message.parameters.user.device_type = assignAddressWType.DeviceTypeToAddress;
 				}
 				else if (IsSameOrSubclass(typeof(ProtocolMessage.LAYER2_reset), protocolMessage.GetType())) {
 					message.ctl.frameType = HDLCBuf.CtlOctet.FrameType_t.U_FRAME_XID;
