@@ -519,7 +519,7 @@ namespace ThreeGPP_AISGStack.Protocol
             switch (param_id) {
             case Identifier.USER_GROUP.UNIQUE_ID:
                _parameters.user.unique_id = new byte[len];
-               GetOctets((System.Array)_parameters.user.unique_id, (int)len);
+               GetOctets(_parameters.user.unique_id, len);
                break;
             case Identifier.USER_GROUP.DEVICE_TYPE:
                _parameters.user.device_type = GetOctet();
@@ -529,19 +529,19 @@ namespace ThreeGPP_AISGStack.Protocol
                break;
             case Identifier.USER_GROUP.VENDOR_CODE:
                _parameters.user.vendor_code = new byte[len];
-               GetOctets((System.Array)_parameters.user.vendor_code, (int)len);
+               GetOctets(_parameters.user.vendor_code, len);
                break;
             case Identifier.USER_GROUP.AISG_VERSION_ID:
                _parameters.user.aisg_version_id = GetOctet();
                break;
             case Identifier.USER_GROUP.DEVICE_TYPE_SUBSTANCE:
                _parameters.user.device_type_substance = new byte[len];
-               GetOctets((System.Array)_parameters.user.device_type_substance, (int)len);
+               GetOctets(_parameters.user.device_type_substance, len);
                break;
             default:
                {
                   byte[] tmp_buff = new byte[len];
-                  GetOctets((System.Array)tmp_buff, (int)len);
+                  GetOctets(tmp_buff, len);
                }
                break;
             }
@@ -560,7 +560,7 @@ namespace ThreeGPP_AISGStack.Protocol
 
       public int GetUint16()
       {
-         return ((int)(GetOctet() + (GetOctet() << 8)));
+         return (GetOctet() + (GetOctet() << 8));
       }
 
       public void GetOctets(System.Array dst_buff, int length)
