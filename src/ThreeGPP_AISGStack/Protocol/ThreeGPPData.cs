@@ -309,7 +309,7 @@ namespace ThreeGPP_AISGStack.Protocol
                             case FieldData.FIELD_ID.ANTENNA_MAX_TILT:
                             case FieldData.FIELD_ID.ANTENNA_MIN_TILT:
                             case FieldData.FIELD_ID.MECHANICAL_TILT:
-                                FieldVar = new Variable((double)((double)Utils.bytesToInt16(rawData) / 10));
+                                FieldVar = new Variable(Utils.bytesToInt16(rawData) / 10);
                                 break;
                         };
                     }
