@@ -1035,7 +1035,7 @@ namespace ThreeGPP_AISGStack.Protocol
             {
                 // Sets the same vendor command that ASHGetProductionDateMessage uses for its
                 // unlock state.
-                VendorCommand = 0x40; 
+                VendorCommand = (byte)ASHMessage.VENDOR_COMMAND.UNLOCK_MANUFACTURING_MODE; 
             }
         }
 
@@ -1069,11 +1069,11 @@ namespace ThreeGPP_AISGStack.Protocol
                 // STATE_NONE matches neither branch and leaves VendorCommand at its default of 0.
                 if (stateValue == STATE_GETPRODUCT_DATE.STATE_UNLOCK)
                 {
-                    VendorCommand = 0x40;
+                    VendorCommand = (byte)ASHMessage.VENDOR_COMMAND.UNLOCK_MANUFACTURING_MODE;
                 }
                 else if (stateValue == STATE_GETPRODUCT_DATE.STATE_GETPRODUCT_DATE)
                 {
-                    VendorCommand = 0xB7;
+                    VendorCommand = (byte)ASHMessage.VENDOR_COMMAND.GET_PRODUCTION_DATES;
                 }
             }
 
@@ -1084,11 +1084,11 @@ namespace ThreeGPP_AISGStack.Protocol
 
                 if (stateValue == STATE_GETPRODUCT_DATE.STATE_UNLOCK)
                 {
-                    VendorCommand = 0x40;
+                    VendorCommand = (byte)ASHMessage.VENDOR_COMMAND.UNLOCK_MANUFACTURING_MODE;
                 }
                 else if (stateValue == STATE_GETPRODUCT_DATE.STATE_GETPRODUCT_DATE)
                 {
-                    VendorCommand = 0xB7;
+                    VendorCommand = (byte)ASHMessage.VENDOR_COMMAND.GET_PRODUCTION_DATES;
                 }
             }
 
@@ -1099,11 +1099,11 @@ namespace ThreeGPP_AISGStack.Protocol
 
                 if (stateValue == STATE_GETPRODUCT_DATE.STATE_UNLOCK)
                 {
-                    VendorCommand = 0x40;
+                    VendorCommand = (byte)ASHMessage.VENDOR_COMMAND.UNLOCK_MANUFACTURING_MODE;
                 }
                 else if (stateValue == STATE_GETPRODUCT_DATE.STATE_GETPRODUCT_DATE)
                 {
-                    VendorCommand = 0xB7;
+                    VendorCommand = (byte)ASHMessage.VENDOR_COMMAND.GET_PRODUCTION_DATES;
                 }
             }
             /// <summary>
