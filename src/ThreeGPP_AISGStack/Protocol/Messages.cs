@@ -780,7 +780,7 @@ namespace ThreeGPP_AISGStack.Protocol
             /// </summary>
             public override Byte[] Serialize()
             {
-                return new byte[] { (byte)((ushort)(SubUnitNr & 0x00FF)) };
+                return new byte[] { (byte)(SubUnitNr & 0x00FF) };
             }
 
             /// <summary>
@@ -837,7 +837,7 @@ namespace ThreeGPP_AISGStack.Protocol
                     Byte[] tmp = new byte[1];
                     Byte[] data = fieldData.Serialize();
 
-                    tmp[0] = (byte)((ushort)(SubUnitNr & 0x00FF));
+                    tmp[0] = (byte)(SubUnitNr & 0x00FF);
                     ThreeGPP_AISGStack.Utility.Utils.appendToArray(data, ref tmp);
                     return tmp;
                 }
@@ -901,7 +901,7 @@ namespace ThreeGPP_AISGStack.Protocol
             /// </summary>
             public override Byte[] Serialize()
             {
-                return new byte[] { (byte)((ushort)(SubUnitNr & 0x00FF)) };
+                return new byte[] { (byte)(SubUnitNr & 0x00FF) };
             }
 
             /// <summary>
@@ -952,7 +952,7 @@ namespace ThreeGPP_AISGStack.Protocol
                 {
                     Byte[] tmp = new byte[1];
                     Byte[] data = fieldData.Serialize();
-                    tmp[0] = (byte)((ushort)(SubUnitNr & 0x00FF));
+                    tmp[0] = (byte)(SubUnitNr & 0x00FF);
                     ThreeGPP_AISGStack.Utility.Utils.appendToArray(data, ref tmp);
                      return tmp;
                 }
