@@ -1149,9 +1149,7 @@ namespace ThreeGPP_AISGStack.Protocol
                             {
                                 Byte[] val = new Byte[resultLen];
                                 Array.Copy(toSend, nextLen, val, 0, resultLen);
-                                string myDate = Encoding.ASCII.GetString(val);
-
-                                productionDateData.ProductionDateStr = myDate;
+                                productionDateData.ProductionDateStr = Encoding.ASCII.GetString(val);
                             }
                         }
                     }
