@@ -34,8 +34,8 @@ namespace ThreeGPP_AISGStack.Protocol.ASHMessage
         /// </summary>
         public override bool Deserialize(byte[] buff, int size)
         {
-            bool bError = base.Deserialize(buff, size);
-            if (bError)
+            bool isValid = base.Deserialize(buff, size);
+            if (isValid)
             {
                 byte[] data = new byte[size - 3];
                 Array.Copy(buff, 3, data, 0, (size - 3));
@@ -44,7 +44,7 @@ namespace ThreeGPP_AISGStack.Protocol.ASHMessage
                 {
                     ThreeGPPData.FailureData failureData = new ThreeGPPData.FailureData(ThreeGPPData.FailureData.FAILURE_CODE.FAIL);
                     retDataObj = failureData;
-                    return bError;
+                    return isValid;
                 }
             }
             else
@@ -53,7 +53,7 @@ namespace ThreeGPP_AISGStack.Protocol.ASHMessage
                 retDataObj = failureData;
             }
 
-            return bError;
+            return isValid;
         }
 
         public override object GetThreeGPPData()
@@ -97,9 +97,9 @@ namespace ThreeGPP_AISGStack.Protocol.ASHMessage
         /// </summary>
         public override bool Deserialize(byte[] buff, int size)
         {
-            bool bError = base.Deserialize(buff, size);
+            bool isValid = base.Deserialize(buff, size);
 
-            if (bError)
+            if (isValid)
             {
                 byte[] data = new byte[size - 3];
                 Array.Copy(buff, 3, data, 0, (size - 3));
@@ -109,7 +109,7 @@ namespace ThreeGPP_AISGStack.Protocol.ASHMessage
                     ThreeGPPData.FailureData failureData = new ThreeGPPData.FailureData(ThreeGPPData.FailureData.FAILURE_CODE.FAIL);
                     failureData.Deserialize(data, 2);
                     retDataObj = failureData;
-                    return bError;
+                    return isValid;
                 }
             }
             else
@@ -118,7 +118,7 @@ namespace ThreeGPP_AISGStack.Protocol.ASHMessage
                 retDataObj = failureData;
             }
 
-            return bError;
+            return isValid;
         }
 
         public override object GetThreeGPPData()
@@ -173,8 +173,8 @@ namespace ThreeGPP_AISGStack.Protocol.ASHMessage
         public override bool Deserialize(byte[] buff, int size)
         {
             ThreeGPPData.FailureData failureData = null;
-            bool bError = base.Deserialize(buff, size);
-            if (bError)
+            bool isValid = base.Deserialize(buff, size);
+            if (isValid)
             {
 
                 byte[] data = new byte[size - 3];
@@ -208,7 +208,7 @@ namespace ThreeGPP_AISGStack.Protocol.ASHMessage
                 retDataObj = failureData;
             }
 
-            return bError;
+            return isValid;
         }
 
         public override object GetThreeGPPData()
@@ -275,10 +275,10 @@ namespace ThreeGPP_AISGStack.Protocol.ASHMessage
         /// </summary>
         public override bool Deserialize(byte[] buff, int size)
         {
-            bool bError = base.Deserialize(buff, size);
+            bool isValid = base.Deserialize(buff, size);
 
             ThreeGPPData.FailureData failureData = null;
-            if (bError)
+            if (isValid)
             {
 
                 byte[] data = new byte[size - 3];
@@ -313,7 +313,7 @@ namespace ThreeGPP_AISGStack.Protocol.ASHMessage
                 retDataObj = failureData;
             }
 
-            return bError;
+            return isValid;
         }
 
         public override object GetThreeGPPData()
@@ -367,9 +367,9 @@ namespace ThreeGPP_AISGStack.Protocol.ASHMessage
         public override bool Deserialize(byte[] buff, int size)
         {
             ThreeGPPData.FailureData failureData = null;
-            bool bError = base.Deserialize(buff, size);
+            bool isValid = base.Deserialize(buff, size);
 
-            if (bError)
+            if (isValid)
             {
                 byte[] data = new byte[size - 3];
                 Array.Copy(buff, 3, data, 0, (size - 3));
@@ -399,7 +399,7 @@ namespace ThreeGPP_AISGStack.Protocol.ASHMessage
                 retDataObj = failureData;
             }
 
-            return bError;
+            return isValid;
         }
 
         public override object GetThreeGPPData()
@@ -451,9 +451,9 @@ namespace ThreeGPP_AISGStack.Protocol.ASHMessage
         public override bool Deserialize(byte[] buff, int size)
         {
             ThreeGPPData.FailureData failureData = null;
-            bool bError = base.Deserialize(buff, size);
+            bool isValid = base.Deserialize(buff, size);
 
-            if (bError)
+            if (isValid)
             {
                 ASHSystemData = null;
                 byte[] data = new byte[size - 3];
@@ -517,7 +517,7 @@ namespace ThreeGPP_AISGStack.Protocol.ASHMessage
                 retDataObj = failureData;
             }
 
-            return bError;
+            return isValid;
         }
 
         public override object GetThreeGPPData()
@@ -568,8 +568,8 @@ namespace ThreeGPP_AISGStack.Protocol.ASHMessage
         public override bool Deserialize(byte[] buff, int size)
         {
             ThreeGPPData.FailureData failureData = null;
-            bool bError = base.Deserialize(buff, size);
-            if (bError)
+            bool isValid = base.Deserialize(buff, size);
+            if (isValid)
             {
                 ASHSystemData = null;
 
@@ -591,7 +591,7 @@ namespace ThreeGPP_AISGStack.Protocol.ASHMessage
                 retDataObj = failureData;
             }
 
-            return bError;
+            return isValid;
         }
 
         public override object GetThreeGPPData()
