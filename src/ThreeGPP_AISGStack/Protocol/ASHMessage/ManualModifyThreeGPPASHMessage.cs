@@ -189,7 +189,7 @@ namespace ThreeGPP_AISGStack.Protocol.ASHMessage
                     }
                     else
                     {
-                        ASH_Data.ASHDataCount = (int)data[2];
+                        ASH_Data.ASHDataCount = data[2];
                         retDataObj = ASH_Data;
                     }
                 }
@@ -465,7 +465,7 @@ namespace ThreeGPP_AISGStack.Protocol.ASHMessage
                         case ASH_SYSTEM_CONFIG_DATA_PI.CURRENT_AISG_PROTOCOL_MODES:
                             if (data[2] == 1)
                             {
-                                ASHSystemData = (Byte)data[3];
+                                ASHSystemData = data[3];
                             }
                             else
                             {
@@ -487,7 +487,7 @@ namespace ThreeGPP_AISGStack.Protocol.ASHMessage
                         case ASH_SYSTEM_CONFIG_DATA_PI.APPEND_ARRAY_ID_ANT_MODEL:
                             if (data[2] == 1)
                             {
-                                ASHSystemData = (Byte)data[3];
+                                ASHSystemData = data[3];
                             }
                             else
                             {
