@@ -212,7 +212,7 @@ namespace ThreeGPPEngine.Tasks
                         new InvokeEventDelegate(On_Complete_AssignDeviceAddressWType)
                     )
                 {
-                    DeviceTypeToAddress = 202
+                    DeviceTypeToAddress = (byte)ThreeGPPType.THREEGPPDEVICE_TYPE.ASH
                 };
 
                 device.Enqueue(pmsg);
@@ -546,7 +546,7 @@ namespace ThreeGPPEngine.Tasks
                         Task busMgrTaskObj = TaskFactory.GetTaskObj(
                             TaskFactory.TASK_ID.THREEGPP_BUS_MANAGER, instance);
 
-                        busMgrTaskObj.TaskQPost((TaskMessage.MessageBase)rmsgBus);
+                        busMgrTaskObj.TaskQPost(rmsgBus);
 
                         TaskState = TaskState_t.LISTEN;
 
