@@ -323,7 +323,7 @@ namespace ThreeGPPEngine.Tasks
                         
                         case TaskMessage.MESSAGE_ID.PROTOCOL:
                             {
-                                ProtocolBase ringMsg = ((TaskMessage.Protocol)msg).protocol;
+                                ProtocolBase protocolMsg = ((TaskMessage.Protocol)msg).protocol;
 
                                 if (((TaskMessage.Protocol)msg).protocol.GetType().IsSubclassOf(typeof(LAYER7_common)))
                                 { 
@@ -337,7 +337,7 @@ namespace ThreeGPPEngine.Tasks
                                         OS_SCHEDULE(obj);
                                     }
                                 }
-                                else if (ringMsg is AssignAddressWType)
+                                else if (protocolMsg is AssignAddressWType)
                                 {
                                     // assign an address for the device
                                     byte addr = 0;
@@ -364,7 +364,7 @@ namespace ThreeGPPEngine.Tasks
                                         deviceDict.Add(uniqueID, deviceObj);
                                     }
                                 }
-                                else if (ringMsg is Disconnect)
+                                else if (protocolMsg is Disconnect)
                                 {
                                     Disconnect msgReq
                                         = (Disconnect)((TaskMessage.Protocol)msg).protocol;
