@@ -175,10 +175,7 @@ namespace ThreeGPPEngine.Tasks
         /// </summary>
         public int getSize()
         {
-            int szTree = 0;
-
-            szTree = tree.Count;
-            return szTree;
+            return tree.Count;
         }
         /// <summary>
         /// rewind the tree list
