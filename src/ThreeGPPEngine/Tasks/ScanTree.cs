@@ -139,9 +139,9 @@ namespace ThreeGPPEngine.Tasks
         /// <param name="size">the leaf length</param>
         public ScanLeaf newLeaf(int size)
         {
-            ScanLeaf obj = new ScanLeaf(size);
-            tree.Add(obj);
-            return obj;
+            ScanLeaf leaf = new ScanLeaf(size);
+            tree.Add(leaf);
+            return leaf;
         }
 
         /// <summary>
@@ -150,9 +150,9 @@ namespace ThreeGPPEngine.Tasks
         /// <param name="seed">byte data containing the seed</param>
         public ScanLeaf newLeaf(byte[] seed)
         {
-            ScanLeaf obj = new ScanLeaf(seed);
-            tree.Add(obj);
-            return obj;
+            ScanLeaf leaf = new ScanLeaf(seed);
+            tree.Add(leaf);
+            return leaf;
         }
         /// <summary>
         /// create a new leaf
@@ -160,14 +160,14 @@ namespace ThreeGPPEngine.Tasks
         /// <param name="src">clone from an existing tree leaf</param>
         public ScanLeaf newLeaf(ScanLeaf src)
         {
-            ScanLeaf obj = null;
+            ScanLeaf leaf = null;
             if (src != null)
             {
                 byte[] tmpSeed = null;
                 src.getSeed(ref tmpSeed);
-                obj = newLeaf(tmpSeed);
+                leaf = newLeaf(tmpSeed);
             }
-            return obj;
+            return leaf;
         }
 
         /// <summary>
@@ -182,14 +182,14 @@ namespace ThreeGPPEngine.Tasks
         /// </summary>
         public ScanLeaf rewind()
         {
-            ScanLeaf tmp = null;
+            ScanLeaf leaf = null;
 
             nIter = 0;
             if (tree != null && tree.Count > 0)
             {
-                tmp = tree[nIter];
+                leaf = tree[nIter];
             }
-            return tmp;
+            return leaf;
         }
 
         /// <summary>
@@ -200,13 +200,13 @@ namespace ThreeGPPEngine.Tasks
         ///</returns>
         public ScanLeaf iterate()
         {
-            ScanLeaf tmp = null;
+            ScanLeaf leaf = null;
             if (nIter < tree.Count)
             {
-                tmp = tree[nIter];
+                leaf = tree[nIter];
                 nIter++;
             }
-            return tmp;
+            return leaf;
         }
     }
 }
