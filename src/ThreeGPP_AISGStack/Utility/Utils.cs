@@ -492,12 +492,12 @@ namespace ThreeGPP_AISGStack.Utility
                 if (stream.CanRead)
                 {
                     var readBuffer = new Byte[256];
-                    var readBufferOffset = 0;
+                    var bytesRead = 0;
 
                     do
                     {
-                        readBufferOffset = stream.Read(readBuffer, 0, readBuffer.Length);
-                        retVal.AppendFormat("{0}", Encoding.ASCII.GetString(readBuffer, 0, readBufferOffset));
+                        bytesRead = stream.Read(readBuffer, 0, readBuffer.Length);
+                        retVal.AppendFormat("{0}", Encoding.ASCII.GetString(readBuffer, 0, bytesRead));
                     }
                     while (stream.DataAvailable);
 
