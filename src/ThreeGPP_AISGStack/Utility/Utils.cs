@@ -512,7 +512,7 @@ namespace ThreeGPP_AISGStack.Utility
                 if (array.Length == 2)
                 {
                     value = array[0];
-                    value += (double)((array[1] << 8) & 0xff00);
+                    value += (array[1] << 8) & 0xff00;
                 }
                 return value;
             }
