@@ -379,15 +379,15 @@ namespace ThreeGPP_AISGStack.Protocol
 
       public byte[] encode()
       {
-         byte     tmp_byte;
+         byte     ctl_octet;
 
          enc_buff     = null;
 
          Utils.addOctetToArray(ref enc_buff, address);
 
-         tmp_byte = 0;
-         CtlOctet.serialize(_ctl, ref tmp_byte);
-         Utils.addOctetToArray(ref enc_buff, tmp_byte);
+         ctl_octet = 0;
+         CtlOctet.serialize(_ctl, ref ctl_octet);
+         Utils.addOctetToArray(ref enc_buff, ctl_octet);
 
          switch (ctl.frameType) {
          case CtlOctet.FrameType_t.I_FRAME:
