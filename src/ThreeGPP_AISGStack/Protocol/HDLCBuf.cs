@@ -452,7 +452,7 @@ namespace ThreeGPP_AISGStack.Protocol
          {
 
             byte menu_id = GetOctet();
-            if (menu_id == 0x01) {
+            if (menu_id == (byte)AISGVersion.AISG11) {
                version = AISGVersion.AISG11;
                iframe.ep = GetOctet();
             } else {
