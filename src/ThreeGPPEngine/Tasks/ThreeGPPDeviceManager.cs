@@ -212,7 +212,7 @@ namespace ThreeGPPEngine.Tasks
                         new InvokeEventDelegate(On_Complete_AssignDeviceAddressWType)
                     )
                 {
-                    DeviceTypeToAddress = 202
+                    DeviceTypeToAddress = (byte)ThreeGPPType.THREEGPPDEVICE_TYPE.ASH
                 };
 
                 device.Enqueue(pmsg);
@@ -323,7 +323,7 @@ namespace ThreeGPPEngine.Tasks
                         
                         case TaskMessage.MESSAGE_ID.PROTOCOL:
                             {
-                                ProtocolBase ringMsg = ((TaskMessage.Protocol)msg).protocol;
+                                ProtocolBase protocolMsg = ((TaskMessage.Protocol)msg).protocol;
 
                                 if (((TaskMessage.Protocol)msg).protocol.GetType().IsSubclassOf(typeof(LAYER7_common)))
                                 { 
@@ -337,7 +337,7 @@ namespace ThreeGPPEngine.Tasks
                                         OS_SCHEDULE(obj);
                                     }
                                 }
-                                else if (ringMsg is AssignAddressWType)
+                                else if (protocolMsg is AssignAddressWType)
                                 {
                                     // assign an address for the device
                                     byte addr = 0;
@@ -364,7 +364,7 @@ namespace ThreeGPPEngine.Tasks
                                         deviceDict.Add(uniqueID, deviceObj);
                                     }
                                 }
-                                else if (ringMsg is Disconnect)
+                                else if (protocolMsg is Disconnect)
                                 {
                                     Disconnect msgReq
                                         = (Disconnect)((TaskMessage.Protocol)msg).protocol;
@@ -546,7 +546,7 @@ namespace ThreeGPPEngine.Tasks
                         Task busMgrTaskObj = TaskFactory.GetTaskObj(
                             TaskFactory.TASK_ID.THREEGPP_BUS_MANAGER, instance);
 
-                        busMgrTaskObj.TaskQPost((TaskMessage.MessageBase)rmsgBus);
+                        busMgrTaskObj.TaskQPost(rmsgBus);
 
                         TaskState = TaskState_t.LISTEN;
 

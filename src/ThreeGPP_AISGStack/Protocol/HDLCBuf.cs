@@ -379,15 +379,15 @@ namespace ThreeGPP_AISGStack.Protocol
 
       public byte[] encode()
       {
-         byte     tmp_byte;
+         byte     ctl_octet;
 
          enc_buff     = null;
 
          Utils.addOctetToArray(ref enc_buff, address);
 
-         tmp_byte = 0;
-         CtlOctet.serialize(_ctl, ref tmp_byte);
-         Utils.addOctetToArray(ref enc_buff, tmp_byte);
+         ctl_octet = 0;
+         CtlOctet.serialize(_ctl, ref ctl_octet);
+         Utils.addOctetToArray(ref enc_buff, ctl_octet);
 
          switch (ctl.frameType) {
          case CtlOctet.FrameType_t.I_FRAME:
@@ -452,7 +452,7 @@ namespace ThreeGPP_AISGStack.Protocol
          {
 
             byte menu_id = GetOctet();
-            if (menu_id == 0x01) {
+            if (menu_id == (byte)AISGVersion.AISG11) {
                version = AISGVersion.AISG11;
                iframe.ep = GetOctet();
             } else {
@@ -519,7 +519,7 @@ namespace ThreeGPP_AISGStack.Protocol
             switch (param_id) {
             case Identifier.USER_GROUP.UNIQUE_ID:
                _parameters.user.unique_id = new byte[len];
-               GetOctets((System.Array)_parameters.user.unique_id, (int)len);
+               GetOctets(_parameters.user.unique_id, len);
                break;
             case Identifier.USER_GROUP.DEVICE_TYPE:
                _parameters.user.device_type = GetOctet();
@@ -529,19 +529,19 @@ namespace ThreeGPP_AISGStack.Protocol
                break;
             case Identifier.USER_GROUP.VENDOR_CODE:
                _parameters.user.vendor_code = new byte[len];
-               GetOctets((System.Array)_parameters.user.vendor_code, (int)len);
+               GetOctets(_parameters.user.vendor_code, len);
                break;
             case Identifier.USER_GROUP.AISG_VERSION_ID:
                _parameters.user.aisg_version_id = GetOctet();
                break;
             case Identifier.USER_GROUP.DEVICE_TYPE_SUBSTANCE:
                _parameters.user.device_type_substance = new byte[len];
-               GetOctets((System.Array)_parameters.user.device_type_substance, (int)len);
+               GetOctets(_parameters.user.device_type_substance, len);
                break;
             default:
                {
                   byte[] tmp_buff = new byte[len];
-                  GetOctets((System.Array)tmp_buff, (int)len);
+                  GetOctets(tmp_buff, len);
                }
                break;
             }
@@ -560,7 +560,7 @@ namespace ThreeGPP_AISGStack.Protocol
 
       public int GetUint16()
       {
-         return ((int)(GetOctet() + (GetOctet() << 8)));
+         return (GetOctet() + (GetOctet() << 8));
       }
 
       public void GetOctets(System.Array dst_buff, int length)

@@ -780,7 +780,7 @@ namespace ThreeGPP_AISGStack.Protocol
             /// </summary>
             public override Byte[] Serialize()
             {
-                return new byte[] { (byte)((ushort)(SubUnitNr & 0x00FF)) };
+                return new byte[] { (byte)(SubUnitNr & 0x00FF) };
             }
 
             /// <summary>
@@ -837,7 +837,7 @@ namespace ThreeGPP_AISGStack.Protocol
                     Byte[] tmp = new byte[1];
                     Byte[] data = fieldData.Serialize();
 
-                    tmp[0] = (byte)((ushort)(SubUnitNr & 0x00FF));
+                    tmp[0] = (byte)(SubUnitNr & 0x00FF);
                     ThreeGPP_AISGStack.Utility.Utils.appendToArray(data, ref tmp);
                     return tmp;
                 }
@@ -901,7 +901,7 @@ namespace ThreeGPP_AISGStack.Protocol
             /// </summary>
             public override Byte[] Serialize()
             {
-                return new byte[] { (byte)((ushort)(SubUnitNr & 0x00FF)) };
+                return new byte[] { (byte)(SubUnitNr & 0x00FF) };
             }
 
             /// <summary>
@@ -952,7 +952,7 @@ namespace ThreeGPP_AISGStack.Protocol
                 {
                     Byte[] tmp = new byte[1];
                     Byte[] data = fieldData.Serialize();
-                    tmp[0] = (byte)((ushort)(SubUnitNr & 0x00FF));
+                    tmp[0] = (byte)(SubUnitNr & 0x00FF);
                     ThreeGPP_AISGStack.Utility.Utils.appendToArray(data, ref tmp);
                      return tmp;
                 }
@@ -1035,7 +1035,7 @@ namespace ThreeGPP_AISGStack.Protocol
             {
                 // Sets the same vendor command that ASHGetProductionDateMessage uses for its
                 // unlock state.
-                VendorCommand = 0x40; 
+                VendorCommand = (byte)ASHMessage.VENDOR_COMMAND.UNLOCK_MANUFACTURING_MODE; 
             }
         }
 
@@ -1069,11 +1069,11 @@ namespace ThreeGPP_AISGStack.Protocol
                 // STATE_NONE matches neither branch and leaves VendorCommand at its default of 0.
                 if (stateValue == STATE_GETPRODUCT_DATE.STATE_UNLOCK)
                 {
-                    VendorCommand = 0x40;
+                    VendorCommand = (byte)ASHMessage.VENDOR_COMMAND.UNLOCK_MANUFACTURING_MODE;
                 }
                 else if (stateValue == STATE_GETPRODUCT_DATE.STATE_GETPRODUCT_DATE)
                 {
-                    VendorCommand = 0xB7;
+                    VendorCommand = (byte)ASHMessage.VENDOR_COMMAND.GET_PRODUCTION_DATES;
                 }
             }
 
@@ -1084,11 +1084,11 @@ namespace ThreeGPP_AISGStack.Protocol
 
                 if (stateValue == STATE_GETPRODUCT_DATE.STATE_UNLOCK)
                 {
-                    VendorCommand = 0x40;
+                    VendorCommand = (byte)ASHMessage.VENDOR_COMMAND.UNLOCK_MANUFACTURING_MODE;
                 }
                 else if (stateValue == STATE_GETPRODUCT_DATE.STATE_GETPRODUCT_DATE)
                 {
-                    VendorCommand = 0xB7;
+                    VendorCommand = (byte)ASHMessage.VENDOR_COMMAND.GET_PRODUCTION_DATES;
                 }
             }
 
@@ -1099,11 +1099,11 @@ namespace ThreeGPP_AISGStack.Protocol
 
                 if (stateValue == STATE_GETPRODUCT_DATE.STATE_UNLOCK)
                 {
-                    VendorCommand = 0x40;
+                    VendorCommand = (byte)ASHMessage.VENDOR_COMMAND.UNLOCK_MANUFACTURING_MODE;
                 }
                 else if (stateValue == STATE_GETPRODUCT_DATE.STATE_GETPRODUCT_DATE)
                 {
-                    VendorCommand = 0xB7;
+                    VendorCommand = (byte)ASHMessage.VENDOR_COMMAND.GET_PRODUCTION_DATES;
                 }
             }
             /// <summary>
@@ -1149,9 +1149,7 @@ namespace ThreeGPP_AISGStack.Protocol
                             {
                                 Byte[] val = new Byte[resultLen];
                                 Array.Copy(toSend, nextLen, val, 0, resultLen);
-                                string myDate = Encoding.ASCII.GetString(val);
-
-                                productionDateData.ProductionDateStr = myDate;
+                                productionDateData.ProductionDateStr = Encoding.ASCII.GetString(val);
                             }
                         }
                     }

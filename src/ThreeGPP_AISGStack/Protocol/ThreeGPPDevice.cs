@@ -197,7 +197,7 @@ namespace ThreeGPP_AISGStack.Protocol {
 		// 2. RSP_TIMEOUT retransmit
 		// returns true if the queued message is finished
 		public bool ProcessResponse(TaskMessage.MessageResponse response, HDLCBuf hdlcRxBuf) {
-			bool isStay = false;
+			bool isFinished = false;
 
 			if (response.ResponseCode == TaskMessage.RESPONSE_CODE.RCS_DoneOK) {
 				List<object> args = null;
@@ -207,7 +207,7 @@ namespace ThreeGPP_AISGStack.Protocol {
 						message.InvokeEventHandler(this, new ProtocolMessage.InvokeEventArgs(args));
 					}
 					pmsgQ.Dequeue();
-					isStay = true;
+					isFinished = true;
 				}
 				else { // for POLLING from ATCC
 					ProcessAutonomousAlarmResponse(hdlcRxBuf, ref m_hdlcLink, out args);
@@ -221,14 +221,14 @@ namespace ThreeGPP_AISGStack.Protocol {
 				ProtocolMessage.ProtocolBase message = pmsgQ.Peek();
 				if (message.retries > 0) { //keep sending
 					message.retries--;
-					isStay = false;	// NO, retry....
+					isFinished = false;	// NO, retry....
 				}
 				
 				if (message.retries == 0) { //NG, give up
 					message = pmsgQ.Dequeue();
 					hdlcLink.Status = HDLCLink.Status_t.NOT_RESPONDING;
 					message.InvokeEventHandler(this, null);
-					isStay = true;	// YES, leave....
+					isFinished = true;	// YES, leave....
 
 					if (KeepAlive) {
 						keepAliveTimer.SetExpiry(5000);
@@ -236,7 +236,7 @@ namespace ThreeGPP_AISGStack.Protocol {
 				}
 			}
 
-			return isStay;
+			return isFinished;
 		}
 
 /* protected Methods */
@@ -369,15 +369,15 @@ namespace ThreeGPP_AISGStack.Protocol {
 					message.parameters.user = new HDLCBuf.Identifier.USER_GROUP();
 					message.parameters.user.unique_id = Utils.stringToBytes(protocolMessage.deviceID);
 					message.parameters.user.hdlc_address = protocolMessage.address;
-					message.parameters.user.device_type = 202;
+					message.parameters.user.device_type = (byte)ThreeGPPType.THREEGPPDEVICE_TYPE.ASH;
 				}
 				else if (IsSameOrSubclass(typeof(ProtocolMessage.AssignAddressWType), protocolMessage.GetType())) {
-					var message2 = protocolMessage as ProtocolMessage.AssignAddressWType;
+					var assignAddressWType = protocolMessage as ProtocolMessage.AssignAddressWType;
 					message.address = 0xff;
 					message.ctl.frameType = HDLCBuf.CtlOctet.FrameType_t.U_FRAME_XID;
 					message.parameters.user = new HDLCBuf.Identifier.USER_GROUP();
 					message.parameters.user.hdlc_address = protocolMessage.address;
-					message.parameters.user.device_type = message2.DeviceTypeToAddress;
+					message.parameters.user.device_type = assignAddressWType.DeviceTypeToAddress;
 				}
 				else if (IsSameOrSubclass(typeof(ProtocolMessage.LAYER2_reset), protocolMessage.GetType())) {
 					message.ctl.frameType = HDLCBuf.CtlOctet.FrameType_t.U_FRAME_XID;
