@@ -47,7 +47,7 @@ namespace AntennaSharingHub_ConfigurationTool
                 return null; // NordeVan throws for a file it cannot read (size, CRC, format)
             }
 
-            return acfFile.ngcrBandData1.Select(band => new AntennaModelBandData()
+            return acfFile.ngcrBandData.Select(band => new AntennaModelBandData()
             {
                 array_id = band.ArrayID ?? string.Empty,
                 low_Freq = band.LowFreq ?? 0,

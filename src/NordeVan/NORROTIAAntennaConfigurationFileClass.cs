@@ -12,12 +12,12 @@ namespace NordeVan
         public Dictionary<eNGCRDataID, NGCRDataItem> ngcrOemDataDict;        
 
         public int ngcrNumBands;
-        public List<NGCRBandDataModel> ngcrBandData1;
-        public NGCRHeaderDataModel ngcrHeaderData1;
-        public NGCRControlDataModel ngcrControlData1;
+        public List<NGCRBandDataModel> ngcrBandData;
+        public NGCRHeaderDataModel ngcrHeaderData;
+        public NGCRControlDataModel ngcrControlData;
         public NGCRBandDataItemGroup bandGroup;
         public NGCRAntennaSharingDataModel ngcrAntennaSharing;
-        public NGCRnokiaOEMdataModel ngcrNokiaOemData1;
+        public NGCRnokiaOEMdataModel ngcrNokiaOemData;
         public static readonly string DB_VERSION = "8";
 
         public string NGCRDataFileName = String.Empty;
@@ -39,11 +39,11 @@ namespace NordeVan
         public NORROTIAAntennaConfigurationFileClass()
         {
             bandGroup = new NGCRBandDataItemGroup();
-            this.ngcrBandData1 = new List<NGCRBandDataModel>();
-            this.ngcrHeaderData1 = new NGCRHeaderDataModel();
-            this.ngcrControlData1 = new NGCRControlDataModel();
+            this.ngcrBandData = new List<NGCRBandDataModel>();
+            this.ngcrHeaderData = new NGCRHeaderDataModel();
+            this.ngcrControlData = new NGCRControlDataModel();
             this.ngcrAntennaSharing = new NGCRAntennaSharingDataModel();
-            this.ngcrNokiaOemData1 = new NGCRnokiaOEMdataModel();
+            this.ngcrNokiaOemData = new NGCRnokiaOEMdataModel();
             this.ngcrHeaderDataDict = new Dictionary<eNGCRDataID, NGCRDataItem>();
             this.ngcrControlDataDict = new Dictionary<eNGCRDataID, NGCRDataItem>();
             this.ngcrOemDataDict = new Dictionary<eNGCRDataID, NGCRDataItem>();
@@ -96,13 +96,13 @@ namespace NordeVan
             }
 
             ngcrNumBands = 0;
-            ngcrBandData1.Clear();
+            ngcrBandData.Clear();
             // Load Header Data From NRCR file
 
             LoadDataFromHeaderControlinFile();
-            if (ngcrHeaderData1.NumBands > 0)
+            if (ngcrHeaderData.NumBands > 0)
             {
-                ngcrNumBands = (int)ngcrHeaderData1.NumBands;
+                ngcrNumBands = (int)ngcrHeaderData.NumBands;
                 
             }
 
@@ -115,14 +115,14 @@ namespace NordeVan
             //      load the data items that are not null into the items for NGCRBandDataModel
             //      add this object to list. (list of bands)
             LoadBandDataFromFile();
-            foreach (NGCRBandDataModel bandData in ngcrBandData1)
+            foreach (NGCRBandDataModel bandData in ngcrBandData)
             {
-                bandData.ScrewPitch = (float)ngcrHeaderData1.ScrewPitch;
+                bandData.ScrewPitch = (float)ngcrHeaderData.ScrewPitch;
 
                 // update the model value from header...
-                if (string.IsNullOrEmpty(bandData.AntennaModel) && !string.IsNullOrEmpty(this.ngcrHeaderData1.AntennaModel))
+                if (string.IsNullOrEmpty(bandData.AntennaModel) && !string.IsNullOrEmpty(this.ngcrHeaderData.AntennaModel))
                 {
-                    bandData.AntennaModel = this.ngcrHeaderData1.AntennaModel;
+                    bandData.AntennaModel = this.ngcrHeaderData.AntennaModel;
                 }
             }
 
@@ -142,16 +142,16 @@ namespace NordeVan
             validateErrorStr = String.Empty;
             string errorStr = string.Empty;
             int bandIndex = 1;
-            isValid = ngcrHeaderData1.ValidateHeaderData(out errorStr);
+            isValid = ngcrHeaderData.ValidateHeaderData(out errorStr);
             if (!isValid)
             {
                 validateErrorStr = String.Format("Header section errors: {0}", errorStr);
             }
             if (isValid)
             {
-                foreach (NGCRBandDataModel bandData in ngcrBandData1)
+                foreach (NGCRBandDataModel bandData in ngcrBandData)
                 {
-                    isValid = bandData.ValidateBandData(out errorStr, (float)ngcrHeaderData1.ScrewPitch, ngcrBandData1);
+                    isValid = bandData.ValidateBandData(out errorStr, (float)ngcrHeaderData.ScrewPitch, ngcrBandData);
                     if (!isValid)
                     {
                         break;
@@ -175,7 +175,7 @@ namespace NordeVan
 
             bool isSpecialCaseModelNoEncryptionNeed = IsCheckForSpecialModelNames(this.NGCRDataFileName);
             ngcrNumBands = 0;
-            ngcrBandData1.Clear();
+            ngcrBandData.Clear();
             byte[] data_processBytes = null;
             byte[] file_bytes = File.ReadAllBytes(this.NGCRDataFileName);
             if (!IsValid_oldACFFile(file_bytes) && !isSpecialCaseModelNoEncryptionNeed)
@@ -193,19 +193,19 @@ namespace NordeVan
             LCAC_BinayFileHeader lcf_binHeaderData = new LCAC_BinayFileHeader();
             lcf_binHeaderData.DeSerializeData(data_processBytes);
             lcf_binHeaderData.Validate_ACF_Header(data_processBytes);
-            this.ngcrHeaderData1.SBTPortNumSelect = lcf_binHeaderData.GetUserData_NumSBTPorts();
+            this.ngcrHeaderData.SBTPortNumSelect = lcf_binHeaderData.GetUserData_NumSBTPorts();
             // Control Data
-            lcf_binHeaderData.UpdateControlData_FromUserData(ref this.ngcrControlData1);
-            if (this.ngcrControlData1.SbtPort == 0)
+            lcf_binHeaderData.UpdateControlData_FromUserData(ref this.ngcrControlData);
+            if (this.ngcrControlData.SbtPort == 0)
             {
-                this.ngcrControlData1.SbtPort = this.ngcrHeaderData1.SBTPortNumSelect;
+                this.ngcrControlData.SbtPort = this.ngcrHeaderData.SBTPortNumSelect;
             }
             
             // Process Data
             Block_Header[] dataBlocks = Block_Header.GetBlockHeaderDataArray(lcf_binHeaderData.DataProcess_Bytes);
             string bandModelName = string.Empty;
             int bandCount = 0;
-            this.ngcrHeaderData1.ScrewPitch = 0;
+            this.ngcrHeaderData.ScrewPitch = 0;
             foreach (Block_Header item in dataBlocks)
             {
                 switch (item.db_struct_id)
@@ -217,11 +217,11 @@ namespace NordeVan
                         // everything else Header and Protocol mode seciton already has data populated
                         NGCRBandDataModel bandData = new NGCRBandDataModel();
                         bandData.DeSerializeAsRET_Config(item.buff_payload, ref bandModelName);
-                        this.ngcrHeaderData1.AntennaModel = bandModelName;
-                        if (this.ngcrHeaderData1.ScrewPitch == 0)
+                        this.ngcrHeaderData.AntennaModel = bandModelName;
+                        if (this.ngcrHeaderData.ScrewPitch == 0)
                         {
-                            this.ngcrHeaderData1.ScrewPitch = bandData.ScrewPitch;
-                            this.ngcrHeaderData1.EdgesPerMMValue = String.Format("Counts per mm: {0:F1}", NGCRDataHelper.BandRangeVal.GetCountsPerMM((float)this.ngcrHeaderData1.ScrewPitch));
+                            this.ngcrHeaderData.ScrewPitch = bandData.ScrewPitch;
+                            this.ngcrHeaderData.EdgesPerMMValue = String.Format("Counts per mm: {0:F1}", NGCRDataHelper.BandRangeVal.GetCountsPerMM((float)this.ngcrHeaderData.ScrewPitch));
                         }
                         bandCount++;
                         Block_Header annexDataBlock = null;
@@ -239,24 +239,24 @@ namespace NordeVan
                         {
                             bandData.DeSerializeAsAnnexB(annexDataBlock.buff_payload, lcf_binHeaderData.GetLowHighFreqValueForBandNum(item.buff_index));
                         }
-                        ngcrBandData1.Add(bandData);
+                        ngcrBandData.Add(bandData);
                         break;
                     case (ushort)Block_Header.STRUCT_ID.ST_DB_CONNECTOR:
-                        this.ngcrHeaderData1.NumBands = bandCount;
-                        this.ngcrHeaderData1.DeSerializeAsConnectorSt(item.buff_payload);
+                        this.ngcrHeaderData.NumBands = bandCount;
+                        this.ngcrHeaderData.DeSerializeAsConnectorSt(item.buff_payload);
                         break;
                     case (ushort)Block_Header.STRUCT_ID.ST_DB_MFG:
-                        this.ngcrHeaderData1.DeSerializeAsProtocolMode(item.buff_payload);
+                        this.ngcrHeaderData.DeSerializeAsProtocolMode(item.buff_payload);
                         break;
                     case (ushort)Block_Header.STRUCT_ID.ST_DB_TILT_RANGE:
                         NGCRDataHelper.BandRangeVal tiltRangeVal = new NGCRDataHelper.BandRangeVal();
                         tiltRangeVal.DeSerializeData(item.buff_payload);
                         break;
                     case (ushort)Block_Header.STRUCT_ID.ST_DB_ANTENNA_SHARING:
-                        this.ngcrAntennaSharing.DeSerializeAntennaSharing(item.buff_payload, (byte)this.ngcrHeaderData1.NumBands, this.ngcrHeaderData1.IsFWDaisyChain);          
+                        this.ngcrAntennaSharing.DeSerializeAntennaSharing(item.buff_payload, (byte)this.ngcrHeaderData.NumBands, this.ngcrHeaderData.IsFWDaisyChain);          
                         break;
                     case (ushort)Block_Header.STRUCT_ID.ST_DB_OEM_DATA:
-                        this.ngcrNokiaOemData1.DeSerialize_Oem_Data(item.buff_payload);
+                        this.ngcrNokiaOemData.DeSerialize_Oem_Data(item.buff_payload);
                         break;
                     case (ushort)Block_Header.STRUCT_ID.ST_DB_FREQ:
                         // handled in RET_Config struct read process above.
@@ -266,16 +266,16 @@ namespace NordeVan
                         break;
                 }
             }
-            ngcrNumBands = ngcrBandData1.Count;
+            ngcrNumBands = ngcrBandData.Count;
             // set is OEM enabled if all values are not empty...
-            if (!String.IsNullOrEmpty(this.ngcrNokiaOemData1.OEM_ProductNum)
-                && !String.IsNullOrEmpty(this.ngcrNokiaOemData1.OEM_MfgYear)
-                && !String.IsNullOrEmpty(this.ngcrNokiaOemData1.OEM_MfgWeek)
-                && !String.IsNullOrEmpty(this.ngcrNokiaOemData1.OEM_SequenceNo)
-                && !String.IsNullOrEmpty(this.ngcrNokiaOemData1.OEM_UIDPrefix)
-                && !String.IsNullOrEmpty(this.ngcrNokiaOemData1.OEM_UIDSuffix))
+            if (!String.IsNullOrEmpty(this.ngcrNokiaOemData.OEM_ProductNum)
+                && !String.IsNullOrEmpty(this.ngcrNokiaOemData.OEM_MfgYear)
+                && !String.IsNullOrEmpty(this.ngcrNokiaOemData.OEM_MfgWeek)
+                && !String.IsNullOrEmpty(this.ngcrNokiaOemData.OEM_SequenceNo)
+                && !String.IsNullOrEmpty(this.ngcrNokiaOemData.OEM_UIDPrefix)
+                && !String.IsNullOrEmpty(this.ngcrNokiaOemData.OEM_UIDSuffix))
             {
-                this.ngcrBandData1.ForEach(delegate(NGCRBandDataModel bandData)
+                this.ngcrBandData.ForEach(delegate(NGCRBandDataModel bandData)
                 {
                     bandData.IsOEMEnabled = true;
                 });
@@ -285,34 +285,34 @@ namespace NordeVan
         private void LoadDataFromHeaderControlinFile()
         {
             // Load Header Data:
-            this.ngcrHeaderData1.AntennaModel = (string)(NGCRFileHandle.LoadNGCRDataFromFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_ANT_MODEL].data_KeyString, string.Empty, NGCRDataFileName));
-            this.ngcrHeaderData1.NumBands = (int)(NGCRFileHandle.LoadNGCRDataFromFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_NUM_BANDS].data_KeyString, 0, NGCRDataFileName));
-            this.ngcrHeaderData1.NumConnectors = (int)(NGCRFileHandle.LoadNGCRDataFromFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_NUM_CONNS].data_KeyString, 0, NGCRDataFileName));
-            this.ngcrHeaderData1.DrivePowerLevel = (int)(NGCRFileHandle.LoadNGCRDataFromFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_DR_PWR_LEVEL].data_KeyString, 0, NGCRDataFileName));
-            this.ngcrHeaderData1.IndexPowerLevel = (int)(NGCRFileHandle.LoadNGCRDataFromFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_NDX_PWR_LEVEL].data_KeyString, 0, NGCRDataFileName));
-            this.ngcrHeaderData1.BoostTemp = (float)(NGCRFileHandle.LoadNGCRDataFromFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_BOOST_TEMP].data_KeyString, 0f, NGCRDataFileName));
-            this.ngcrHeaderData1.DriveBoostPowerLevel = (int)(NGCRFileHandle.LoadNGCRDataFromFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_DR_BOOST_PWR_LEVEL].data_KeyString, 0, NGCRDataFileName));
-            this.ngcrHeaderData1.IndexBoostPowerLevel = (int)(NGCRFileHandle.LoadNGCRDataFromFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_NDX_BOOST_PWR_LEVEL].data_KeyString, 0, NGCRDataFileName));
-            this.ngcrHeaderData1.ProtoMode = (string)(NGCRFileHandle.LoadNGCRDataFromFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_PROT_MODE].data_KeyString, string.Empty, NGCRDataFileName));
+            this.ngcrHeaderData.AntennaModel = (string)(NGCRFileHandle.LoadNGCRDataFromFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_ANT_MODEL].data_KeyString, string.Empty, NGCRDataFileName));
+            this.ngcrHeaderData.NumBands = (int)(NGCRFileHandle.LoadNGCRDataFromFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_NUM_BANDS].data_KeyString, 0, NGCRDataFileName));
+            this.ngcrHeaderData.NumConnectors = (int)(NGCRFileHandle.LoadNGCRDataFromFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_NUM_CONNS].data_KeyString, 0, NGCRDataFileName));
+            this.ngcrHeaderData.DrivePowerLevel = (int)(NGCRFileHandle.LoadNGCRDataFromFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_DR_PWR_LEVEL].data_KeyString, 0, NGCRDataFileName));
+            this.ngcrHeaderData.IndexPowerLevel = (int)(NGCRFileHandle.LoadNGCRDataFromFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_NDX_PWR_LEVEL].data_KeyString, 0, NGCRDataFileName));
+            this.ngcrHeaderData.BoostTemp = (float)(NGCRFileHandle.LoadNGCRDataFromFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_BOOST_TEMP].data_KeyString, 0f, NGCRDataFileName));
+            this.ngcrHeaderData.DriveBoostPowerLevel = (int)(NGCRFileHandle.LoadNGCRDataFromFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_DR_BOOST_PWR_LEVEL].data_KeyString, 0, NGCRDataFileName));
+            this.ngcrHeaderData.IndexBoostPowerLevel = (int)(NGCRFileHandle.LoadNGCRDataFromFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_NDX_BOOST_PWR_LEVEL].data_KeyString, 0, NGCRDataFileName));
+            this.ngcrHeaderData.ProtoMode = (string)(NGCRFileHandle.LoadNGCRDataFromFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_PROT_MODE].data_KeyString, string.Empty, NGCRDataFileName));
 
             string dataStr = (string)(NGCRFileHandle.LoadNGCRDataFromFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_SCREW_PITCH].data_KeyString, string.Empty, NGCRDataFileName));
             decimal conversionVal = 0;
             if (decimal.TryParse(dataStr, out conversionVal))
             {
-                this.ngcrHeaderData1.ScrewPitch = (float)conversionVal;
+                this.ngcrHeaderData.ScrewPitch = (float)conversionVal;
             }
             // Load Control Data:
-            this.ngcrControlData1.PosSensorAvail = (int)(NGCRFileHandle.LoadNGCRDataFromFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_POS_SENSOR_AVAIL].data_KeyString, 0, NGCRDataFileName));
-            this.ngcrControlData1.SbtPort = (int)(NGCRFileHandle.LoadNGCRDataFromFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_SBT_PORT].data_KeyString, 0, NGCRDataFileName));
-            this.ngcrHeaderData1.SBTPortNumSelect = (byte)this.ngcrControlData1.SbtPort;
-            this.ngcrControlData1.ShipOffsetTilt = (string)(NGCRFileHandle.LoadNGCRDataFromFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_SHP_OFST].data_KeyString, string.Empty, NGCRDataFileName));
-            this.ngcrControlData1.RetMap = (string)(NGCRFileHandle.LoadNGCRDataFromFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_RET_MAP].data_KeyString, string.Empty, NGCRDataFileName));
-            this.ngcrControlData1.SbtMap = (string)(NGCRFileHandle.LoadNGCRDataFromFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_SBT_MAP].data_KeyString, string.Empty, NGCRDataFileName));
-            this.ngcrControlData1.AilpMap = (string)(NGCRFileHandle.LoadNGCRDataFromFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_AILP_MAP].data_KeyString, string.Empty, NGCRDataFileName));
-            this.ngcrControlData1.CalPort = (string)(NGCRFileHandle.LoadNGCRDataFromFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_CAL_PORT].data_KeyString, string.Empty, NGCRDataFileName));
-            this.ngcrControlData1.BeamMaster = (string)(NGCRFileHandle.LoadNGCRDataFromFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_BM_AVAIL].data_KeyString, string.Empty, NGCRDataFileName));
-            this.ngcrControlData1.PN_Str = (string)(NGCRFileHandle.LoadNGCRDataFromFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_CTRL_PN].data_KeyString, string.Empty, NGCRDataFileName));
-            this.ngcrControlData1.Type_Str = (string)(NGCRFileHandle.LoadNGCRDataFromFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_CTRL_TYPE].data_KeyString, string.Empty, NGCRDataFileName));
+            this.ngcrControlData.PosSensorAvail = (int)(NGCRFileHandle.LoadNGCRDataFromFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_POS_SENSOR_AVAIL].data_KeyString, 0, NGCRDataFileName));
+            this.ngcrControlData.SbtPort = (int)(NGCRFileHandle.LoadNGCRDataFromFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_SBT_PORT].data_KeyString, 0, NGCRDataFileName));
+            this.ngcrHeaderData.SBTPortNumSelect = (byte)this.ngcrControlData.SbtPort;
+            this.ngcrControlData.ShipOffsetTilt = (string)(NGCRFileHandle.LoadNGCRDataFromFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_SHP_OFST].data_KeyString, string.Empty, NGCRDataFileName));
+            this.ngcrControlData.RetMap = (string)(NGCRFileHandle.LoadNGCRDataFromFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_RET_MAP].data_KeyString, string.Empty, NGCRDataFileName));
+            this.ngcrControlData.SbtMap = (string)(NGCRFileHandle.LoadNGCRDataFromFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_SBT_MAP].data_KeyString, string.Empty, NGCRDataFileName));
+            this.ngcrControlData.AilpMap = (string)(NGCRFileHandle.LoadNGCRDataFromFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_AILP_MAP].data_KeyString, string.Empty, NGCRDataFileName));
+            this.ngcrControlData.CalPort = (string)(NGCRFileHandle.LoadNGCRDataFromFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_CAL_PORT].data_KeyString, string.Empty, NGCRDataFileName));
+            this.ngcrControlData.BeamMaster = (string)(NGCRFileHandle.LoadNGCRDataFromFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_BM_AVAIL].data_KeyString, string.Empty, NGCRDataFileName));
+            this.ngcrControlData.PN_Str = (string)(NGCRFileHandle.LoadNGCRDataFromFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_CTRL_PN].data_KeyString, string.Empty, NGCRDataFileName));
+            this.ngcrControlData.Type_Str = (string)(NGCRFileHandle.LoadNGCRDataFromFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_CTRL_TYPE].data_KeyString, string.Empty, NGCRDataFileName));
             
         }
        
@@ -342,21 +342,21 @@ namespace NordeVan
                     bandModel.TiltValues = (string)(NGCRFileHandle.LoadNGCRDataFromFile(bandName, bandGroup.dataDict[eNGCRDataID.ID_TILT].data_KeyString, string.Empty, NGCRDataFileName));
                     bandModel.SensorValues = (string)(NGCRFileHandle.LoadNGCRDataFromFile(bandName, bandGroup.dataDict[eNGCRDataID.ID_SENSORS].data_KeyString, string.Empty, NGCRDataFileName));
                     bandModel.GenerateTiltSensorList();
-                    ngcrBandData1.Add(bandModel);
+                    ngcrBandData.Add(bandModel);
                 }
             }
         }
         private void LoadOEMDataFromFile()
         {
-            ngcrNokiaOemData1.ClearAllData();
-            ngcrNokiaOemData1.OEM_VendorCode = (string)(NGCRFileHandle.LoadNGCRDataFromFile("OEM", this.ngcrOemDataDict[eNGCRDataID.ID_OEM_VENDOR_CODE].data_KeyString, string.Empty, NGCRDataFileName));
-            ngcrNokiaOemData1.OEM_UIDPrefix = (string)(NGCRFileHandle.LoadNGCRDataFromFile("OEM", this.ngcrOemDataDict[eNGCRDataID.ID_OEM_UID_PREFIX].data_KeyString, string.Empty, NGCRDataFileName));
-            ngcrNokiaOemData1.OEM_FactoryCode = (string)(NGCRFileHandle.LoadNGCRDataFromFile("OEM", this.ngcrOemDataDict[eNGCRDataID.ID_OEM_FACT_CODE].data_KeyString, string.Empty, NGCRDataFileName));
-            ngcrNokiaOemData1.OEM_UIDSuffix = (string)(NGCRFileHandle.LoadNGCRDataFromFile("OEM", this.ngcrOemDataDict[eNGCRDataID.ID_OEM_UID_SUFFIX].data_KeyString, string.Empty, NGCRDataFileName));
-            ngcrNokiaOemData1.OEM_ProductNum = (string)(NGCRFileHandle.LoadNGCRDataFromFile("OEM", this.ngcrOemDataDict[eNGCRDataID.ID_OEM_PROD_NUMBER].data_KeyString, string.Empty, NGCRDataFileName));
-            ngcrNokiaOemData1.OEM_MfgYear = (string)(NGCRFileHandle.LoadNGCRDataFromFile("OEM", this.ngcrOemDataDict[eNGCRDataID.ID_OEM_MFG_YEAR].data_KeyString, string.Empty, NGCRDataFileName));
-            ngcrNokiaOemData1.OEM_MfgWeek = (string)(NGCRFileHandle.LoadNGCRDataFromFile("OEM", this.ngcrOemDataDict[eNGCRDataID.ID_OEM_MFG_WEEK].data_KeyString, string.Empty, NGCRDataFileName));
-            ngcrNokiaOemData1.OEM_SequenceNo = (string)(NGCRFileHandle.LoadNGCRDataFromFile("OEM", this.ngcrOemDataDict[eNGCRDataID.ID_OEM_SEQ_NUM].data_KeyString, string.Empty, NGCRDataFileName));
+            ngcrNokiaOemData.ClearAllData();
+            ngcrNokiaOemData.OEM_VendorCode = (string)(NGCRFileHandle.LoadNGCRDataFromFile("OEM", this.ngcrOemDataDict[eNGCRDataID.ID_OEM_VENDOR_CODE].data_KeyString, string.Empty, NGCRDataFileName));
+            ngcrNokiaOemData.OEM_UIDPrefix = (string)(NGCRFileHandle.LoadNGCRDataFromFile("OEM", this.ngcrOemDataDict[eNGCRDataID.ID_OEM_UID_PREFIX].data_KeyString, string.Empty, NGCRDataFileName));
+            ngcrNokiaOemData.OEM_FactoryCode = (string)(NGCRFileHandle.LoadNGCRDataFromFile("OEM", this.ngcrOemDataDict[eNGCRDataID.ID_OEM_FACT_CODE].data_KeyString, string.Empty, NGCRDataFileName));
+            ngcrNokiaOemData.OEM_UIDSuffix = (string)(NGCRFileHandle.LoadNGCRDataFromFile("OEM", this.ngcrOemDataDict[eNGCRDataID.ID_OEM_UID_SUFFIX].data_KeyString, string.Empty, NGCRDataFileName));
+            ngcrNokiaOemData.OEM_ProductNum = (string)(NGCRFileHandle.LoadNGCRDataFromFile("OEM", this.ngcrOemDataDict[eNGCRDataID.ID_OEM_PROD_NUMBER].data_KeyString, string.Empty, NGCRDataFileName));
+            ngcrNokiaOemData.OEM_MfgYear = (string)(NGCRFileHandle.LoadNGCRDataFromFile("OEM", this.ngcrOemDataDict[eNGCRDataID.ID_OEM_MFG_YEAR].data_KeyString, string.Empty, NGCRDataFileName));
+            ngcrNokiaOemData.OEM_MfgWeek = (string)(NGCRFileHandle.LoadNGCRDataFromFile("OEM", this.ngcrOemDataDict[eNGCRDataID.ID_OEM_MFG_WEEK].data_KeyString, string.Empty, NGCRDataFileName));
+            ngcrNokiaOemData.OEM_SequenceNo = (string)(NGCRFileHandle.LoadNGCRDataFromFile("OEM", this.ngcrOemDataDict[eNGCRDataID.ID_OEM_SEQ_NUM].data_KeyString, string.Empty, NGCRDataFileName));
 
             UInt16 cfgMask = 0;
             int cfgMaskBit = (int)NGCRFileHandle.LoadNGCRDataFromFile("OEM", "ant serial num uses prefix", 0, NGCRDataFileName);
@@ -369,23 +369,23 @@ namespace NordeVan
             cfgMask |= (UInt16)((cfgMaskBit > 0) ? 2048 : 0);
             cfgMaskBit = (int)NGCRFileHandle.LoadNGCRDataFromFile("OEM", "gain is write enabled", 0, NGCRDataFileName);
             cfgMask |= (UInt16)((cfgMaskBit > 0) ? 1024 : 0);
-            ngcrNokiaOemData1.OEM_CfgMask = cfgMask;
+            ngcrNokiaOemData.OEM_CfgMask = cfgMask;
 
             if (ngcrNumBands > 0)
             {
                 
                 for (int i = 0; i < ngcrNumBands; i++)
                 {
-                    NGCRBandDataModel ngcrBand = ngcrBandData1[i];
+                    NGCRBandDataModel ngcrBand = ngcrBandData[i];
                     if (ngcrBand != null)
                     {
                         ngcrBand.IsOEMEnabled = false;
-                        if (!string.IsNullOrEmpty(ngcrNokiaOemData1.OEM_ProductNum)
-                            && !string.IsNullOrEmpty(ngcrNokiaOemData1.OEM_MfgYear)
-                            && !string.IsNullOrEmpty(ngcrNokiaOemData1.OEM_MfgWeek)
-                            && !string.IsNullOrEmpty(ngcrNokiaOemData1.OEM_SequenceNo)
-                            && !string.IsNullOrEmpty(ngcrNokiaOemData1.OEM_UIDPrefix)
-                            && !string.IsNullOrEmpty(ngcrNokiaOemData1.OEM_UIDSuffix))
+                        if (!string.IsNullOrEmpty(ngcrNokiaOemData.OEM_ProductNum)
+                            && !string.IsNullOrEmpty(ngcrNokiaOemData.OEM_MfgYear)
+                            && !string.IsNullOrEmpty(ngcrNokiaOemData.OEM_MfgWeek)
+                            && !string.IsNullOrEmpty(ngcrNokiaOemData.OEM_SequenceNo)
+                            && !string.IsNullOrEmpty(ngcrNokiaOemData.OEM_UIDPrefix)
+                            && !string.IsNullOrEmpty(ngcrNokiaOemData.OEM_UIDSuffix))
                         {
                             ngcrBand.IsOEMEnabled = true;
                         }
@@ -412,11 +412,11 @@ namespace NordeVan
 
         private void SaveOEMDataToFile(string saveFileName)
         {
-            if (this.ngcrNokiaOemData1.Serialize_Oem_Data() == null)
+            if (this.ngcrNokiaOemData.Serialize_Oem_Data() == null)
             {
                 return;
             }
-            NGCRnokiaOEMdataModel oem = this.ngcrNokiaOemData1;
+            NGCRnokiaOEMdataModel oem = this.ngcrNokiaOemData;
             string[] values = { oem.OEM_VendorCode, oem.OEM_UIDPrefix, oem.OEM_FactoryCode, oem.OEM_UIDSuffix, oem.OEM_ProductNum, oem.OEM_MfgYear, oem.OEM_MfgWeek, oem.OEM_SequenceNo };
             eNGCRDataID[] ids = { eNGCRDataID.ID_OEM_VENDOR_CODE, eNGCRDataID.ID_OEM_UID_PREFIX, eNGCRDataID.ID_OEM_FACT_CODE, eNGCRDataID.ID_OEM_UID_SUFFIX,
                                   eNGCRDataID.ID_OEM_PROD_NUMBER, eNGCRDataID.ID_OEM_MFG_YEAR, eNGCRDataID.ID_OEM_MFG_WEEK, eNGCRDataID.ID_OEM_SEQ_NUM };
@@ -430,10 +430,10 @@ namespace NordeVan
             {
                 NGCRFileHandle.WriteNGCRDataToFile("OEM", maskKeys[i], (oem.OEM_CfgMask & maskBits[i]) != 0 ? 1 : 0, saveFileName);
             }
-            for (int i = 0; i < ngcrBandData1.Count; i++)
+            for (int i = 0; i < ngcrBandData.Count; i++)
             {
-                NGCRFileHandle.WriteNGCRDataToFile("OEM", String.Format("Band {0} model", i + 1), ngcrBandData1[i].AntennaModel, saveFileName);
-                NGCRFileHandle.WriteNGCRDataToFile("OEM", String.Format("Band {0} freqs", i + 1), ngcrBandData1[i].FreqBandsList, saveFileName);
+                NGCRFileHandle.WriteNGCRDataToFile("OEM", String.Format("Band {0} model", i + 1), ngcrBandData[i].AntennaModel, saveFileName);
+                NGCRFileHandle.WriteNGCRDataToFile("OEM", String.Format("Band {0} freqs", i + 1), ngcrBandData[i].FreqBandsList, saveFileName);
             }
         }
         public void SaveToBinaryFile(string binFileName)
@@ -479,8 +479,8 @@ namespace NordeVan
 
                     LCAC_BinayFileHeader lcf_binHeaderData = new LCAC_BinayFileHeader();
                     lcf_binHeaderData.UserData_Bytes = userData;
-                    lcf_binHeaderData.SetUserData_NumSBTPorts((byte)this.ngcrHeaderData1.SBTPortNumSelect);
-                    lcf_binHeaderData.SetUserData_FromControlData(this.ngcrControlData1);
+                    lcf_binHeaderData.SetUserData_NumSBTPorts((byte)this.ngcrHeaderData.SBTPortNumSelect);
+                    lcf_binHeaderData.SetUserData_FromControlData(this.ngcrControlData);
                     lcf_binHeaderData.numberBlocks = (short)(seqId - 1);
                     byte[] dataBlockBytes = LCAC_BinayFileHeader.GetStructDataBytesFromAllDataBytes(fullDataBytes);
                     lcf_binHeaderData.UpdateCRCForBytes(dataBlockBytes);
@@ -574,24 +574,24 @@ namespace NordeVan
             bool bSaveMultipleFiles = false;
 
             // If PN or RET Map are blank we can not do anything just return false to save only one file.
-            if (string.IsNullOrEmpty(this.ngcrControlData1.PN_Str))
+            if (string.IsNullOrEmpty(this.ngcrControlData.PN_Str))
             {
                 return bSaveMultipleFiles;
             }
-            if (string.IsNullOrEmpty(this.ngcrControlData1.RetMap))
+            if (string.IsNullOrEmpty(this.ngcrControlData.RetMap))
             {
                 return bSaveMultipleFiles;
             }
 
             // If Number of Ret is not equal to number of bands listed we will NOT able to do any processing... we will just save single binary file.
-            int numbers_ofRetMapValuesCount = this.ngcrControlData1.RetMap.Split(new char[] { ',', ';', '|' }, StringSplitOptions.RemoveEmptyEntries).Length;
-            if (numbers_ofRetMapValuesCount != this.ngcrHeaderData1.NumBands)
+            int numbers_ofRetMapValuesCount = this.ngcrControlData.RetMap.Split(new char[] { ',', ';', '|' }, StringSplitOptions.RemoveEmptyEntries).Length;
+            if (numbers_ofRetMapValuesCount != this.ngcrHeaderData.NumBands)
             {
                 return bSaveMultipleFiles;
             }
 
-            string[] pns_forAllRbsMapped = this.ngcrControlData1.PN_Str.Split(new char[] { ';', '|' });
-            string[] retMaps = this.ngcrControlData1.RetMap.Split(new char[] { ';', '|' });
+            string[] pns_forAllRbsMapped = this.ngcrControlData.PN_Str.Split(new char[] { ';', '|' });
+            string[] retMaps = this.ngcrControlData.RetMap.Split(new char[] { ';', '|' });
             for(int i = 0; i < pns_forAllRbsMapped.Length; i++)
             {
                 string inCurrentPathBinFileName = string.Empty;
@@ -618,9 +618,9 @@ namespace NordeVan
                 {
                     int retNum = -1;
                     if (int.TryParse(retNumStr, out retNum))
-                        if (retNum > 0 && retNum - 1 < ngcrBandData1.Count)
+                        if (retNum > 0 && retNum - 1 < ngcrBandData.Count)
                         {
-                            retBindData_list.Add(ngcrBandData1[retNum - 1]);
+                            retBindData_list.Add(ngcrBandData[retNum - 1]);
                         }
                 }
 
@@ -675,8 +675,8 @@ namespace NordeVan
 
                     LCAC_BinayFileHeader lcf_binHeaderData = new LCAC_BinayFileHeader();
                     lcf_binHeaderData.UserData_Bytes = userData;
-                    lcf_binHeaderData.SetUserData_NumSBTPorts((byte)this.ngcrHeaderData1.SBTPortNumSelect);
-                    lcf_binHeaderData.SetUserData_FromControlData(this.ngcrControlData1);
+                    lcf_binHeaderData.SetUserData_NumSBTPorts((byte)this.ngcrHeaderData.SBTPortNumSelect);
+                    lcf_binHeaderData.SetUserData_FromControlData(this.ngcrControlData);
                     lcf_binHeaderData.numberBlocks = (short)(seqId - 1);
                     byte[] dataBlockBytes = LCAC_BinayFileHeader.GetStructDataBytesFromAllDataBytes(fullDataBytes);
                     lcf_binHeaderData.UpdateCRCForBytes(dataBlockBytes);
@@ -697,28 +697,28 @@ namespace NordeVan
 
         private void SaveHeaderDataToFile(string saveFileName)
         {
-            NGCRFileHandle.WriteNGCRDataToFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_ANT_MODEL].data_KeyString, this.ngcrHeaderData1.AntennaModel, saveFileName);
-            NGCRFileHandle.WriteNGCRDataToFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_NUM_BANDS].data_KeyString, (this.ngcrHeaderData1.NumBands), saveFileName);
-            NGCRFileHandle.WriteNGCRDataToFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_NUM_CONNS].data_KeyString, (this.ngcrHeaderData1.NumConnectors), saveFileName);
-            NGCRFileHandle.WriteNGCRDataToFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_DR_PWR_LEVEL].data_KeyString, (this.ngcrHeaderData1.DrivePowerLevel), saveFileName);
-            NGCRFileHandle.WriteNGCRDataToFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_NDX_PWR_LEVEL].data_KeyString, (this.ngcrHeaderData1.IndexPowerLevel), saveFileName);
-            NGCRFileHandle.WriteNGCRDataToFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_BOOST_TEMP].data_KeyString, (this.ngcrHeaderData1.BoostTemp), saveFileName);
-            NGCRFileHandle.WriteNGCRDataToFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_DR_BOOST_PWR_LEVEL].data_KeyString, (this.ngcrHeaderData1.DriveBoostPowerLevel), saveFileName);
-            NGCRFileHandle.WriteNGCRDataToFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_NDX_BOOST_PWR_LEVEL].data_KeyString, (this.ngcrHeaderData1.IndexBoostPowerLevel), saveFileName);
-            NGCRFileHandle.WriteNGCRDataToFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_PROT_MODE].data_KeyString, (this.ngcrHeaderData1.ProtoMode), saveFileName);
-            NGCRFileHandle.WriteNGCRDataToFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_SCREW_PITCH].data_KeyString, this.ngcrHeaderData1.ScrewPitch.ToString(), saveFileName);
+            NGCRFileHandle.WriteNGCRDataToFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_ANT_MODEL].data_KeyString, this.ngcrHeaderData.AntennaModel, saveFileName);
+            NGCRFileHandle.WriteNGCRDataToFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_NUM_BANDS].data_KeyString, (this.ngcrHeaderData.NumBands), saveFileName);
+            NGCRFileHandle.WriteNGCRDataToFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_NUM_CONNS].data_KeyString, (this.ngcrHeaderData.NumConnectors), saveFileName);
+            NGCRFileHandle.WriteNGCRDataToFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_DR_PWR_LEVEL].data_KeyString, (this.ngcrHeaderData.DrivePowerLevel), saveFileName);
+            NGCRFileHandle.WriteNGCRDataToFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_NDX_PWR_LEVEL].data_KeyString, (this.ngcrHeaderData.IndexPowerLevel), saveFileName);
+            NGCRFileHandle.WriteNGCRDataToFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_BOOST_TEMP].data_KeyString, (this.ngcrHeaderData.BoostTemp), saveFileName);
+            NGCRFileHandle.WriteNGCRDataToFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_DR_BOOST_PWR_LEVEL].data_KeyString, (this.ngcrHeaderData.DriveBoostPowerLevel), saveFileName);
+            NGCRFileHandle.WriteNGCRDataToFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_NDX_BOOST_PWR_LEVEL].data_KeyString, (this.ngcrHeaderData.IndexBoostPowerLevel), saveFileName);
+            NGCRFileHandle.WriteNGCRDataToFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_PROT_MODE].data_KeyString, (this.ngcrHeaderData.ProtoMode), saveFileName);
+            NGCRFileHandle.WriteNGCRDataToFile("header", this.ngcrHeaderDataDict[eNGCRDataID.ID_SCREW_PITCH].data_KeyString, this.ngcrHeaderData.ScrewPitch.ToString(), saveFileName);
             this.AddStringMessageToFile(saveFileName, "");
 
-            NGCRFileHandle.WriteNGCRDataToFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_POS_SENSOR_AVAIL].data_KeyString, (this.ngcrControlData1.PosSensorAvail), saveFileName);
-            NGCRFileHandle.WriteNGCRDataToFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_SBT_PORT].data_KeyString, (this.ngcrControlData1.SbtPort), saveFileName);
-            NGCRFileHandle.WriteNGCRDataToFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_SHP_OFST].data_KeyString, (this.ngcrControlData1.ShipOffsetTilt), saveFileName);
-            NGCRFileHandle.WriteNGCRDataToFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_RET_MAP].data_KeyString, (this.ngcrControlData1.RetMap), saveFileName);
-            NGCRFileHandle.WriteNGCRDataToFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_SBT_MAP].data_KeyString, (this.ngcrControlData1.SbtMap), saveFileName);
-            NGCRFileHandle.WriteNGCRDataToFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_AILP_MAP].data_KeyString, (this.ngcrControlData1.AilpMap), saveFileName);
-            NGCRFileHandle.WriteNGCRDataToFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_CAL_PORT].data_KeyString, (this.ngcrControlData1.CalPort), saveFileName);
-            NGCRFileHandle.WriteNGCRDataToFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_BM_AVAIL].data_KeyString, (this.ngcrControlData1.BeamMaster), saveFileName);
-            NGCRFileHandle.WriteNGCRDataToFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_CTRL_PN].data_KeyString, (this.ngcrControlData1.PN_Str), saveFileName);
-            NGCRFileHandle.WriteNGCRDataToFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_CTRL_TYPE].data_KeyString, (this.ngcrControlData1.Type_Str), saveFileName);
+            NGCRFileHandle.WriteNGCRDataToFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_POS_SENSOR_AVAIL].data_KeyString, (this.ngcrControlData.PosSensorAvail), saveFileName);
+            NGCRFileHandle.WriteNGCRDataToFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_SBT_PORT].data_KeyString, (this.ngcrControlData.SbtPort), saveFileName);
+            NGCRFileHandle.WriteNGCRDataToFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_SHP_OFST].data_KeyString, (this.ngcrControlData.ShipOffsetTilt), saveFileName);
+            NGCRFileHandle.WriteNGCRDataToFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_RET_MAP].data_KeyString, (this.ngcrControlData.RetMap), saveFileName);
+            NGCRFileHandle.WriteNGCRDataToFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_SBT_MAP].data_KeyString, (this.ngcrControlData.SbtMap), saveFileName);
+            NGCRFileHandle.WriteNGCRDataToFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_AILP_MAP].data_KeyString, (this.ngcrControlData.AilpMap), saveFileName);
+            NGCRFileHandle.WriteNGCRDataToFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_CAL_PORT].data_KeyString, (this.ngcrControlData.CalPort), saveFileName);
+            NGCRFileHandle.WriteNGCRDataToFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_BM_AVAIL].data_KeyString, (this.ngcrControlData.BeamMaster), saveFileName);
+            NGCRFileHandle.WriteNGCRDataToFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_CTRL_PN].data_KeyString, (this.ngcrControlData.PN_Str), saveFileName);
+            NGCRFileHandle.WriteNGCRDataToFile("control", this.ngcrControlDataDict[eNGCRDataID.ID_CTRL_TYPE].data_KeyString, (this.ngcrControlData.Type_Str), saveFileName);
             this.AddStringMessageToFile(saveFileName, "");
         }
         
@@ -728,7 +728,7 @@ namespace NordeVan
             int bandNo = 1;
            
             NGCRBandDataItemGroup bandGroup = new NGCRBandDataItemGroup();
-            foreach (NGCRBandDataModel ngcrBndData in ngcrBandData1)
+            foreach (NGCRBandDataModel ngcrBndData in ngcrBandData)
             {
                 ngcrBndData.GenerateTiltSensorData();
                 string bandNameStr = string.Format("band{0}", bandNo);
@@ -774,14 +774,14 @@ namespace NordeVan
         private byte[] Save_RET_config_Data(ref int seqID)
         {
             int blockID = 1;
-            byte[] retConfigBytes = new byte[112 * this.ngcrBandData1.Count];
+            byte[] retConfigBytes = new byte[112 * this.ngcrBandData.Count];
             int index = 0;
-            foreach (NGCRBandDataModel item in this.ngcrBandData1)
+            foreach (NGCRBandDataModel item in this.ngcrBandData)
             {
                 Block_Header dataBlockHeader = new Block_Header();
                 dataBlockHeader.db_struct_id = (ushort)(Block_Header.STRUCT_ID.ST_DB_RET_CONFIG);
                 dataBlockHeader.sequenc_ID = (byte)(seqID++);
-                byte[] data_bytes = item.SerializeAsRET_COnfig(this.ngcrHeaderData1.AntennaModel);
+                byte[] data_bytes = item.SerializeAsRET_COnfig(this.ngcrHeaderData.AntennaModel);
                 dataBlockHeader.block_size = (uint)(data_bytes.Length);
                 dataBlockHeader.Calc_CRC16(data_bytes);
                 dataBlockHeader.buff_index = (byte)(blockID++);
@@ -803,7 +803,7 @@ namespace NordeVan
                 Block_Header dataBlockHeader = new Block_Header();
                 dataBlockHeader.db_struct_id = (ushort)(Block_Header.STRUCT_ID.ST_DB_RET_CONFIG);
                 dataBlockHeader.sequenc_ID = (byte)(seqID++);
-                byte[] data_bytes = item.SerializeAsRET_COnfig(this.ngcrHeaderData1.AntennaModel);
+                byte[] data_bytes = item.SerializeAsRET_COnfig(this.ngcrHeaderData.AntennaModel);
                 dataBlockHeader.block_size = (uint)(data_bytes.Length);
                 dataBlockHeader.Calc_CRC16(data_bytes);
                 dataBlockHeader.buff_index = (byte)(blockID++);
@@ -819,11 +819,11 @@ namespace NordeVan
         private byte[] Save_AnnexB_Data(ref int seqID,ref byte[] userdata_FreqBytes)
         {
             int blockID = 1;
-            byte[] freqDataBytes = new byte[52 * this.ngcrBandData1.Count];
+            byte[] freqDataBytes = new byte[52 * this.ngcrBandData.Count];
             int index = 0;
-            userdata_FreqBytes = new byte[this.ngcrBandData1.Count * 4];
+            userdata_FreqBytes = new byte[this.ngcrBandData.Count * 4];
             int freq_byteIndex = 0;
-            foreach (NGCRBandDataModel item in this.ngcrBandData1)
+            foreach (NGCRBandDataModel item in this.ngcrBandData)
             {
                 Block_Header dataBlockHeader = new Block_Header();
                 dataBlockHeader.db_struct_id = (ushort)(Block_Header.STRUCT_ID.ST_DB_FREQ);
@@ -889,9 +889,9 @@ namespace NordeVan
             bool isConn1Active = false;
             bool isConn2Active = false;
             bool isConn3Active = false;
-            this.ngcrAntennaSharing.GetIsActiveForConnectors(ref isConn1Active, ref isConn2Active, ref isConn3Active, this.ngcrHeaderData1.IsFWDaisyChain);
-            this.ngcrHeaderData1.SetupIsConnectorActive(isConn1Active, isConn2Active, isConn3Active);
-            byte[] data_bytes = this.ngcrHeaderData1.SerializeAsConnectorSt();
+            this.ngcrAntennaSharing.GetIsActiveForConnectors(ref isConn1Active, ref isConn2Active, ref isConn3Active, this.ngcrHeaderData.IsFWDaisyChain);
+            this.ngcrHeaderData.SetupIsConnectorActive(isConn1Active, isConn2Active, isConn3Active);
+            byte[] data_bytes = this.ngcrHeaderData.SerializeAsConnectorSt();
             dataBlockHeader.block_size = (uint)(data_bytes.Length);
             dataBlockHeader.Calc_CRC16(data_bytes);
             dataBlockHeader.buff_index = (byte)(blockID++);
@@ -931,7 +931,7 @@ namespace NordeVan
             int blockID = 1;
             int index = 0;
             byte[] oemdataBytes = null;
-            byte[] oemdata_ProcessBytes = this.ngcrNokiaOemData1.Serialize_Oem_Data();
+            byte[] oemdata_ProcessBytes = this.ngcrNokiaOemData.Serialize_Oem_Data();
             if (oemdata_ProcessBytes == null)
             {
                 return oemdataBytes;
@@ -962,8 +962,8 @@ namespace NordeVan
             dataBlockHeader.block_type = (byte)Block_Header.BlockType.NORROTIA_DATA;  // to identify process data is formatted as Input/Output/Config for protocol mode Accessory BUS
             byte port1Proto = (byte)1, port2Proto = (byte)1, port3Proto = (byte)1;
             this.ngcrAntennaSharing.GetEachPortPortocolModes(ref port1Proto, ref port2Proto, ref port3Proto);
-            this.ngcrHeaderData1.SetupEachPortProtoMode(port1Proto, port2Proto, port3Proto);
-            byte[] data_bytes = this.ngcrHeaderData1.SerilaizeForProtocolMode();
+            this.ngcrHeaderData.SetupEachPortProtoMode(port1Proto, port2Proto, port3Proto);
+            byte[] data_bytes = this.ngcrHeaderData.SerilaizeForProtocolMode();
             dataBlockHeader.block_size = (uint)(data_bytes.Length);
             dataBlockHeader.Calc_CRC16(data_bytes);
             dataBlockHeader.buff_index = (byte)(blockID++);
@@ -985,11 +985,11 @@ namespace NordeVan
             dataBlockHeader.sequenc_ID = (byte)(seqID++);
             dataBlockHeader.block_type = (byte)Block_Header.BlockType.NORROTIA_STRUCT;
             int travelSensorLength = 105;
-            if (this.ngcrBandData1.Count > 0)
+            if (this.ngcrBandData.Count > 0)
             {
-                travelSensorLength = (int)ngcrBandData1[0].SensorLen;
+                travelSensorLength = (int)ngcrBandData[0].SensorLen;
             }
-            byte[] data_bytes = NGCRDataHelper.GetRangeValuesForSensorLength(travelSensorLength, (float)this.ngcrHeaderData1.ScrewPitch).SerilaizeData();
+            byte[] data_bytes = NGCRDataHelper.GetRangeValuesForSensorLength(travelSensorLength, (float)this.ngcrHeaderData.ScrewPitch).SerilaizeData();
             dataBlockHeader.block_size = (uint)(data_bytes.Length);
             dataBlockHeader.Calc_CRC16(data_bytes);
             dataBlockHeader.buff_index = (byte)(blockID++);
@@ -1015,7 +1015,7 @@ namespace NordeVan
             {
                 travelSensorLength = (int)bandDataList[0].SensorLen;
             }
-            byte[] data_bytes = NGCRDataHelper.GetRangeValuesForSensorLength(travelSensorLength, (float)this.ngcrHeaderData1.ScrewPitch).SerilaizeData();
+            byte[] data_bytes = NGCRDataHelper.GetRangeValuesForSensorLength(travelSensorLength, (float)this.ngcrHeaderData.ScrewPitch).SerilaizeData();
             dataBlockHeader.block_size = (uint)(data_bytes.Length);
             dataBlockHeader.Calc_CRC16(data_bytes);
             dataBlockHeader.buff_index = (byte)(blockID++);

@@ -32,7 +32,7 @@ namespace NordeVanExample
             NORROTIAAntennaConfigurationFileClass config = new NORROTIAAntennaConfigurationFileClass();
             config.NGCRDataFileName = configFile;
             config.LoadNGCR2SData();
-            Console.WriteLine("Loaded {0}: model {1}, {2} band(s)", config.NGCRDataFileName, config.ngcrHeaderData1.AntennaModel, config.ngcrNumBands);
+            Console.WriteLine("Loaded {0}: model {1}, {2} band(s)", config.NGCRDataFileName, config.ngcrHeaderData.AntennaModel, config.ngcrNumBands);
 
             string error;
             if (!config.ValidateLoadedConfigData(out error))
@@ -43,7 +43,7 @@ namespace NordeVanExample
 
             if (config.SaveToBinaryFileOnPNRetmapValues())
             {
-                Console.WriteLine("Wrote one .bin per PN: {0}", config.ngcrControlData1.PN_Str);
+                Console.WriteLine("Wrote one .bin per PN: {0}", config.ngcrControlData.PN_Str);
             }
             else
             {
