@@ -1129,26 +1129,26 @@ namespace ThreeGPP_AISGStack.Protocol
                       currentState == STATE_GETPRODUCT_DATE.STATE_GETPRODUCT_DATE &&
                       buff != null && size > 3 && size <= buff.Length)
                 {
-                    byte[] toSend = new byte[size - 3];
-                    Array.Copy(buff, 3, toSend, 0, size - 3);
+                    byte[] payload = new byte[size - 3];
+                    Array.Copy(buff, 3, payload, 0, size - 3);
 
                     // The remaining bytes must start with 0, then a count byte and that many bytes
                     // to skip, then a length byte and the ASCII date text. For example,
                     // [0,1,z,3,a,b,c] gives byteCount 1 and nextLen 3 < 7. It then reads resultLen
                     // 3 at offset 3 and copies "abc" from offset 4, because 3 <= 7 - 4.
-                    if (toSend.Length > 1 && toSend[0] == 0)
+                    if (payload.Length > 1 && payload[0] == 0)
                     {
-                        byte byteCount = toSend[1];
+                        byte byteCount = payload[1];
                         int nextLen = byteCount + 2;
-                        if (nextLen < toSend.Length)
+                        if (nextLen < payload.Length)
                         {
-                            byte resultLen = toSend[nextLen];
+                            byte resultLen = payload[nextLen];
                             nextLen += 1;
 
-                            if (resultLen <= toSend.Length - nextLen)
+                            if (resultLen <= payload.Length - nextLen)
                             {
                                 Byte[] val = new Byte[resultLen];
-                                Array.Copy(toSend, nextLen, val, 0, resultLen);
+                                Array.Copy(payload, nextLen, val, 0, resultLen);
                                 productionDateData.ProductionDateStr = Encoding.ASCII.GetString(val);
                             }
                         }
